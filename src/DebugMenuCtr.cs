@@ -25,7 +25,7 @@ public class DebugMenuCtr : MonoBehaviour {
 	{
         // Destroy is deferred and there is no return, so the rest of Awake still runs on this
         // instance.
-        if (VelnelinSystemManager.CurrentServer != VelnelinSystemManager.eServer.DEV_SERVER)
+        if (NoahSystemManager.CurrentServer != NoahSystemManager.eServer.DEV_SERVER)
         {
             gameObject.SetActive( false );
             Destroy( gameObject );

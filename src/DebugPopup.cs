@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using Alleren.Lib;
-using Alleren.Common;
 using Alleren.Adventure;
-using P31RestKit;
 
 public class DebugPopup : LorvitiaBasePopup
 {

@@ -11,7 +11,7 @@ public class DebugSystemCtr : MonoBehaviour
     {
         // Debug objects are enabled only on the dev server and disabled otherwise. Null slots are
         // skipped.
-        if( VelnelinSystemManager.CurrentServer == VelnelinSystemManager.eServer.DEV_SERVER ) 
+        if( NoahSystemManager.CurrentServer == NoahSystemManager.eServer.DEV_SERVER ) 
         {
             for( int i = DebugObj.Length, j = 0; j < i; j++ ) 
             {

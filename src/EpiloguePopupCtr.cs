@@ -5,7 +5,6 @@ using Alleren.Adventure;
 using System.Security.Cryptography;
 using System;
 using System.Text.RegularExpressions;
-using P31RestKit;
 using UnityEngine.SceneManagement;
 
 public class EpiloguePopupCtr : LorvitiaBasePopup

@@ -3,11 +3,9 @@ using System.Collections;
 using UnityEngine.UI;
 using Alleren.Adventure;
 using Alleren.Lib;
-using P31RestKit;
 using System.Security.Cryptography;
 using System;
 
-using TalkAction = Alleren.Adventure.TalkData.TalkAction;
 using System.Text.RegularExpressions;
 
 public class FinalChapterTurningPointPopup : LorvitiaBasePopup

@@ -1,4 +1,3 @@
-using COW;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -298,7 +297,7 @@ public class GameData
     {
         video_ad_count = 0;
         //デフォルトの画面縦横は端末依存
-        screen_portrait = VelnelinSystemManager.Instance.DefaultScreenOrientation == VelnelinSystemManager.eDefaultScreenOrientation.PORTRAIT;
+        screen_portrait = NoahSystemManager.Instance.DefaultScreenOrientation == NoahSystemManager.eDefaultScreenOrientation.PORTRAIT;
 
         read_prologue = false;
         read_tutorial = false;

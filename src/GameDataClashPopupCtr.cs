@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Alleren.Lib;
-using Alleren.Common;
 using System;
 
 public class GameDataClashPopupCtr : LorvitiaBasePopup

@@ -530,7 +530,7 @@ public class GameDataManager
     //説明：セーブ情報の取込とコールバック
 	private void load(){
 		// An empty stored string means no save exists yet, so a fresh GameData is created.
-		string pJsonStr = PlayerPrefs.GetString(VelnelinSystemManager.GAME_DATA, string.Empty);
+		string pJsonStr = PlayerPrefs.GetString(NoahSystemManager.GAME_DATA, string.Empty);
 
 		if(pJsonStr == string.Empty){
 			m_pGameData = new GameData();
@@ -559,7 +559,7 @@ public class GameDataManager
             string pJsonStr = JsonMapper.ToJson(m_pGameData);
             if (pJsonStr != string.Empty)
             {
-                PlayerPrefs.SetString(VelnelinSystemManager.GAME_DATA, pJsonStr);
+                PlayerPrefs.SetString(NoahSystemManager.GAME_DATA, pJsonStr);
             }
         }
         if (SaveEnd != null)
@@ -837,8 +837,8 @@ public class GameDataManager
 			return;
 		}
 		// Only the both-orientation mode follows the argument; the fixed modes ignore it.
-		switch(VelnelinSystemManager.Instance.OrientationMode) {
-		case VelnelinSystemManager.eOrientationMode.PORTRAIT_AND_LANDSCAPE:
+		switch(NoahSystemManager.Instance.OrientationMode) {
+		case NoahSystemManager.eOrientationMode.PORTRAIT_AND_LANDSCAPE:
 			if (portrait) {
 				Screen.orientation = ScreenOrientation.Portrait;
 			} else {
@@ -847,12 +847,12 @@ public class GameDataManager
 			GameDatas.screen_portrait = portrait;
 			break;
 
-		case VelnelinSystemManager.eOrientationMode.PORTRAIT_ONLY:
+		case NoahSystemManager.eOrientationMode.PORTRAIT_ONLY:
 			Screen.orientation = ScreenOrientation.Portrait;
 			GameDatas.screen_portrait = true;
 			break;
 
-		case VelnelinSystemManager.eOrientationMode.LANDSCAPE_ONLY:
+		case NoahSystemManager.eOrientationMode.LANDSCAPE_ONLY:
 			Screen.orientation = ScreenOrientation.LandscapeRight;
 			GameDatas.screen_portrait = false;
 			break;

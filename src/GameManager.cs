@@ -685,7 +685,7 @@ public class GameManager : MonoBehaviour
 
     public void OnClickMenuBtn()
     {
-        PopupController.CallPopup ((GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.MenuPortraitPopup : PopupController.ePopup.MenuLandscapePopup));
+        PopupController.CallPopup ((GameDataManager.GameDatas.screen_portrait ? PopupController.ePopup.MenuPopup_Portrait : PopupController.ePopup.MenuPopup_Landscape));
     }
 
     void TopPageGoalPush()

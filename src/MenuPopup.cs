@@ -30,9 +30,9 @@ public class MenuPopup : LorvitiaBasePopup
     {
         base.Awake();
 
-		// The orientation toggle appears only in FIX mode; in other modes it is hidden and its
+		// The orientation toggle appears only in PORTRAIT_AND_LANDSCAPE mode; in other modes it is hidden and its
 		// textures are never set.
-		if( NoahSystemManager.Instance.OrientationMode != NoahSystemManager.ORIENTATION.FIX )
+		if( NoahSystemManager.Instance.OrientationMode != NoahSystemManager.eOrientationMode.PORTRAIT_AND_LANDSCAPE )
 		{
 			ScreenOrientationContents.SetActive (false);
 		}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using prog;
 using System.Text.RegularExpressions;
 using UnityEngine.SceneManagement;
 

@@ -98,12 +98,12 @@ public class ResourceLoader : MonoBehaviour
 			yield return new WaitForSeconds( delay );
 
 		// サーバー設定
-		if( VelnelinSystemManager.CurrentServer == VelnelinSystemManager.eServer.DEV_SERVER )
+		if( NoahSystemManager.CurrentServer == NoahSystemManager.eServer.DEV_SERVER )
 		{
 			s_pSercerPath = "http://test-cdn.app.example/"; //検証サーバーurl
 			Debug.Log( "server url = " + s_pSercerPath );
 		}
-		else if( VelnelinSystemManager.CurrentServer == VelnelinSystemManager.eServer.RELEASE_SERVER )
+		else if( NoahSystemManager.CurrentServer == NoahSystemManager.eServer.RELEASE_SERVER )
 		{
 			s_pSercerPath = "http://cdn.app.example/"; //リリースサーバーurl
 			Debug.Log( "server url = " + s_pSercerPath );

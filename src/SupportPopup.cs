@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Text.RegularExpressions;
-using Noah;
-using P31RestKit;
 
 //======================================================================
 public class SupportPopup : LorvitiaBasePopup

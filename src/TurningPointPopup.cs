@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using Alleren.Adventure;
-using Noah;
-using P31RestKit;
 using System.Text.RegularExpressions;
 using Alleren.Lib;
 

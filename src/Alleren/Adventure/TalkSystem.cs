@@ -439,13 +439,13 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
             // Read once now and again on every mode change, so the overlay follows the current
             // debug state.
-            m_bIsDebug = VelnelinSystemManager.GetDebugFlag(VelnelinSystemManager.FlagType.ADVENTURE);
-            VelnelinSystemManager.Instance.ChangeMode += () =>
+            m_bIsDebug = NoahSystemManager.GetDebugFlag(NoahSystemManager.FlagType.ADVENTURE);
+            NoahSystemManager.Instance.ChangeMode += () =>
             {
-                m_bIsDebug = VelnelinSystemManager.GetDebugFlag(VelnelinSystemManager.FlagType.ADVENTURE);
+                m_bIsDebug = NoahSystemManager.GetDebugFlag(NoahSystemManager.FlagType.ADVENTURE);
             };
 
-            if (VelnelinSystemManager.Instance.TextWindowAnchorFit == true)
+            if (NoahSystemManager.Instance.TextWindowAnchorFit == true)
             {
                 TextWindowWidget.leftAnchor.absolute = 0;
                 TextWindowWidget.rightAnchor.absolute = 0;
@@ -631,11 +631,11 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                             // built; the report methods change it back to "4" before sending.
                             if(m_pGameData.route_id == "4")
                             {
-                                if(VelnelinSystemManager.CurrentServer == VelnelinSystemManager.eServer.DEV_SERVER)
+                                if(NoahSystemManager.CurrentServer == NoahSystemManager.eServer.DEV_SERVER)
                                 {
                                     m_pGameData.route_id = "7";
                                 }
-                                else if(VelnelinSystemManager.CurrentServer == VelnelinSystemManager.eServer.RELEASE_SERVER)
+                                else if(NoahSystemManager.CurrentServer == NoahSystemManager.eServer.RELEASE_SERVER)
                                 {
                                     m_pGameData.route_id = "8";
                                 }
@@ -1564,11 +1564,11 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
                     if (m_pGameData.route_id == "4")
                     {
-                        if (VelnelinSystemManager.CurrentServer == VelnelinSystemManager.eServer.DEV_SERVER)
+                        if (NoahSystemManager.CurrentServer == NoahSystemManager.eServer.DEV_SERVER)
                         {
                             m_pGameData.route_id = "7";
                         }
-                        else if (VelnelinSystemManager.CurrentServer == VelnelinSystemManager.eServer.RELEASE_SERVER)
+                        else if (NoahSystemManager.CurrentServer == NoahSystemManager.eServer.RELEASE_SERVER)
                         {
                             m_pGameData.route_id = "8";
                         }
