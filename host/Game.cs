@@ -146,8 +146,8 @@ public static class Game
 	}
 
 	/// <summary>
-	/// Runs frames until the game is idle (nothing downloading, no scene load and no timer due),
-	/// at least MinSettle and at most MaxSettle seconds of game time.
+	/// Runs frames until the game is idle (nothing downloading, no scene load, no timer due and no
+	/// widget fading in or out), at least MinSettle and at most MaxSettle seconds of game time.
 	/// </summary>
 	public static void Settle()
 	{
@@ -159,7 +159,8 @@ public static class Game
 			if (elapsed >= MaxSettle) { break; }
 			if (elapsed < MinSettle) { continue; }
 			float? wake = Player.NextWake;
-			if (wake == null || wake > start + MaxSettle) { break; }
+			bool fading = Player.SceneRoots.SelectMany(r => r.GetComponentsInChildren<UIRect>()).Any(w => w.alpha > 0f && w.alpha < 1f);
+			if (!fading && (wake == null || wake > start + MaxSettle)) { break; }
 		}
 	}
 

@@ -543,7 +543,7 @@ public class GameDataManager
 
 		// Parses the cached startup JSON with firstLoad set, so limits and routes are ready before
 		// the server answers.
-		if(m_pGameData.start_up_json_str == string.Empty){
+		if(m_pGameData == null || m_pGameData.start_up_json_str == string.Empty){
 			start_up_json = null;
 		}else{
 			SetStartUpJson( new JSONObject(m_pGameData.start_up_json_str), true);

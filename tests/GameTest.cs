@@ -47,6 +47,13 @@ public abstract class GameTest : IDisposable
 		Game.Settle();
 	}
 
+	/// <summary>Runs frames until the condition holds (at most 60 s of game time).</summary>
+	protected static void Until(Func<bool> condition)
+	{
+		for (int i = 0; i < 1200 && !condition(); i++) { Player.Frame(); }
+		Assert.True(condition());
+	}
+
 	/// <summary>One line of host input; fails the test when the tap reached nothing or threw.</summary>
 	protected static void Tap(string line)
 	{

@@ -255,6 +255,66 @@ namespace StandIn
 					if (branch != null && !list.Contains(branch)) { list.Add(branch); }
 					return ok;
 				}
+				case "posts_list":
+				{
+					User u = FindUser(form);
+					var posts = (JsonObject)Data("posts");
+					foreach (JsonNode post in (JsonArray)posts["list"]) { post["is_read"] = u.ReadNews.Contains((string)post["id"]) ? 1 : 0; }
+					return new JsonObject { ["status"] = "0", ["app"] = new JsonObject { ["news"] = posts } };
+				}
+				case "users_news":
+				{
+					User u = FindUser(form);
+					string news = Field(form, "news_id");
+					if (news != null && !u.ReadNews.Contains(news)) { u.ReadNews.Add(news); }
+					return ok;
+				}
+				case "supports_list":
+					return new JsonObject { ["status"] = "0", ["app"] = (JsonObject)Data("supports") };
+				case "presents_list":
+				{
+					// "presents" comes first: the game reads the reply's first field as the list.
+					User u = FindUser(form);
+					long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					var presents = new JsonArray();
+					foreach (JsonNode p in (JsonArray)Data("presents")["presents"])
+					{
+						if (u.ReceivedPresents.Contains((string)p["id"])) { continue; }
+						p["available_till"] = (now + 3600 * (long)p["available_hours"]).ToString();
+						presents.Add(p.DeepClone());
+					}
+					return new JsonObject { ["presents"] = presents, ["timestamp"] = now.ToString(), ["status"] = "0" };
+				}
+				case "presents_receive":
+				{
+					// "presents" is a list of ids such as "[1,2,]".
+					User u = FindUser(form);
+					foreach (string id in (Field(form, "presents") ?? string.Empty).Trim('[', ']').Split(',', StringSplitOptions.RemoveEmptyEntries))
+					{
+						if (!u.ReceivedPresents.Contains(id)) { u.ReceivedPresents.Add(id); }
+					}
+					return ok;
+				}
+				case "chapters_list":
+				{
+					User u = FindUser(form);
+					return new JsonObject { ["status"] = "0", ["route"] = Data("start_up")["route"].DeepClone(), ["user"] = new JsonObject { ["route"] = UserRoutes(u) } };
+				}
+				case "albums_list":
+				{
+					User u = FindUser(form);
+					JsonNode app = Data("start_up")["app"];
+					return new JsonObject
+					{
+						["status"] = "0",
+						["app"] = new JsonObject { ["albums"] = app["albums"].DeepClone(), ["extra_albums"] = app["extra_albums"].DeepClone() },
+						["route"] = Data("start_up")["route"].DeepClone(),
+						["user"] = new JsonObject { ["album"] = Strings(u.Albums), ["extra_scenarios"] = Strings(u.ExtraScenarios) },
+					};
+				}
+				case "users_disable_app_review":
+					FindUser(form).ReviewDisabled = true;
+					return ok;
 				case "users_extras":
 					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["extra_scenarios"] = Strings(FindUser(form).ExtraScenarios) } };
 				case "users_report_recover_heart":
@@ -270,6 +330,8 @@ namespace StandIn
 		}
 
 		static JsonArray Strings(IEnumerable<string> items) { return new JsonArray(items.Select(s => (JsonNode)s).ToArray()); }
+
+		static JsonArray UserRoutes(User u) { return new JsonArray(u.Routes.Values.Select(r => r.DeepClone()).ToArray()); }
 
 		static void RouteProgress(User u, string route, Dictionary<string, string> form)
 		{
@@ -293,6 +355,7 @@ namespace StandIn
 			c["scenario_id"] = Int(form, "scenario_id", 1);
 			c["line"] = Int(form, "line", 0);
 			c["good_feeling"] = feeling;
+			c["is_finished"] = Int(form, "is_finished", 0) == 1 || c["is_finished"] != null && (int)c["is_finished"] == 1 ? 1 : 0;
 			c["max_good_feeling"] = Math.Max((int)c["max_good_feeling"], feeling);
 		}
 
@@ -313,7 +376,7 @@ namespace StandIn
 				["heart"] = u.Heart,
 				["extra_heart"] = u.ExtraHeart,
 				["select_route_id"] = int.Parse(u.SelectRouteId),
-				["route"] = new JsonArray(u.Routes.Values.Select(r => r.DeepClone()).ToArray()),
+				["route"] = UserRoutes(u),
 				["extra_scenarios"] = Strings(u.ExtraScenarios),
 				["route_branch"] = Strings(u.RouteBranches),
 				["branch"] = Strings(u.Branches),

@@ -5,7 +5,8 @@
 //
 // A prefab is JSON: an object has a name (the root takes the file name), active (default true),
 // components (type names), fields (values for its components' serialized fields: a string,
-// number, bool, enum name, or the length of an array) and children. After building, each
+// number, bool, enum name, the length of an array, or for a GameObject/Transform/Component field
+// the path of an object in the prefab) and children. After building, each
 // serialized field of a component whose type is GameObject, Transform or a Component and that is
 // still null is bound to the object of that name (below the component's object first, then
 // anywhere in the prefab); a game component's field may also take a component of its type on the
@@ -101,11 +102,14 @@ namespace UnityEngine
 		{
 			using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
 			{
-				return BuildObject(doc.RootElement, name, null);
+				var paths = new List<Action<GameObject>>();
+				GameObject root = BuildObject(doc.RootElement, name, null, paths);
+				foreach (Action<GameObject> bind in paths) { bind(root); }
+				return root;
 			}
 		}
 
-		static GameObject BuildObject(JsonElement e, string name, Transform parent)
+		static GameObject BuildObject(JsonElement e, string name, Transform parent, List<Action<GameObject>> paths)
 		{
 			if (e.TryGetProperty("name", out JsonElement n)) { name = n.GetString(); }
 			var go = new GameObject(name, true);
@@ -121,21 +125,31 @@ namespace UnityEngine
 			}
 			if (e.TryGetProperty("fields", out JsonElement fields))
 			{
-				foreach (JsonProperty f in fields.EnumerateObject()) { SetField(go, f.Name, f.Value); }
+				foreach (JsonProperty f in fields.EnumerateObject()) { SetField(go, f.Name, f.Value, paths); }
 			}
 			if (e.TryGetProperty("children", out JsonElement children))
 			{
-				foreach (JsonElement c in children.EnumerateArray()) { BuildObject(c, "GameObject", go.transform); }
+				foreach (JsonElement c in children.EnumerateArray()) { BuildObject(c, "GameObject", go.transform, paths); }
 			}
 			return go;
 		}
 
-		static void SetField(GameObject go, string field, JsonElement value)
+		static void SetField(GameObject go, string field, JsonElement value, List<Action<GameObject>> paths)
 		{
 			foreach (Component c in go.m_pComponents)
 			{
 				FieldInfo fi = SerializedFields(c.GetType()).FirstOrDefault(f => f.Name == field);
 				if (fi == null) { continue; }
+				if (IsReferenceType(fi.FieldType) && !IsPlaceholderType(fi.FieldType))
+				{
+					string path = value.GetString();
+					paths.Add(root =>
+					{
+						GameObject target = root.transform.Find(path).gameObject;
+						fi.SetValue(c, fi.FieldType == typeof(GameObject) ? target : fi.FieldType == typeof(Transform) ? (object)target.transform : target.GetComponent(fi.FieldType));
+					});
+					return;
+				}
 				fi.SetValue(c, Convert(value, fi.FieldType));
 				return;
 			}
