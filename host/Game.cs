@@ -116,6 +116,7 @@ public static class Game
 				{ ""name"": ""CameraAnim"", ""components"": [""Animator""] },
 				{ ""name"": ""TextFieldAnim"", ""components"": [""Animator""] },
 				{ ""name"": ""PopupControllerCom"", ""components"": [""PopupController""] },
+				{ ""name"": ""NextStoryEffectCtrlCom"", ""components"": [""NextStoryEffectCtrl"", ""Animation""], ""active"": false },
 				{ ""name"": ""SelectWindowCtrlCom"", ""components"": [""SelectWindowCtrl""],
 				  ""children"": [ { ""name"": ""Grid"", ""components"": [""UIGrid""], ""children"": [
 					{ ""name"": ""SelectBtn1"", ""components"": [""UIButton""] },
@@ -124,7 +125,8 @@ public static class Game
 			] }");
 		GameObject ui = Build(@"{
 			""name"": ""UI Root"", ""components"": [""UIRoot"", ""UIPanel"", ""UIRootScale""],
-			""children"": [ { ""name"": ""UIBase"", ""children"": [ { ""name"": ""MenuContents"", ""components"": [""MenuContentsCtrl""] } ] } ] }");
+			""children"": [ { ""name"": ""UIBase"", ""children"": [ { ""name"": ""MenuContents"", ""components"": [""MenuContentsCtrl""],
+				""fields"": { ""MenuWindowOpenHeight"": -300, ""MoveSpeed"": 600 } } ] } ] }");
 
 		var select = Com<SelectWindowCtrl>(talk, "SelectWindowCtrlCom");
 		select.SelectBtnObj_1 = talk.transform.Find("SelectWindowCtrlCom/Grid/SelectBtn1").gameObject;

@@ -628,11 +628,11 @@ public class GameDataManager
         pGameData.start_up_json_str = start_up_json.ToString();
         pGameData.route_id = route_id;
 
-        // Clears the previous background, music and three character slots so nothing from the old
-        // route carries over.
+        // Clears the previous background, music and character so nothing from the old route
+        // carries over.
         pGameData.prev_bg_file_name = string.Empty;
         pGameData.prev_bgm_file_name = string.Empty;
-		pGameData.prev_chara_file_names = new string[3];
+		pGameData.prev_chara_file_name = string.Empty;
 
         SaveData();
 

@@ -104,6 +104,8 @@ namespace Alleren.Adventure
 
         public SelectWindowCtrl SelectWindowCtrlCom;
 
+        public NextStoryEffectCtrl NextStoryEffectCtrlCom;
+
         bool m_bIsDebug;
 
         /// <summary>
@@ -861,6 +863,12 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                                             GameDataManager.GameDatas.scenario_progress_cnt++;
                                             m_bStamina = false;
                                             TouchScreenCtrlCom.IsTouch = false;
+                                            // ハートが尽きたら次のお話の予告
+                                            if (m_pGameData.tap_stamina == 0 && m_pGameData.extra_tap_stamina == 0)
+                                            {
+                                                m_bPlayNextStoryEffect = true;
+                                                StartCoroutine(playNextStoryEffect());
+                                            }
                                         }
                                         else
                                         {
@@ -929,6 +937,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                         {
                             if (TouchScreenCtrlCom.IsTouch == true)
                             {
+                                TouchScreenCtrlCom.IsTouch = false;
                                 PopupController.CallPopup(PopupController.ePopup.ShopPopup_Portrait, null, null);
                             }
                         }
@@ -980,8 +989,8 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
         /// <summary>
         /// Gathers up to three upcoming text lines, with name placeholders filled in, and up to two
-        /// character files, then hides the UI and plays the next-story BGM. The arrays it fills are
-        /// not used after the loop.
+        /// character files, then hides the UI, plays the next-story BGM and shows them in the
+        /// next-story effect, whose end calls OnNextStoryEffectEnd.
         /// </summary>
         IEnumerator playNextStoryEffect()
         {
@@ -1039,6 +1048,8 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
             SoundMngCom.PlayBgm(SoundManager.eBgm.NextStoryBgm);
 
+            NextStoryEffectCtrlCom.AnimEnd = OnNextStoryEffectEnd;
+            NextStoryEffectCtrlCom.StartEffect(t_charaFileNameArray, t_textArray);
         }
 
         /// <summary>
@@ -1321,7 +1332,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                     m_pGameData.chapter_index = int.Parse(gochapterData.chapter_index);
 
                     // チャプターデータが存在しなければ書き換えもとに戻す
-                    string t_sFullpath = m_pGameData.GetChapterPath();
+                    string t_sFullpath = m_pGameData.GetChapterPath() + "scenario_" + m_pGameData.scenario_id + ".txt";
                     string t_talkDataText = string.Empty;
                     if (File.Exists(t_sFullpath) == true)
                     {
@@ -1349,8 +1360,8 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                             }
                             else
                             {
-                                // go_label searches the new chapter from the current m_sCurAction,
-                                // which is not reset until the lines below.
+                                // go_label searches the new chapter from its top.
+                                m_sCurAction = 0;
                                 m_pGameData.action_index = go_label(gochapterData.label_name);
                             }
 
@@ -1375,11 +1386,11 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                     go_label(goLabelData.label_name);
                 }
 
-                // A route-end entry returns without moving the index, so every later tap runs it
-                // again and the script does not go on.
+                // A route-end entry ends the route and goes Home.
                 RouteEndData routeEndData = t_scriptData as RouteEndData;
                 if (routeEndData != null)
                 {
+                    OnRouteEnd();
                     return true;
                 }
             }
@@ -1417,7 +1428,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             }
             m_pGameData.prev_bg_file_name = string.Empty;
             m_pGameData.prev_bgm_file_name = string.Empty;
-            m_pGameData.prev_chara_file_names = new string[3];
+            m_pGameData.prev_chara_file_name = string.Empty;
             GameDataManager.SaveData();
             m_pGameData.home_page_flg = true;
             m_pGameData.read_route = true;
