@@ -25,6 +25,8 @@ namespace StandIn
 		/// <summary>timenow tells the game to take the server's heart counts.</summary>
 		public bool ForceHeart;
 		public bool ForceExtraHeart;
+		/// <summary>timenow reports a linked Facebook account as signed out.</summary>
+		public bool FacebookSignedOut;
 	}
 
 	/// <summary>One player's state, kept in memory.</summary>
@@ -212,7 +214,7 @@ namespace StandIn
 							["heart"] = u.Heart,
 							["extra_heart"] = u.ExtraHeart,
 							["fb_linked"] = u.FacebookId != null ? 1 : 0,
-							["fb_logged_in"] = u.FacebookId != null && u.FacebookSignedIn ? 1 : 0,
+							["fb_logged_in"] = u.FacebookId != null && u.FacebookSignedIn && !Options.FacebookSignedOut ? 1 : 0,
 						},
 					};
 				}
@@ -315,6 +317,28 @@ namespace StandIn
 				case "users_disable_app_review":
 					FindUser(form).ReviewDisabled = true;
 					return ok;
+				case "users_login_facebook":
+				{
+					// The Facebook id is linked to the first account that signs in with it.
+					User u = FindUser(form);
+					string facebook = Field(form, "user_id");
+					User linked = Users.Values.FirstOrDefault(x => x.FacebookId == facebook);
+					if (linked == null)
+					{
+						u.FacebookId = facebook;
+						linked = u;
+					}
+					linked.FacebookSignedIn = true;
+					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["uid"] = linked.Uid } };
+				}
+				case "users_merge_account":
+				{
+					// The device takes over the account that its Facebook sign-in is linked to.
+					User u = FindUser(form);
+					string facebook = Requests.LastOrDefault(r => r.Key == "users_login_facebook" && Field(r.Value, "uid") == Field(form, "uid")).Value?["user_id"];
+					User linked = Users.Values.FirstOrDefault(x => x.FacebookId != null && x.FacebookId == facebook) ?? u;
+					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["uid"] = linked.Uid } };
+				}
 				case "users_extras":
 					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["extra_scenarios"] = Strings(FindUser(form).ExtraScenarios) } };
 				case "users_report_recover_heart":
@@ -366,7 +390,6 @@ namespace StandIn
 				return new JsonObject { ["status"] = "99", ["maintenance"] = (JsonObject)Data("maintenance") };
 			}
 			User u = FindUser(form);
-			u.FacebookSignedIn = false;
 			var reply = (JsonObject)Data("start_up");
 			if (Options.Mode == "forced_update") { reply["app"]["forced_update_bundle_version_android"] = "99.0.0"; }
 			reply["user"] = new JsonObject

@@ -149,25 +149,21 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Finds an active object by name, or by a path from a root ("UI Root/PopupBase").
+		/// Finds an active object by name, or by a path ("Panel/Label" ends anywhere in the
+		/// hierarchy; "/UI Root/Panel" starts at a root).
 		/// </summary>
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Trim('/').Split('/');
+			string[] parts = name.TrimStart('/').Split('/');
 			foreach (GameObject root in Player.Roots)
 			{
-				if (parts.Length > 1)
+				foreach (GameObject go in root.transform.Walk())
 				{
-					if (root.name != parts[0] || !root.activeInHierarchy) { continue; }
-					Transform t = root.transform.Find(string.Join("/", parts, 1, parts.Length - 1));
-					if (t != null && t.gameObject.activeInHierarchy) { return t.gameObject; }
-				}
-				else
-				{
-					foreach (GameObject go in root.transform.Walk())
-					{
-						if (go.name == name && go.activeInHierarchy) { return go; }
-					}
+					if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) { continue; }
+					Transform t = go.transform;
+					int i = parts.Length - 1;
+					while (i > 0 && t.m_pParent != null && t.m_pParent.name == parts[i - 1]) { t = t.m_pParent; i--; }
+					if (i == 0 && (!name.StartsWith("/") || t.m_pParent == null)) { return go; }
 				}
 			}
 			return null;
