@@ -103,7 +103,31 @@ public static class Game
 		gm.PopupControllerCom = Com<PopupController>(ui, "PopupBase");
 		gm.LocalPushObj = push.transform.Find("LocalPushCtr").gameObject;
 
-		Place(ui, manager, push);
+		// The development tools, shown by DebugSystemCtr on the development server.
+		GameObject debug = Build(@"{
+			""name"": ""DebugSystem"", ""components"": [""DebugSystemCtr""],
+			""children"": [
+				{ ""name"": ""DebugMenu"", ""active"": false, ""components"": [""DebugMenuCtr""],
+				  ""fields"": { ""angle_float"": 45, ""radius_Offset"": 60, ""SettingPopup"": ""DebugMenu/PopupTrans/SettingPopup"", ""TrelloPopup"": ""DebugMenu/PopupTrans/TrelloPopup"" },
+				  ""children"": [
+					{ ""name"": ""BtnsTrans"", ""children"": [
+						{ ""name"": ""SettingBtn"" }, { ""name"": ""PurchaseBtn"" }, { ""name"": ""TrelloBtn"" }, { ""name"": ""SlackBtn"" },
+						{ ""name"": ""PowerBtn"" }, { ""name"": ""FacebookAdsBtn"" }, { ""name"": ""UnityAdsBtn"" } ] },
+					{ ""name"": ""PopupTrans"", ""children"": [
+						{ ""name"": ""SettingPopup"", ""components"": [""DebugSettingCtr""], ""fields"": { ""MenuCtr"": ""DebugMenu"" } },
+						{ ""name"": ""PurchasePopup"", ""active"": false, ""components"": [""ExScenarioPurchaseCtr""], ""children"": [
+							{ ""name"": ""TempletObj"", ""children"": [ { ""name"": ""Image"" }, { ""name"": ""Assets"", ""children"": [
+								{ ""name"": ""RouteText"", ""components"": [""Text""] }, { ""name"": ""ChapterText"", ""components"": [""Text""] },
+								{ ""name"": ""TitleText"", ""components"": [""Text""] }, { ""name"": ""DiscriText"", ""components"": [""Text""] },
+								{ ""name"": ""BuyBtn"", ""children"": [ { ""name"": ""Text"", ""components"": [""Text""] } ] } ] } ] } ] },
+						{ ""name"": ""TrelloPopup"", ""active"": false },
+						{ ""name"": ""SlackPopup"", ""active"": false, ""components"": [""SlackPopupCtr""] } ] } ] },
+				{ ""name"": ""MemoryLog"", ""active"": false, ""components"": [""DebugMemoryLog""] },
+				{ ""name"": ""Reporter"", ""active"": false, ""components"": [""Reporter"", ""ReporterGUI""] }
+			] }");
+		debug.GetComponent<DebugSystemCtr>().DebugObj = new[] { "DebugMenu", "MemoryLog", "Reporter" }.Select(n => debug.transform.Find(n).gameObject).ToArray();
+
+		Place(ui, manager, push, debug);
 		PlaceCommon();
 	}
 
@@ -308,6 +332,10 @@ public static class Game
 			foreach (UILabel l in root.GetComponentsInChildren<UILabel>())
 			{
 				if (l.enabled && !string.IsNullOrEmpty(l.text) && Visible(l.transform)) { sb.Append(l.transform.GetPath()).Append(": ").Append(l.text.Replace("\n", "\\n")).Append('\n'); }
+			}
+			foreach (UnityEngine.UI.Text t in root.GetComponentsInChildren<UnityEngine.UI.Text>())
+			{
+				if (t.enabled && !string.IsNullOrEmpty(t.text)) { sb.Append(t.transform.GetPath()).Append(": ").Append(t.text.Replace("\n", "\\n")).Append('\n'); }
 			}
 			foreach (UITexture t in root.GetComponentsInChildren<UITexture>())
 			{

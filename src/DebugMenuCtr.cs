@@ -73,7 +73,7 @@ public class DebugMenuCtr : MonoBehaviour {
     {
         if( !MainBtnFlg )
         {
-            PopupController.CallPopup( PopupController.ePopup.DebugPopup );
+            PopupController.CallPopup( PopupController.ePopup.DebugPopup, new System.Collections.Hashtable() );
             BtnsSetActiveCtr( true );
 
             for( int i = 0; i < Btns.Length; i++ )

@@ -347,4 +347,36 @@ public class AdventureTests : GameTest
 		Tap("OnPress true");
 		Assert.Contains("popups: ShopPopup_Portrait(Clone)", Screen);
 	}
+
+	[Fact]
+	public void InStoryMenuOpensClosesByItselfAndOpensItsPopups()
+	{
+		EnterRoute("2");
+		Assert.Contains("MenuContents/StaminaLbl: 300", Screen);
+		Assert.Contains("MenuContents/ExHeartLbl: +100", Screen);
+		Transform window = GameObject.Find("MenuContents").GetComponent<MenuContentsCtrl>().MenuWindowTra;
+		Tap("OnClickMenuBtn");
+		Assert.Equal(-300f, window.localPosition.y);
+		Game.Run(5f);
+		Assert.Equal(0f, window.localPosition.y);
+
+		foreach (var (button, popup) in new[] { ("OnClickCollectionBtn", "CollectionPopup"), ("OnClickShopBtn", "ShopPopup_Portrait"), ("OnClickSupportBtn", "SupportPopup_Portrait"), ("OnClickChapterBtn", "ChapterPopup") })
+		{
+			Tap(button);
+			Assert.Contains("popups: " + popup + "(Clone)", Screen);
+		}
+
+		Data.extra_scenario_go = true;
+		Game.Run(0.1f);
+		Tap("OnClickExtraScenarioBuy");
+		Assert.Contains("popups: ExtraScenarioBuyPopup(Clone)", Screen);
+		Data.epilogue_flg = true;
+		Tap("OnClickExtraScenarioBuy");
+		Assert.Contains("popups: EpiloguePopup(Clone)", Screen);
+
+		Game.Run(6f);
+		Tap("OnClickHomeBtn");
+		Assert.Equal("Home", UnityEngine.Player.ActiveScene);
+		Assert.Equal("0", Sent("route_update").Last()["is_finished"]);
+	}
 }

@@ -229,6 +229,10 @@ namespace StandIn
 						u.SelectRouteId = route;
 						RouteProgress(u, route, form);
 					}
+					// Progress reported in an extra scenario makes it the user's (the development
+					// tools unlock one this way).
+					string extra = Field(form, "extra_scenario_id");
+					if (!string.IsNullOrEmpty(extra) && !u.ExtraScenarios.Contains(extra)) { u.ExtraScenarios.Add(extra); }
 					return ok;
 				}
 				case "user_update":

@@ -7,7 +7,7 @@ namespace UnityEngine.Profiling
 	{
 		public static long GetMonoUsedSizeLong() { return GC.GetTotalMemory(false); }
 
-		public static long GetMonoHeapSizeLong() { return GC.GetGCMemoryInfo().HeapSizeBytes; }
+		public static long GetMonoHeapSizeLong() { return Math.Max(GC.GetTotalMemory(false), GC.GetGCMemoryInfo().TotalCommittedBytes); }
 
 		public static long GetTotalAllocatedMemoryLong() { return Environment.WorkingSet; }
 

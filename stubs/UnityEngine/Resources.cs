@@ -81,7 +81,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, Type> s_pTypes = new Dictionary<string, Type>();
 
-		/// <summary>A type by its name or full name, from every loaded assembly.</summary>
+		/// <summary>A component or asset type by its name or full name, from every loaded assembly.</summary>
 		public static Type FindType(string name)
 		{
 			if (s_pTypes.TryGetValue(name, out Type t)) { return t; }
@@ -89,6 +89,7 @@ namespace UnityEngine
 			{
 				Type[] types;
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+				types = types.Where(x => typeof(Object).IsAssignableFrom(x)).ToArray();
 				t = types.FirstOrDefault(x => x.FullName == name) ?? types.FirstOrDefault(x => x.Name == name && !x.IsNested);
 				if (t != null) { break; }
 			}

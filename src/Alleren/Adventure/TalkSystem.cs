@@ -355,7 +355,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
         /// </summary>
         void OnChangeLanguage()
         {
-            string t_talkDataText = File.ReadAllText(m_pGameData.GetChapterPath());
+            string t_talkDataText = File.ReadAllText(m_pGameData.GetChapterPath() + "scenario_" + m_pGameData.scenario_id + ".txt");
             AdventureData t_adventureData = new AdventureData();
             t_adventureData.script = t_talkDataText;
             // Cannot be true right after new, so this return never happens.

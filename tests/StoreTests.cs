@@ -1,0 +1,124 @@
+using System.Linq;
+using AudienceNetwork;
+using Prime31;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Purchases, video ads and Facebook sign-in on their stand-ins.</summary>
+public class StoreTests : GameTest
+{
+	static void ToHome()
+	{
+		Launch();
+		Data.read_prologue = true;
+		Data.read_tutorial = true;
+		Data.route_id = "2";
+		GameDataManager.SaveData();
+		Tap("OnClickStartBtn");
+	}
+
+	[Fact]
+	public void ShopIsRefusedByTheStoreAndPaysOnlyWhenATestSaysSo()
+	{
+		ToHome();
+		Tap("StaminaAround");
+		Tap("OnClickMini");
+		Assert.False(Game.FindObject("LoadingPopObj").activeSelf);
+		Assert.Equal(100, Data.extra_tap_stamina);
+		Assert.Empty(Sent("user_purchase"));
+
+		GoogleIAB.TestPays = true;
+		Tap("OnClickMini");
+		Assert.Equal("heart_potion_mini", Sent("user_purchase").Single()["purchase_product_id"]);
+		Assert.Equal(150, Data.extra_tap_stamina);
+		Assert.Contains("MessageLbl: 50 hearts have been added.", Screen);
+		Assert.Single(Sent("user_purchase_complete"));
+	}
+
+	[Fact]
+	public void PaidBranchAndExtraScenarioUnlockTheirContent()
+	{
+		Launch();
+		Data.read_prologue = true;
+		Data.read_tutorial = true;
+		Data.route_id = "2";
+		Data.scenario_id = "2";
+		GameDataManager.SaveData();
+		Tap("OnClickStartBtn");
+		Tap("OnClickStartBtn");
+		GoogleIAB.TestPays = true;
+		for (int i = 0; i < 20 && !Screen.Contains("NameInputPopup(Clone)"); i++) { Tap("OnPress true"); }
+		Tap("OnClickDecideBtn");
+		for (int i = 0; i < 20 && !Screen.Contains("TurningPointPopup_Portrait(Clone)"); i++) { Tap("OnPress true"); }
+		Tap("OnClickSpcialRouteBtn");
+		var open = Sent("branch_open").Single();
+		Assert.Equal(("ren_heart", "1"), (open["branch_id"], open["is_purchased"]));
+		Assert.Contains("I'm glad I met you.", Screen);
+
+		for (int i = 0; i < 20 && !Screen.Contains("ExtraScenarioBuyPopup(Clone)"); i++) { Tap("OnPress true"); }
+		Tap("YesBuy");
+		Assert.Equal("c01a002.extra_senario_tier150", Sent("user_purchase").Last()["purchase_product_id"]);
+		Assert.True(Data.extra_scenario_on);
+		Assert.Contains("A quiet evening, just for us.", Screen);
+	}
+
+	[Fact]
+	public void VideoAdLeadsToMoveAdPopupWhileAdsRemain()
+	{
+		ToHome();
+		Tap("PresentBoxBtn");
+		Assert.Contains("AdTitleLbl: Video bonus", Screen);
+		Assert.Equal(2, Data.video_ad_count);
+		Tap("OnClickAdPlayBtn");
+		Assert.Contains("popups: MoveAdPopup(Clone)", Screen);
+		Assert.True(Game.FindObject("OneMoreBtnObj").activeSelf);
+		Tap("OnClickOneMoreBtn");
+		Assert.Equal(0, Data.video_ad_count);
+		Assert.False(Game.FindObject("OneMoreBtnObj").activeSelf);
+		Tap("OnClickReceiveBtn");
+		Assert.Contains("popups: PresentPopup(Clone)", Screen);
+	}
+
+	[Fact]
+	public void FacebookSignInLinksMergesOrKeepsTheAccount()
+	{
+		ToHome();
+		Tap("OptionBtn");
+		Tap("OnClickInheritanceBtn");
+		Tap("OnClickFBLoginBtn");
+		User first = Server.Users.Values.Single();
+		Assert.Equal("100000000000001", first.FacebookId);
+		Assert.Contains("MessageLbl: Signed in with Facebook.", Screen);
+
+		PlayerPrefs.DeleteAll();
+		ToHome();
+		Assert.NotEqual(first.Id, Data.user_id);
+		Tap("FaceBookBtn");
+		Assert.Contains("popups: UserDataMergePopup(Clone)", Screen);
+		Tap("OnClickNoBtn");
+		Assert.Contains("MessageLbl: The account was not carried over.", Screen);
+		Tap("FaceBookBtn");
+		Tap("OnClickYesBtn");
+		Assert.Single(Sent("users_merge_account"));
+		Assert.Equal(first.Uid, Data.user_id);
+		Assert.Equal(first.Uid, Sent("start_up").Last()["uid"]);
+		Assert.Equal("Home", UnityEngine.Player.ActiveScene);
+
+		Server.Options.FacebookSignedOut = true;
+		Data.DayRecoveryCheck();
+		Game.Settle();
+		Tap("OnClickOKBtn");
+		Tap("OnClickCloseBtn");
+		Assert.Equal("false", Sent("user_update").Last()["disabled_connnect_facebook"]);
+	}
+
+	[Fact]
+	public void DebugMenuShowsAFacebookAd()
+	{
+		ToHome();
+		int shown = InterstitialAd.ShownCount;
+		Tap("OnClickFaceBookAdsBtn");
+		Assert.Equal(shown + 1, InterstitialAd.ShownCount);
+	}
+}
