@@ -15,23 +15,6 @@ public class AdventureTests : GameTest
 
 	User Player1 { get { return Server.Users.Values.Single(); } }
 
-	/// <summary>A player past the prologue and tutorial starts the given route from the home page.</summary>
-	static void EnterRoute(string route, int chapter = 1, string scenario = "1")
-	{
-		Launch();
-		Data.read_prologue = true;
-		Data.read_tutorial = true;
-		Data.route_id = route;
-		Data.chapter_index = chapter;
-		Data.scenario_id = scenario;
-		Data.action_index = 0;
-		Data.extra_scenario_on = false;
-		GameDataManager.SaveData();
-		Tap("OnClickStartBtn");
-		Tap("OnClickStartBtn");
-		Assert.Equal("Adventure", UnityEngine.Player.ActiveScene);
-	}
-
 	/// <summary>Taps the story until the line or the popup shows.</summary>
 	static void ReadUntil(string text)
 	{

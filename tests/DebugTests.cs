@@ -96,7 +96,7 @@ public class DebugTests : GameTest
 		Tap("OnClickMainBtn");
 		Tap("OnClickSettingBtn SettingPopup");
 		Tap("OnClickDeleteBtn");
-		Assert.False(PlayerPrefs.HasKey(NoahSystemManager.GAME_DATA));
+		Assert.Equal(string.Empty, PlayerPrefs.GetString(NoahSystemManager.GAME_DATA));
 	}
 
 	[Fact]
@@ -127,12 +127,7 @@ public class DebugTests : GameTest
 	[Fact]
 	public void StoryDebugOverlaySkipsOneStepAFramePayingHearts()
 	{
-		Launch();
-		Data.read_prologue = true;
-		Data.read_tutorial = true;
-		Data.route_id = "2";
-		Tap("OnClickStartBtn");
-		Tap("OnClickStartBtn");
+		EnterRoute("2");
 		Assert.Contains("[gui] [button] debug popup", Screen);
 		Tap("gui debug popup");
 		Assert.Contains("popups: DebugPopup(Clone)", Screen);

@@ -47,6 +47,30 @@ public abstract class GameTest : IDisposable
 		Game.Settle();
 	}
 
+	/// <summary>A player past the prologue and tutorial opens the home page from the title on a route.</summary>
+	protected static void ToHome(string route = "2", int chapter = 1, string scenario = "1")
+	{
+		Launch();
+		Data.read_prologue = true;
+		Data.read_tutorial = true;
+		Data.route_id = route;
+		Data.chapter_index = chapter;
+		Data.scenario_id = scenario;
+		Data.action_index = 0;
+		Data.extra_scenario_on = false;
+		GameDataManager.SaveData();
+		Tap("OnClickStartBtn");
+		Assert.Contains("page: HomePage(Clone)", Screen);
+	}
+
+	/// <summary>... and starts that route's story from the home page.</summary>
+	protected static void EnterRoute(string route, int chapter = 1, string scenario = "1")
+	{
+		ToHome(route, chapter, scenario);
+		Tap("OnClickStartBtn");
+		Assert.Equal("Adventure", Player.ActiveScene);
+	}
+
 	/// <summary>Runs frames until the condition holds (at most 60 s of game time).</summary>
 	protected static void Until(Func<bool> condition)
 	{

@@ -12,18 +12,6 @@ public class HomeTests : GameTest
 
 	static HomePageCtr Home { get { return GameObject.Find("HomePage(Clone)").GetComponent<HomePageCtr>(); } }
 
-	/// <summary>A player past the prologue and tutorial on route 2 opens the home page from the title.</summary>
-	static void ToHome()
-	{
-		Launch();
-		Data.read_prologue = true;
-		Data.read_tutorial = true;
-		Data.route_id = "2";
-		GameDataManager.SaveData();
-		Tap("OnClickStartBtn");
-		Assert.Contains("page: HomePage(Clone)", Screen);
-	}
-
 	[Fact]
 	public void HomePageShowsHeartsRouteProgressAndBadges()
 	{

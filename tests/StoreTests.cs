@@ -8,16 +8,6 @@ using Xunit;
 /// <summary>Purchases, video ads and Facebook sign-in on their stand-ins.</summary>
 public class StoreTests : GameTest
 {
-	static void ToHome()
-	{
-		Launch();
-		Data.read_prologue = true;
-		Data.read_tutorial = true;
-		Data.route_id = "2";
-		GameDataManager.SaveData();
-		Tap("OnClickStartBtn");
-	}
-
 	[Fact]
 	public void ShopIsRefusedByTheStoreAndPaysOnlyWhenATestSaysSo()
 	{
@@ -39,14 +29,7 @@ public class StoreTests : GameTest
 	[Fact]
 	public void PaidBranchAndExtraScenarioUnlockTheirContent()
 	{
-		Launch();
-		Data.read_prologue = true;
-		Data.read_tutorial = true;
-		Data.route_id = "2";
-		Data.scenario_id = "2";
-		GameDataManager.SaveData();
-		Tap("OnClickStartBtn");
-		Tap("OnClickStartBtn");
+		EnterRoute("2", 1, "2");
 		GoogleIAB.TestPays = true;
 		for (int i = 0; i < 20 && !Screen.Contains("NameInputPopup(Clone)"); i++) { Tap("OnPress true"); }
 		Tap("OnClickDecideBtn");

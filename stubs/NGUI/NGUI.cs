@@ -101,19 +101,15 @@ public class UIButton : MonoBehaviour
 public class UIGrid : MonoBehaviour
 {
 	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	/// <summary>Children a row holds before the next row starts; 0 puts all in one row.</summary>
-	public int maxPerLine;
 
+	/// <summary>Lays the active children out in one row, cellWidth apart.</summary>
 	public void Reposition()
 	{
 		int i = 0;
 		foreach (Transform child in transform)
 		{
 			if (!child.gameObject.activeSelf) { continue; }
-			int col = maxPerLine > 0 ? i % maxPerLine : i;
-			int row = maxPerLine > 0 ? i / maxPerLine : 0;
-			child.localPosition = new Vector3(col * cellWidth, -row * cellHeight);
+			child.localPosition = new Vector3(i * cellWidth, 0);
 			i++;
 		}
 	}
@@ -190,8 +186,6 @@ public class TweenAlpha : MonoBehaviour
 	bool m_bPlaying;
 	bool m_bForward;
 
-	public float value { get; private set; }
-
 	public void Play(bool forward)
 	{
 		m_bPlaying = true;
@@ -202,9 +196,8 @@ public class TweenAlpha : MonoBehaviour
 	{
 		if (!m_bPlaying) { return; }
 		m_bPlaying = false;
-		value = m_bForward ? to : from;
 		UIWidget w = GetComponent<UIWidget>();
-		if (w != null) { w.alpha = value; }
+		if (w != null) { w.alpha = m_bForward ? to : from; }
 		foreach (EventDelegate d in onFinished.ToList()) { d.Execute(); }
 	}
 }

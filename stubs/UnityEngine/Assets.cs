@@ -83,8 +83,6 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 
 		public void SetFloat(string name, float value) { m_pFloats[name] = value; }
-
-		public float GetFloat(string name) { return m_pFloats.TryGetValue(name, out float v) ? v : 0f; }
 	}
 
 	public class AudioSource : Behaviour
@@ -127,13 +125,11 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		/// <summary>What the game set, by parameter name: a bool, or "trigger" for triggers.</summary>
-		public Dictionary<string, object> Parameters { get; } = new Dictionary<string, object>();
+		readonly Dictionary<string, object> m_pParameters = new Dictionary<string, object>();
 
-		public void SetBool(string name, bool value) { Parameters[name] = value; }
+		public void SetBool(string name, bool value) { m_pParameters[name] = value; }
 
-		public bool GetBool(string name) { return Parameters.TryGetValue(name, out object v) && v is bool b && b; }
-
-		public void SetTrigger(string name) { Parameters[name] = "trigger"; }
+		public void SetTrigger(string name) { m_pParameters[name] = "trigger"; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 	}

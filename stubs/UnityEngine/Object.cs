@@ -89,10 +89,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return this; } }
 
-		public string tag { get; set; } = "Untagged";
-
-		public int layer { get; set; }
-
 		public bool activeSelf { get { return m_bActiveSelf; } }
 
 		public bool activeInHierarchy
@@ -120,12 +116,6 @@ namespace UnityEngine
 		}
 
 		public T[] GetComponents<T>() { return m_pComponents.Where(c => c is T && !c.m_bDestroyed).Cast<T>().ToArray(); }
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			T[] all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : default(T);
-		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -185,13 +175,9 @@ namespace UnityEngine
 			set { if (m_pGameObject == null) { base.name = value; } else { m_pGameObject.name = value; } }
 		}
 
-		public string tag { get { return gameObject.tag; } }
-
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
@@ -210,19 +196,11 @@ namespace UnityEngine
 				Player.EnabledChanged(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_bEnabled && gameObject != null && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
-
-		public void StopCoroutine(Coroutine routine) { Player.StopCoroutine(routine); }
-
-		public void StopAllCoroutines() { Player.StopCoroutines(this); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class ScriptableObject : Object
@@ -239,16 +217,6 @@ namespace UnityEngine
 
 		public Vector3 localScale { get; set; } = Vector3.one;
 
-		public Vector3 localEulerAngles { get; set; }
-
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
-
-		public Vector3 position
-		{
-			get { return m_pParent == null ? localPosition : m_pParent.position + localPosition; }
-			set { localPosition = m_pParent == null ? value : value - m_pParent.position; }
-		}
-
 		public Transform parent { get { return m_pParent; } set { SetParent(value); } }
 
 		public Transform root { get { return m_pParent == null ? this : m_pParent.root; } }
@@ -256,8 +224,6 @@ namespace UnityEngine
 		public int childCount { get { return m_pChildren.Count; } }
 
 		public Transform GetChild(int index) { return m_pChildren[index]; }
-
-		public int GetSiblingIndex() { return m_pParent == null ? 0 : m_pParent.m_pChildren.IndexOf(this); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 

@@ -71,8 +71,6 @@ namespace UnityEngine
 			return loaded;
 		}
 
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-
 		public static void UnloadUnusedAssets() { }
 	}
 
@@ -303,7 +301,7 @@ namespace UnityEngine
 
 		static GameObject CloneObject(GameObject src, Transform parent, Dictionary<Object, Object> map)
 		{
-			var go = new GameObject(src.name, true) { tag = src.tag, layer = src.layer };
+			var go = new GameObject(src.name, true);
 			go.m_bActiveSelf = src.m_bActiveSelf;
 			if (parent != null) { go.transform.SetParent(parent); }
 			go.transform.localPosition = src.transform.localPosition;

@@ -214,20 +214,10 @@ namespace UnityEngine
 			Write();
 		}
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-		public static void DeleteKey(string key)
-		{
-			Values.Remove(key);
-			Write();
-		}
-
 		public static void DeleteAll()
 		{
 			Values.Clear();
 			Write();
 		}
-
-		public static void Save() { Write(); }
 	}
 }

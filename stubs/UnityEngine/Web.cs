@@ -121,11 +121,7 @@ namespace UnityEngine
 			m_bDone = true;
 		}
 
-		public string url { get; private set; }
-
-		public bool isDone { get { return m_pTask.IsCompleted; } }
-
-		public float progress { get { return isDone ? 1f : 0f; } }
+		readonly string url;
 
 		public string error { get { Wait(); return m_pError; } }
 
