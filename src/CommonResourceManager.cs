@@ -135,13 +135,13 @@ public class CommonResourceManager
 	{
 		m_sTextureLoadNum = 0;
 		m_sAudioLoadNum = 0;
-        // The album and extra-album loads both start here and run as separate coroutines. They
-        // share m_sLoadCount, m_sLoadProcessCnt and m_sLoadProcessNum.
+        // The album load starts here and the extra-album load follows it (or starts here when there
+        // are no albums): they share m_sLoadCount, m_sLoadProcessCnt and m_sLoadProcessNum.
         if (GameDataManager.start_up_json["app"]["albums"] != null)
         {
             LoadAlbumResource();
         }
-        if (GameDataManager.start_up_json["app"]["extra_albums"] != null)
+        else if (GameDataManager.start_up_json["app"]["extra_albums"] != null)
         {
             LoadExScenarioAlbum();
         } 
@@ -492,8 +492,15 @@ public class CommonResourceManager
         }
 
         // Unlike the Ex path, s_bLoadEnd is not set here, so IsLoading stays true after this path
-        // finishes.
-        LoadEnd();
+        // finishes. The extra albums load next, and their end raises LoadEnd.
+        if (GameDataManager.start_up_json["app"]["extra_albums"] != null)
+        {
+            LoadExScenarioAlbum();
+        }
+        else
+        {
+            LoadEnd();
+        }
 		Object.Destroy(parent);
 	}
 
@@ -510,8 +517,8 @@ public class CommonResourceManager
 
 		while(true)
 		{
-			// This check uses the same shared counters that the album coroutines reset, so their
-			// loops affect one another when both run at once.
+			// This check uses the same shared counters as the album coroutines, which have finished
+			// before this one starts.
 			if(m_sLoadCount >= m_sExAlbumImageLoadNum) { break; }	// ロード数が登録ロード数と一致したらループ終了
 			if(m_sLoadProcessCnt < MAX_LOAD_PROCESS_COUNT)
 			{

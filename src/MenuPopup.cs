@@ -30,8 +30,8 @@ public class MenuPopup : LorvitiaBasePopup
     {
         base.Awake();
 
-		// The orientation toggle appears only in PORTRAIT_AND_LANDSCAPE mode; in other modes it is hidden and its
-		// textures are never set.
+		// The orientation toggle appears only in PORTRAIT_AND_LANDSCAPE mode; in other modes it is
+		// hidden and its textures are never set.
 		if( NoahSystemManager.Instance.OrientationMode != NoahSystemManager.eOrientationMode.PORTRAIT_AND_LANDSCAPE )
 		{
 			ScreenOrientationContents.SetActive (false);

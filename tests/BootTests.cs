@@ -17,7 +17,7 @@ public class BootTests : GameTest
 		Assert.Equal(300, Data.tap_stamina);
 		Assert.Equal(100, Data.extra_tap_stamina);
 		Assert.Equal("arrived_at_top", Sent("tutorial_traking").Single()["tracking_id"]);
-		Assert.True(File.Exists(Application.persistentDataPath + "/resource/texture/album/a201.jpg"));
+		foreach (string album in new[] { "a201", "a201_m", "a202", "a202_m", "x201", "x201_m" }) { Assert.True(File.Exists(Application.persistentDataPath + "/resource/texture/album/" + album + ".jpg"), album); }
 		string screen = Screen;
 		Assert.Contains("page: TitlePage(Clone)", screen);
 		Assert.Contains("UserIdLbl: UserID:" + OnlyUser.Uid, screen);
