@@ -29,7 +29,7 @@ public abstract class GameTest : IDisposable
 		Environment.SetEnvironmentVariable("ALLEREN_DATA", DataDir);
 		Environment.SetEnvironmentVariable("ALLEREN_SERVER_PORT", port.ToString());
 		Environment.SetEnvironmentVariable("ALLEREN_URL_MAP", null);
-		CultureInfo.CurrentUICulture = new CultureInfo("en-US");
+		CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
 		Server = new StandInServer(port);
 		Server.Start();
 	}
