@@ -144,8 +144,7 @@ namespace UnityEngine
 					string path = value.GetString();
 					paths.Add(root =>
 					{
-						GameObject target = root.transform.Find(path).gameObject;
-						fi.SetValue(c, fi.FieldType == typeof(GameObject) ? target : fi.FieldType == typeof(Transform) ? (object)target.transform : target.GetComponent(fi.FieldType));
+						fi.SetValue(c, Reference(root.transform.Find(path).gameObject, fi.FieldType));
 					});
 					return;
 				}
@@ -258,6 +257,12 @@ namespace UnityEngine
 				if (!owner.gameObject.m_bAsset) { Player.MarkPlaced(target); }
 				queue.Enqueue(target);
 			}
+			return Reference(target, type);
+		}
+
+		/// <summary>What a field of this type holds for the object: the object, its transform, or its component of that type (added when missing).</summary>
+		static object Reference(GameObject target, Type type)
+		{
 			if (type == typeof(GameObject)) { return target; }
 			if (type == typeof(Transform)) { return target.transform; }
 			return target.GetComponent(type) ?? target.AddComponent(type);
