@@ -231,8 +231,7 @@ namespace StandIn
 					}
 					// Progress reported in an extra scenario makes it the user's (the development
 					// tools unlock one this way).
-					string extra = Field(form, "extra_scenario_id");
-					if (!string.IsNullOrEmpty(extra) && !u.ExtraScenarios.Contains(extra)) { u.ExtraScenarios.Add(extra); }
+					AddOnce(u.ExtraScenarios, Field(form, "extra_scenario_id"));
 					return ok;
 				}
 				case "user_update":
@@ -247,8 +246,7 @@ namespace StandIn
 				case "album_open":
 				{
 					User u = FindUser(form);
-					string album = Field(form, "album_id");
-					if (album != null && !u.Albums.Contains(album)) { u.Albums.Add(album); }
+					AddOnce(u.Albums, Field(form, "album_id"));
 					return ok;
 				}
 				case "users_branches":
@@ -257,8 +255,7 @@ namespace StandIn
 				{
 					User u = FindUser(form);
 					List<string> list = Field(form, "is_route_branch") == "1" ? u.RouteBranches : u.Branches;
-					string branch = Field(form, "branch_id");
-					if (branch != null && !list.Contains(branch)) { list.Add(branch); }
+					AddOnce(list, Field(form, "branch_id"));
 					return ok;
 				}
 				case "posts_list":
@@ -271,8 +268,7 @@ namespace StandIn
 				case "users_news":
 				{
 					User u = FindUser(form);
-					string news = Field(form, "news_id");
-					if (news != null && !u.ReadNews.Contains(news)) { u.ReadNews.Add(news); }
+					AddOnce(u.ReadNews, Field(form, "news_id"));
 					return ok;
 				}
 				case "supports_list":
@@ -297,7 +293,7 @@ namespace StandIn
 					User u = FindUser(form);
 					foreach (string id in (Field(form, "presents") ?? string.Empty).Trim('[', ']').Split(',', StringSplitOptions.RemoveEmptyEntries))
 					{
-						if (!u.ReceivedPresents.Contains(id)) { u.ReceivedPresents.Add(id); }
+						AddOnce(u.ReceivedPresents, id);
 					}
 					return ok;
 				}
@@ -355,6 +351,11 @@ namespace StandIn
 				default:
 					return new JsonObject { ["status"] = "1", ["error"] = "unknown api " + api };
 			}
+		}
+
+		static void AddOnce(List<string> list, string item)
+		{
+			if (!string.IsNullOrEmpty(item) && !list.Contains(item)) { list.Add(item); }
 		}
 
 		static JsonArray Strings(IEnumerable<string> items) { return new JsonArray(items.Select(s => (JsonNode)s).ToArray()); }
