@@ -193,8 +193,9 @@ public static class Game
 	// ------------------------------------------------------------------ taps
 
 	/// <summary>
-	/// One line of input: "wait &lt;seconds&gt;", "gui &lt;text&gt;", or "&lt;Method&gt; [argument]"
-	/// (see Tap). Runs the frames that follow it and returns what went wrong, or null.
+	/// One line of input: "wait &lt;seconds&gt;", "gui &lt;text&gt;", "type &lt;object&gt; [text]", "pause",
+	/// "resume", or "&lt;Method&gt; [argument]" (see Tap). Runs the frames that follow it and returns
+	/// what went wrong, or null.
 	/// </summary>
 	public static string Command(string line)
 	{
@@ -211,6 +212,13 @@ public static class Game
 			case "gui":
 				UnityEngine.GUI.Tap(rest);
 				break;
+			case "type":
+				problem = TypeText(rest ?? string.Empty);
+				break;
+			case "pause":
+			case "resume":
+				Player.ApplicationPause(head == "pause");
+				break;
 			default:
 				problem = Tap(head, rest);
 				break;
@@ -219,11 +227,15 @@ public static class Game
 		return problem;
 	}
 
+	/// <summary>NGUI's touch notifications, which it sends to the touched object whatever their access.</summary>
+	static readonly string[] Touches = { "OnHover", "OnPress", "OnSelect", "OnClick", "OnDoubleClick", "OnDragStart", "OnDrag", "OnDragOver", "OnDragOut", "OnDragEnd", "OnDrop", "OnKey", "OnScroll" };
+
 	/// <summary>
-	/// Calls the method, public or not, on the topmost active component that has it: popups first
-	/// (the newest first), then the page, then the rest of the scene, as NGUI's button would. The
-	/// argument is an object path (for a GameObject or component parameter), a number or a word.
-	/// Returns what went wrong, or null.
+	/// Calls the method on the topmost active component that has it, as a touch would: a public
+	/// method that is no property accessor (NGUI's buttons call public handlers), or one of NGUI's
+	/// touch notifications. Popups come first (the newest first), then the page, then the rest of
+	/// the scene. The argument is an object path (for a GameObject or component parameter; an
+	/// object that is not shown is refused), a number or a word. Returns what went wrong, or null.
 	/// </summary>
 	public static string Tap(string method, string argument = null)
 	{
@@ -232,7 +244,15 @@ public static class Game
 		{
 			MethodInfo m = FindMethod(c.GetType(), method, count);
 			if (m == null) { continue; }
-			object[] args = count == 0 ? new object[0] : new[] { Argument(argument, m.GetParameters()[0].ParameterType, c) };
+			object[] args;
+			try
+			{
+				args = count == 0 ? new object[0] : new[] { Argument(argument, m.GetParameters()[0].ParameterType, c) };
+			}
+			catch (ArgumentException ex)
+			{
+				return ex.Message;
+			}
 			try
 			{
 				m.Invoke(c, args);
@@ -252,7 +272,7 @@ public static class Game
 		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 		{
 			MethodInfo m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameters);
+				.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameters && (x.IsPublic && !x.IsSpecialName || Touches.Contains(name)));
 			if (m != null) { return m; }
 		}
 		return null;
@@ -282,11 +302,41 @@ public static class Game
 		if (type == typeof(string)) { return text; }
 		if (type == typeof(bool)) { return bool.Parse(text); }
 		if (type.IsPrimitive) { return Convert.ChangeType(double.Parse(text, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture); }
-		GameObject go = FindObject(text, context);
-		if (go == null) { throw new ArgumentException("no object " + text); }
+		GameObject go = Shown(text, context);
 		if (type == typeof(GameObject)) { return go; }
 		if (type == typeof(Transform)) { return go.transform; }
 		return go.GetComponent(type);
+	}
+
+	/// <summary>The object that a line names, if it is shown: a hidden one can't be touched.</summary>
+	static GameObject Shown(string path, Component context = null)
+	{
+		GameObject go = FindObject(path, context);
+		if (go == null) { throw new ArgumentException("no object " + path); }
+		if (!go.activeInHierarchy) { throw new ArgumentException(path + " is not shown"); }
+		return go;
+	}
+
+	/// <summary>Puts the text into the InputField, else the UILabel, on the object, as typing does.</summary>
+	static string TypeText(string line)
+	{
+		int space = line.IndexOf(' ');
+		GameObject go;
+		try
+		{
+			go = Shown(space < 0 ? line : line.Substring(0, space));
+		}
+		catch (ArgumentException ex)
+		{
+			return ex.Message;
+		}
+		string text = space < 0 ? string.Empty : line.Substring(space + 1);
+		var field = go.GetComponent<UnityEngine.UI.InputField>();
+		if (field != null) { field.text = text; return null; }
+		var label = go.GetComponent<UILabel>();
+		if (label == null) { return go.name + " takes no typing"; }
+		label.text = text;
+		return null;
 	}
 
 	/// <summary>An object by a path below the component, by a path from a root, or by name anywhere.</summary>

@@ -152,8 +152,8 @@ public class AdventureTests : GameTest
 	{
 		EnterRoute("2", 1, "2");
 		ReadUntil("NameInputPopup(Clone)");
-		Game.FindObject("LastNameLbl").GetComponent<UILabel>().text = "Doe";
-		Game.FindObject("FirstNameLbl").GetComponent<UILabel>().text = "Jane";
+		Tap("type LastNameLbl Doe");
+		Tap("type FirstNameLbl Jane");
 		Tap("OnClickDecideBtn");
 		Assert.Equal("Doe", Data.user_last_name);
 		Assert.Equal("Jane", Data.user_first_name);
@@ -166,6 +166,7 @@ public class AdventureTests : GameTest
 	{
 		EnterRoute("2");
 		ReadUntil("[1] Tea, please.");
+		Assert.Equal("SelectBtn3 is not shown", Game.Command("OnClickSelectBtn SelectBtn3"));
 		Tap("OnClickSelectBtn SelectBtn2");
 		ReadUntil("See you tomorrow.");
 		Assert.Equal("a201", Sent("album_open").Single()["album_id"]);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using AudienceNetwork;
 using Alleren.Adventure;
 using StandIn;
 using UnityEngine;
@@ -11,6 +12,24 @@ using Xunit;
 public class DebugTests : GameTest
 {
 	static DebugMenuCtr Menu { get { return Game.FindObject("DebugMenu").GetComponent<DebugMenuCtr>(); } }
+
+	/// <summary>A menu button whose handler gets its panel as the button's bound argument: a hidden panel can't be named in a tap.</summary>
+	static void Toggle(Action<GameObject> handler, string panel)
+	{
+		handler(Game.FindObject(panel));
+		Game.Settle();
+	}
+
+	/// <summary>The tools show only on the development server, which these tests select themselves.</summary>
+	public DebugTests()
+	{
+		BeforeHome = () =>
+		{
+			NoahSystemManager.CurrentServer = NoahSystemManager.eServer.DEV_SERVER;
+			NoahSystemManager.SetDebugFlag(NoahSystemManager.FlagType.HOME, true);
+			NoahSystemManager.SetDebugFlag(NoahSystemManager.FlagType.ADVENTURE, true);
+		};
+	}
 
 	[Fact]
 	public void DebugMenuFansItsButtonsAndTogglesItsPanels()
@@ -31,11 +50,11 @@ public class DebugTests : GameTest
 		}
 
 		GameObject setting = Game.FindObject("SettingPopup"), slack = Game.FindObject("SlackPopup");
-		Tap("OnClickSettingBtn SettingPopup");
+		Toggle(Menu.OnClickSettingBtn, "SettingPopup");
 		Assert.True(setting.activeSelf);
-		Tap("OnClickSlackBtn SlackPopup");
+		Toggle(Menu.OnClickSlackBtn, "SlackPopup");
 		Assert.True(slack.activeSelf && !setting.activeSelf);
-		Tap("OnClickSlackBtn SlackPopup");
+		Toggle(Menu.OnClickSlackBtn, "SlackPopup");
 		Assert.False(slack.activeSelf);
 
 		Tap("OnClickMainBtn");
@@ -59,8 +78,8 @@ public class DebugTests : GameTest
 		Tap("OnClickAddGoodFeelingBtn");
 		Assert.Contains("GoodFeelingLbl: good feeling : 1", Screen);
 
-		Game.FindObject("InputChapterIdLbl").GetComponent<UILabel>().text = "2";
-		Game.FindObject("InputLineIdLbl").GetComponent<UILabel>().text = "0";
+		Tap("type InputChapterIdLbl 2");
+		Tap("type InputLineIdLbl 0");
 		AdditionalResourceLoader.Instance.Load("2", false);
 		Game.Settle();
 		Tap("OnClickUpdateBtn");
@@ -79,12 +98,11 @@ public class DebugTests : GameTest
 	{
 		Launch();
 		Tap("OnClickMainBtn");
-		Tap("OnClickSettingBtn SettingPopup");
+		Toggle(Menu.OnClickSettingBtn, "SettingPopup");
 		Assert.Contains("SettingPopup/Heart_Input_Text: 300", Screen);
-		var panel = Game.FindObject("SettingPopup").GetComponent<DebugSettingCtr>();
-		panel.Heart_Input.text = "120";
+		Tap("type Heart_Input 120");
 		Tap("InputField_Heart");
-		panel.RouteID_Input.text = "3";
+		Tap("type RouteID_Input 3");
 		Tap("InputField_RouteID");
 		Tap("OnClickSaveBtn");
 		Assert.Equal(120, Data.tap_stamina);
@@ -94,7 +112,7 @@ public class DebugTests : GameTest
 		Assert.Contains("page: TitlePage(Clone)", Screen);
 
 		Tap("OnClickMainBtn");
-		Tap("OnClickSettingBtn SettingPopup");
+		Toggle(Menu.OnClickSettingBtn, "SettingPopup");
 		Tap("OnClickDeleteBtn");
 		Assert.Equal(string.Empty, PlayerPrefs.GetString(NoahSystemManager.GAME_DATA));
 	}
@@ -104,7 +122,7 @@ public class DebugTests : GameTest
 	{
 		Launch();
 		Tap("OnClickMainBtn");
-		Tap("OnClickPurchaseBtn PurchasePopup");
+		Toggle(Menu.OnClickPurchaseBtn, "PurchasePopup");
 		Assert.Contains("PurchasePopup/SetParentTns/201/Assets/TitleText: A quiet evening", Screen);
 		Assert.Contains("PurchasePopup/SetParentTns/202/Assets/RouteText: Route:2", Screen);
 		Assert.False(Game.FindObject("201").transform.Find("Image").gameObject.activeSelf);
@@ -148,5 +166,14 @@ public class DebugTests : GameTest
 	{
 		Launch();
 		Assert.Contains("[gui] [box] Reporter: ", Screen);
+	}
+
+	[Fact]
+	public void DebugMenuShowsAFacebookAd()
+	{
+		ToHome();
+		int shown = InterstitialAd.ShownCount;
+		Tap("OnClickFaceBookAdsBtn");
+		Assert.Equal(shown + 1, InterstitialAd.ShownCount);
 	}
 }

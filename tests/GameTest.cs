@@ -32,6 +32,7 @@ public abstract class GameTest : IDisposable
 		CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-US");
 		Server = new StandInServer(port);
 		Server.Start();
+		BeforeHome = null;
 	}
 
 	public void Dispose()
@@ -40,10 +41,15 @@ public abstract class GameTest : IDisposable
 		if (Directory.Exists(DataDir)) { Directory.Delete(DataDir, true); }
 	}
 
+	/// <summary>A test's own call between the reset of the statics and the load of Home.</summary>
+	protected static Action BeforeHome;
+
 	/// <summary>Starts the game afresh (as a new process would) and runs it until idle.</summary>
 	protected static void Launch()
 	{
-		Game.Start();
+		Game.Restart();
+		BeforeHome?.Invoke();
+		Player.LoadScene("Home");
 		Game.Settle();
 	}
 

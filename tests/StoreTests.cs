@@ -1,5 +1,4 @@
 using System.Linq;
-using AudienceNetwork;
 using Prime31;
 using StandIn;
 using UnityEngine;
@@ -17,6 +16,10 @@ public class StoreTests : GameTest
 		Assert.False(Game.FindObject("LoadingPopObj").activeSelf);
 		Assert.Equal(100, Data.extra_tap_stamina);
 		Assert.Empty(Sent("user_purchase"));
+		Tap("Consume");
+		Assert.Equal(100, Data.extra_tap_stamina);
+		Assert.Empty(Sent("user_purchase_complete"));
+		Assert.Equal("no active component has OnPurchaseComplete()", Game.Command("OnPurchaseComplete"));
 
 		GoogleIAB.TestPays = true;
 		Tap("OnClickMini");
@@ -94,14 +97,5 @@ public class StoreTests : GameTest
 		Tap("OnClickOKBtn");
 		Tap("OnClickCloseBtn");
 		Assert.Equal("false", Sent("user_update").Last()["disabled_connnect_facebook"]);
-	}
-
-	[Fact]
-	public void DebugMenuShowsAFacebookAd()
-	{
-		ToHome();
-		int shown = InterstitialAd.ShownCount;
-		Tap("OnClickFaceBookAdsBtn");
-		Assert.Equal(shown + 1, InterstitialAd.ShownCount);
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for Prime31's Google IAB plug-in. The store answers through GoogleIABManager's events,
 // one frame after each call, as the plug-in's manager object does: billing binds one second after
 // init; the inventory holds every sku asked for; a purchase fails (not paid) unless a test has set
-// TestPays; a consume succeeds.
+// TestPays; a consume succeeds only for a purchase that the stand-in made and has not consumed.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,6 +37,7 @@ namespace Prime31
 		public static bool TestPays { get; set; }
 
 		static int s_sOrder;
+		static readonly List<string> s_pOwned = new List<string>();
 
 		public static void init(string publicKey) { GoogleIABManager.Later(1f, () => GoogleIABManager.billingSupportedEvent?.Invoke()); }
 
@@ -59,12 +60,18 @@ namespace Prime31
 				GoogleIABManager.Later(0f, () => GoogleIABManager.purchaseFailedEvent?.Invoke("not paid: the store stand-in takes no payment", 1));
 				return;
 			}
+			s_pOwned.Add(sku);
 			var p = new GooglePurchase { productId = sku, orderId = "TEST." + (++s_sOrder), purchaseToken = "token", packageName = Application.productName, purchaseTime = 0, signature = "test" };
 			GoogleIABManager.Later(0f, () => GoogleIABManager.purchaseSucceededEvent?.Invoke(p));
 		}
 
 		public static void consumeProduct(string sku)
 		{
+			if (!s_pOwned.Remove(sku))
+			{
+				GoogleIABManager.Later(0f, () => GoogleIABManager.consumePurchaseFailedEvent?.Invoke("not owned: " + sku));
+				return;
+			}
 			GoogleIABManager.Later(0f, () => GoogleIABManager.consumePurchaseSucceededEvent?.Invoke(new GooglePurchase { productId = sku }));
 		}
 	}
