@@ -730,14 +730,14 @@ public class GameDataManager
 
 		// Route "1" never uses regular hearts. On other routes each tap takes TapConsumeheart. For
 		// example, 300 hearts at 10 per tap lasts 30 taps.
-		if (pGameData.route_id != "1"){
+		if (pGameData.route_id != "1" && pGameData.tap_stamina > 0){
 			pGameData.tap_stamina += -TapConsumeheart;
 			pGameData.consumption_heart += TapConsumeheart;
 			SaveData ();
 		}
 		// Once regular hearts are gone, each tap takes from the bonus hearts instead, and neither
 		// count goes below 0.
-		if (pGameData.tap_stamina <= 0) {
+		else if (pGameData.tap_stamina <= 0) {
 			pGameData.tap_stamina = 0;
 			pGameData.extra_tap_stamina += -TapConsumeheart;
 			pGameData.consumption_heart += TapConsumeheart;

@@ -48,9 +48,11 @@ public class AdventureTests : GameTest
 		Tap("OnPress true");
 		Tap("OnPress true");
 		Assert.Equal(0, Data.tap_stamina);
-		Assert.Equal(90, Data.extra_tap_stamina);
+		Assert.Equal(100, Data.extra_tap_stamina);
 		Assert.Equal(Talk.m_sCurAction, Data.action_index + 1);
 		Assert.Equal("door", SoundManager.Instance.gameObject.GetComponents<AudioSource>()[3].clip.name);
+		Tap("OnClickSelectBtn SelectBtn1");
+		Assert.Equal(90, Data.extra_tap_stamina);
 	}
 
 	[Fact]
@@ -198,6 +200,7 @@ public class AdventureTests : GameTest
 		Assert.False(Data.extra_scenario_on);
 		Assert.Equal(parked + 1, Data.action_index);
 		ReadUntil("The first chapter ends here.");
+		Assert.Equal("bg_street.jpg", Talk.BackgourndTex.mainTexture.name);
 	}
 
 	[Fact]
@@ -330,6 +333,30 @@ public class AdventureTests : GameTest
 		Tap("OnClickCloseBtn");
 		Tap("OnPress true");
 		Assert.Contains("popups: ShopPopup_Portrait(Clone)", Screen);
+	}
+
+	[Fact]
+	public void OutOfHeartsBeforeAnyBgmOpensTheCountdown()
+	{
+		EnterRoute("2", 1, "2");
+		Data.tap_stamina = 10;
+		Data.extra_tap_stamina = 0;
+		ReadUntil("heartDisappearedPopup(Clone)");
+		Assert.Matches("AtTimeLbl: 23:59:[0-9][0-9]", Screen);
+	}
+
+	[Fact]
+	public void ResumeAfterTheLastLineGoesOnToTheNextScenario()
+	{
+		EnterRoute("2");
+		ReadUntil("[1] Tea, please.");
+		Tap("OnClickSelectBtn SelectBtn1");
+		ReadUntil("See you tomorrow.");
+		Tap("OnPress true");
+		Tap("OnClickHomeBtn");
+		Tap("OnClickStartBtn");
+		ReadUntil("By the way, what should I call you?");
+		Assert.Equal("2", Data.scenario_id);
 	}
 
 	[Fact]

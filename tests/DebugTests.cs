@@ -146,11 +146,15 @@ public class DebugTests : GameTest
 	public void StoryDebugOverlaySkipsOneStepAFramePayingHearts()
 	{
 		EnterRoute("2");
+		Tap("OnPress true");
+		Tap("OnPress true");
+		int step = GameObject.Find("TalkSystem").GetComponent<TalkSystem>().m_sCurAction;
 		Assert.Contains("[gui] [button] debug popup", Screen);
 		Tap("gui debug popup");
 		Assert.Contains("popups: DebugPopup(Clone)", Screen);
 		Tap("OnClickCloseBtn");
-		int hearts = Data.tap_stamina, step = GameObject.Find("TalkSystem").GetComponent<TalkSystem>().m_sCurAction;
+		Assert.Equal(step, GameObject.Find("TalkSystem").GetComponent<TalkSystem>().m_sCurAction);
+		int hearts = Data.tap_stamina;
 		UnityEngine.GUI.Tap("skip on");
 		UnityEngine.Player.Frame();
 		Game.Tap("OnPress", "true");

@@ -215,6 +215,7 @@ public class HomeTests : GameTest
 		Player1.ExtraScenarios.Add("201");
 		File.Delete(Application.persistentDataPath + "/resource/texture/album/a202_m.jpg");
 		ToHome();
+		Data.action_index = 3;
 		Tap("AlbunBtn");
 		Assert.True(File.Exists(Application.persistentDataPath + "/resource/texture/album/a202_m.jpg"));
 		var popup = GameObject.Find("CollectionPopup(Clone)").GetComponent<CollectionPopup>();
@@ -232,6 +233,9 @@ public class HomeTests : GameTest
 		Assert.Equal("Adventure", UnityEngine.Player.ActiveScene);
 		Assert.True(Data.extra_scenario_on && Data.extra_collection_start);
 		Assert.Contains("A quiet evening, just for us.", Screen);
+		for (int i = 0; i < 6 && UnityEngine.Player.ActiveScene == "Adventure"; i++) { Tap("OnPress true"); }
+		Assert.Equal("Home", UnityEngine.Player.ActiveScene);
+		Assert.Equal(3, Data.action_index);
 	}
 
 	[Fact]

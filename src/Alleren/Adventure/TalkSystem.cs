@@ -370,16 +370,11 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
             m_sCurAction = m_pGameData.action_index;
 
-            // An index above the entry count is clamped to the count; any other value, even a
-            // valid one, puts the position back to entry 1.
+            // An index above the entry count is clamped to the count; a valid one stays where it is.
             if (m_sCurAction > m_pCurAdventureData.ScriptDatas.Count)
             {
-                m_sCurAction = m_pCurAdventureData.ScriptDatas.Count;
-            }
-            else
-            {
                 Debug.Log("行数以上");
-                m_sCurAction = 1;
+                m_sCurAction = m_pCurAdventureData.ScriptDatas.Count;
             }
 
             playTalk(false);
@@ -752,7 +747,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
                             //ここから空行を受け取る
 
-                            string now_start_tag = m_pCurAdventureData.ScriptDatas[GameDataManager.GameDatas.action_index].ToString();
+                            string now_start_tag = m_pCurAdventureData.ScriptDatas[Math.Min(m_sCurAction, m_sTalkNum - 1)].ToString();
 
                             // Takes everything after "text=" in the entry's string form and wraps
                             // it as a tag so it can be compared to TextTag. When "text=" is
@@ -1542,9 +1537,9 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                     if (m_pGameData.extra_collection_start == true)
                     {
                         Debug.Log("コレクションから飛んだのEx読了");
-                        m_pGameData.extra_collection_start = false;
                         m_pGameData.extra_scenario_on = false;
                         m_pGameData.ExScenarioBuySave();
+                        m_pGameData.extra_collection_start = false;
                         GameDataManager.SaveData();
                         m_pGameData.home_page_flg = true;
                         SceneManager.LoadScene("Home");
@@ -1558,6 +1553,8 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                         m_pGameData.prev_chara_file_names = new string[3];
                         GameDataManager.SaveData();
                         m_sCurAction = m_pGameData.action_index;
+                        // playTalk takes the main story's saved images again.
+                        One = false;
                         m_eSeq = Squence.INIT;
                         m_bInit = false;
                     }

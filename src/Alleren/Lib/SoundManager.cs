@@ -92,6 +92,7 @@ namespace Alleren.Lib
 
 		public void PlayBgm(string fileName)
 		{
+			if (string.IsNullOrEmpty(fileName)) { return; }
 			playBgmClip("Sounds/Bgm/" + clipName(fileName));
 		}
 
