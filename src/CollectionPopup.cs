@@ -213,11 +213,8 @@ public class CollectionPopup : LorvitiaBasePopup
                 }
             }
         }
-        // Both counters are reset between the regular and extra album passes. Completions already
-        // counted for the first pass can then set the finished counts past the targets, so the
-        // equality check in the callbacks can be skipped.
-        DLAlbumCnt = 0;
-        DLMozaCnt = 0;
+        // The counters go on across the regular and extra album passes, so the callbacks wait
+        // for the downloads of both.
         foreach (var albumTag in exAlbumTagArr.list)
         {
             foreach (var mosaicTag in albumTag.list)

@@ -601,6 +601,7 @@ public class GameData
                 energyChargedOwabiBool = true;
 
                 //どっちかの回復もしくは両方の回復の処理
+                int before_heart_num = this.tap_stamina;
                 int after_heart_num = 0;
                 if (force_update_heart == 1)
                 {
@@ -624,7 +625,7 @@ public class GameData
                 }
 
                 //共通の処理
-                this.RecoveryServerPush(after_heart_num); 
+                this.RecoveryServerPush(before_heart_num, after_heart_num); 
             }
             //facebook_tokenの有効性チェック
             else if ((int)GameDataManager.time_now_json["user"]["fb_linked"].n == 1 && (int)GameDataManager.time_now_json["user"]["fb_logged_in"].n == 0)
@@ -692,7 +693,7 @@ public class GameData
     /// 強制回復年ワ用に、後求めたハート数をサーバーに送信
     /// </summary>
     /// <param name="hell_after">Hell after.</param>
-    private void RecoveryServerPush(int hell_after)
+    private void RecoveryServerPush(int heart_before, int hell_after)
     {
         GameData gd = GameDataManager.GameDatas;
         GameObject nt = new GameObject("recovery_finish");
@@ -703,7 +704,7 @@ public class GameData
         input_data_time.AddField("language", select_lang);
         input_data_time.AddField("os", SystemInfo.operatingSystem);
 
-        input_data_time.AddField("heart_before", this.tap_stamina);
+        input_data_time.AddField("heart_before", heart_before);
         input_data_time.AddField("heart_after", hell_after);
         // APPのバージョンをサーバーに伝える
         input_data_time.AddField("version", Application.version);

@@ -185,8 +185,9 @@ public class GameManager : MonoBehaviour
 
                 // The load-end handler either jumps to FIRST_API on success or to BOOT_HOME_PAGE
                 // when data is null. Passing null here when data is already loaded means the
-                // already-loaded case also goes to BOOT_HOME_PAGE.
-                if (!GameDataManager.IsGameData)
+                // already-loaded case also goes to BOOT_HOME_PAGE. After a repair has deleted the
+                // resource folders, the data is loaded again so the boot runs as on a first launch.
+                if (!GameDataManager.IsGameData || !System.IO.Directory.Exists(Application.persistentDataPath + "/resource/texture"))
                 {
                     GameDataManager.LoadEnd += OnGameDataLoadEnd;
                     GameDataManager.LoadData();
@@ -594,6 +595,7 @@ public class GameManager : MonoBehaviour
         pForm.AddField("route_id", m_pGameData.route_id);
         pForm.AddField("chapter_id", m_pGameData.chapter_index);
         pForm.AddField("scenario_id", m_pGameData.scenario_id);
+        pForm.AddField("registration_id", registrationId);
 
         pForm.AddField("uid", GameDataManager.GameDatas.user_id);
         pForm.AddField("language", GameDataManager.GameDatas.select_lang);

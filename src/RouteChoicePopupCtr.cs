@@ -128,6 +128,7 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 
 	public void OnClickOkBtn ()
 	{
+		bool sameRoute = p_GameDataManager.route_id == m_LocalRouteID.ToString ();
 		if (NoahSystemManager.CurrentServer == NoahSystemManager.eServer.DEV_SERVER) {
 			if (m_LocalRouteID == 4) {
 				m_LocalRouteID = 7;
@@ -139,7 +140,7 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 
 			}
 		}
-		if (p_GameDataManager.route_id == m_LocalRouteID.ToString ()) {
+		if (sameRoute) {
 			p_GameDataManager.route_id = m_LocalRouteID.ToString ();
 		} else {
 			p_GameDataManager.action_index = 0;

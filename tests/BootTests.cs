@@ -131,6 +131,8 @@ public class BootTests : GameTest
 		Assert.NotEqual(string.Empty, PlayerPrefs.GetString(NoahSystemManager.GAME_DATA));
 		Game.Settle();
 		Assert.Contains("page: TitlePage(Clone) | popups: \n", Screen);
+		Tap("OnClickStartBtn");
+		Assert.True(File.Exists(Application.persistentDataPath + "/resource/texture/adventure/background/bg_room.jpg"));
 	}
 
 	[Fact]
@@ -158,6 +160,7 @@ public class BootTests : GameTest
 		Launch();
 		Tap("SetRegistrationToken token-1");
 		var form = Sent("user_update").Single();
+		Assert.Equal("token-1", form["registration_id"]);
 		Assert.Equal("Smith", form["last_name"]);
 		Assert.Equal("Alex", form["first_name"]);
 		Assert.Equal(OnlyUser.Id, form["uid"]);

@@ -51,7 +51,8 @@ public class HomeTests : GameTest
 		Data.DayRecoveryCheck();
 		Game.Settle();
 		Assert.Equal(280, Data.tap_stamina);
-		Assert.Single(Sent("users_report_recover_heart"));
+		var report = Sent("users_report_recover_heart").Single();
+		Assert.Equal(("300", "280"), (report["heart_before"], report["heart_after"]));
 		Assert.Contains("MessageLbl: We are sorry for the trouble.\\nYour hearts have been restored.", Screen);
 	}
 
@@ -99,6 +100,11 @@ public class HomeTests : GameTest
 		Assert.Equal(0, Data.action_index);
 		Assert.Contains("HomePage(Clone)/RouteNameLbl: Kai", Screen);
 		Assert.Contains("HomePage(Clone)/RouteCharaTex [RouteChara3]", Screen);
+
+		Data.action_index = 2;
+		Tap("ChooseRouteBtn");
+		Tap("OnClickOkBtn");
+		Assert.Equal(2, Data.action_index);
 	}
 
 	[Fact]
@@ -187,6 +193,9 @@ public class HomeTests : GameTest
 		Tap("OnClickStartBtn");
 		Assert.Contains("HomePage(Clone)/RouteNameLbl: 蓮", Screen);
 		Assert.Contains("HomePage(Clone)/ChapterProgress_Lbl: 1章", Screen);
+		Tap("OnClickStartBtn");
+		Tap("OnPress true");
+		Assert.Contains("TextField: 放課後の通りは静かだった。", Screen);
 	}
 
 	[Fact]
@@ -213,11 +222,13 @@ public class HomeTests : GameTest
 		Launch();
 		Player1.Albums.Add("a201");
 		Player1.ExtraScenarios.Add("201");
-		File.Delete(Application.persistentDataPath + "/resource/texture/album/a202_m.jpg");
 		ToHome();
 		Data.action_index = 3;
+		string albums = Application.persistentDataPath + "/resource/texture/album/";
+		File.Delete(albums + "a201.jpg");
 		Tap("AlbunBtn");
-		Assert.True(File.Exists(Application.persistentDataPath + "/resource/texture/album/a202_m.jpg"));
+		Assert.Equal(6, Directory.GetFiles(albums).Length);
+		Assert.True(File.Exists(albums + "a201.jpg"));
 		var popup = GameObject.Find("CollectionPopup(Clone)").GetComponent<CollectionPopup>();
 		Assert.False(popup.ImgGridTrans.Find("a201/Moza").gameObject.activeSelf);
 		Assert.True(popup.ImgGridTrans.Find("a202/Moza").gameObject.activeSelf);
@@ -248,6 +259,7 @@ public class HomeTests : GameTest
 		Assert.Contains("NewsDiscrilbl: Thank you for playing.\\nA new route arrives next month.", Screen);
 		Assert.Equal("1", Sent("users_news").Single()["news_id"]);
 		Tap("OnClickReadMoreCloseBtn");
+		Assert.DoesNotContain("NewsDiscrilbl", Screen);
 		Assert.Contains("GridTrans/Welcome/TItleLbl: [BB65FDFF]Welcome", Screen);
 		Tap("OnClickReadMore " + "Maintenance notice");
 		Tap("OnClickReadMoreCloseBtn");
@@ -263,6 +275,8 @@ public class HomeTests : GameTest
 		Tap("OnClickSupportBtn");
 		Tap("OnClickReadMoreBtn Hearts");
 		Assert.Contains("DiscriLbl: Hearts come back every day.", Screen);
+		Tap("OnClickReadMoreCloseBtn");
+		Assert.DoesNotContain("DiscriLbl", Screen);
 		Tap("OnClickContactBtn");
 		string mail = UnityEngine.Player.OpenedUrls.Last();
 		Assert.StartsWith("mailto:support_en@mail.example?subject=", mail);
@@ -283,10 +297,12 @@ public class HomeTests : GameTest
 		Assert.Equal("[1]", Sent("presents_receive").Single()["presents"]);
 		Assert.Contains("GetResultLbl: Heart recovered 100", Screen);
 		Tap("OnClickGetOkBtn");
+		Assert.DoesNotContain("GetResultLbl", Screen);
 		Tap("OnClickAllGetBtn");
 		Assert.Equal(150, Data.extra_tap_stamina);
 		Assert.Contains("AllGetResultLbl: I recovered 50 special hearts.", Screen);
 		Tap("OnClickOkBtn");
+		Assert.DoesNotContain("AllGetResultLbl", Screen);
 		Tap("OnClickCloseBtn");
 		Assert.Contains("PresentBtn/Notifier/Label: 1", Screen);
 	}
