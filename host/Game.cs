@@ -127,7 +127,31 @@ public static class Game
 			] }");
 		debug.GetComponent<DebugSystemCtr>().DebugObj = new[] { "DebugMenu", "MemoryLog", "Reporter" }.Select(n => debug.transform.Find(n).gameObject).ToArray();
 
-		Place(ui, manager, push, debug);
+		// The partner messages, opened by the scene's message button (ShowMessageContents).
+		GameObject messages = Build(@"{
+			""name"": ""MessageContents"", ""components"": [""MessageContentsCtrl""],
+			""children"": [
+				{ ""name"": ""PartnerSelectViewCom"", ""components"": [""PartnerSelectView""], ""children"": [
+					{ ""name"": ""ScrollViewCom"", ""components"": [""UIScrollView""] },
+					{ ""name"": ""TemplateContents"", ""children"": [
+						{ ""name"": ""Thumb"", ""components"": [""UITexture""] }, { ""name"": ""Name"", ""components"": [""UILabel""] },
+						{ ""name"": ""Time"", ""components"": [""UILabel""] }, { ""name"": ""NewMark"", ""components"": [""UITexture""] } ] } ] },
+				{ ""name"": ""MessageViewCom"", ""components"": [""MessageView""], ""fields"": { ""ReplyLbls"": 2 }, ""children"": [
+					{ ""name"": ""ScrollViewCom"", ""components"": [""UIScrollView""] },
+					{ ""name"": ""TemplatePartnerBalloon"", ""children"": [
+						{ ""name"": ""Bg"", ""components"": [""UITexture""] }, { ""name"": ""Message"", ""components"": [""UILabel""] }, { ""name"": ""Time"", ""components"": [""UILabel""] } ] },
+					{ ""name"": ""TemplateUserBalloon"", ""children"": [
+						{ ""name"": ""Bg"", ""components"": [""UITexture""] }, { ""name"": ""Message"", ""components"": [""UILabel""] }, { ""name"": ""Time"", ""components"": [""UILabel""] },
+						{ ""name"": ""Read"", ""components"": [""UITexture""] } ] },
+					{ ""name"": ""SelectContentsTra"", ""children"": [
+						{ ""name"": ""ReplyBtn1"", ""components"": [""UIButton""], ""children"": [ { ""name"": ""ReplyLbls0"" } ] },
+						{ ""name"": ""ReplyBtn2"", ""components"": [""UIButton""], ""children"": [ { ""name"": ""ReplyLbls1"" } ] } ] } ] }
+			] }");
+
+		// The new mark's art, a blank placeholder that the screen names.
+		Com<UITexture>(messages, "PartnerSelectViewCom/TemplateContents/NewMark").mainTexture = new Texture2D(0, 0) { name = "NewMark" };
+
+		Place(ui, manager, push, debug, messages);
 		PlaceCommon();
 	}
 

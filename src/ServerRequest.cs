@@ -23,6 +23,7 @@ public class ServerRequest : MonoBehaviour
 		presents_list,
 		presents_receive,
 		supports_list,
+		messages_list,
 		users_login_facebook,
 		users_merge_account,
 		users_report_recover_heart,

@@ -369,6 +369,44 @@ public class HomeTests : GameTest
 	}
 
 	[Fact]
+	public void MessagesReplyOnceADayForTheirRewardAndKeepTheLog()
+	{
+		ToHome();
+		Tap("OnClickMenuBtn");
+		Tap("OnClickSO_LandscapeBtn");
+		Tap("ShowMessageContents");
+		Assert.Equal(ScreenOrientation.Portrait, UnityEngine.Screen.orientation);
+		Assert.Contains("ScrollViewCom/1/Name: Sora", Screen);
+		Assert.Contains("ScrollViewCom/0/NewMark [NewMark]", Screen);
+		Tap("OnClickContent ScrollViewCom/0");
+		Assert.Contains("partner_say/Message: Are you free after school?", Screen);
+		Tap("OnClickReplyBtn");
+		Tap("OnClickReply ReplyBtn1");
+		Tap("wait 10");
+		Assert.Contains("partner_reply/Message: Great, see you at the gate.", Screen);
+		Assert.Equal(330, Data.tap_stamina);
+		Tap("OnClickHeader");
+		Assert.DoesNotContain("NewMark", Screen);
+		Tap("OnClickContent ScrollViewCom/0");
+		Tap("OnClickReplyBtn");
+		Assert.Equal(-200f, Game.FindObject("SelectContentsTra").transform.localPosition.y);
+		Tap("OnClickHeader");
+		Tap("OnClickHeader");
+		Assert.Equal(ScreenOrientation.LandscapeRight, UnityEngine.Screen.orientation);
+
+		Game.Run(86400f);
+		Tap("ShowMessageContents");
+		Tap("OnClickContent ScrollViewCom/0");
+		Assert.Contains("partner_reply/Message: Great, see you at the gate.", Screen);
+		Tap("OnClickReplyBtn");
+		Tap("OnClickReply ReplyBtn2");
+		Tap("wait 10");
+		Assert.Contains("partner_reply/Message: ...Me too.", Screen);
+		Assert.Equal(2, Data.special_branch);
+		Assert.Equal(2, new JSONObject(Data.message_log)["1"].Count);
+	}
+
+	[Fact]
 	public void BannerOpensItsStorePage()
 	{
 		ToHome();

@@ -273,6 +273,8 @@ namespace StandIn
 				}
 				case "supports_list":
 					return new JsonObject { ["status"] = "0", ["app"] = (JsonObject)Data("supports") };
+				case "messages_list":
+					return new JsonObject { ["status"] = "0", ["message_data"] = Data("messages") };
 				case "presents_list":
 				{
 					// "presents" comes first: the game reads the reply's first field as the list.

@@ -25,6 +25,18 @@ namespace Alleren.Message
 
         public void ShowMessageContents()
         {
+            GameObject pApiObj = new GameObject("MESSAGES_LIST");
+            ServerRequest pSr = pApiObj.AddComponent<ServerRequest>();
+            pSr.ApiCallback += OnCallbackGetMessageApi;
+
+            WWWForm param = new WWWForm();
+            param.AddField("uid", GameDataManager.GameDatas.user_id);
+            param.AddField("language", GameDataManager.GameDatas.select_lang);
+            param.AddField("os", SystemInfo.operatingSystem);
+            param.AddField("app_id", GameDataManager.GameDatas.app_number);
+            param.AddField("version", Application.version);
+
+            pSr.SetParam(ServerRequest.eApi.messages_list, param);
         }
 
         /// <summary>
