@@ -97,30 +97,20 @@ public class AdditionalResourceLoader
 	}
 
 	/// <summary>
-	/// 一時フォルダに解凍し、全部読めたらpersistentDataPathへ移す。zipは消す。
+	/// persistentDataPathに解凍し、zipは消す。
 	/// </summary>
 	private bool unzip(string zipFile)
 	{
-		string root = Application.persistentDataPath;
-		string temp = root + "/.unzip";
 		bool ok = true;
 		try
 		{
-			if (Directory.Exists(temp)) { Directory.Delete(temp, true); }
-			ZipUtil.Unzip(zipFile, temp);
-			foreach (string file in Directory.GetFiles(temp, "*", SearchOption.AllDirectories))
-			{
-				string dest = root + "/" + Path.GetRelativePath(temp, file);
-				Directory.CreateDirectory(Path.GetDirectoryName(dest));
-				File.Copy(file, dest, true);
-			}
+			ZipUtil.Unzip(zipFile, Application.persistentDataPath);
 		}
 		catch (System.Exception e)
 		{
 			Debug.LogWarning("unzip failed : " + e.Message);
 			ok = false;
 		}
-		if (Directory.Exists(temp)) { Directory.Delete(temp, true); }
 		File.Delete(zipFile);
 		return ok;
 	}

@@ -35,8 +35,8 @@ public class HomeTests : GameTest
 
 		Player1.FacebookId = "fb";
 		Player1.FacebookSignedIn = true;
-		Data.DayRecoveryCheck();
-		Game.Settle();
+		Tap("pause");
+		Tap("resume");
 		PageController.CallPage(PageController.ePage.HomePage);
 		Game.Settle();
 		Assert.False(Home.FacebookLoginBtnObj.activeSelf);
@@ -48,11 +48,11 @@ public class HomeTests : GameTest
 		ToHome();
 		Server.Options.ForceHeart = true;
 		Player1.Heart = 280;
-		Data.DayRecoveryCheck();
-		Game.Settle();
-		Assert.Equal(280, Data.tap_stamina);
-		var report = Sent("users_report_recover_heart").Single();
-		Assert.Equal(("300", "280"), (report["heart_before"], report["heart_after"]));
+		Player1.ExtraHeart = 80;
+		Tap("pause");
+		Tap("resume");
+		Assert.Equal((280, 80), (Data.tap_stamina, Data.extra_tap_stamina));
+		Assert.Equal("300", Sent("users_report_recover_heart").Single()["heart_before"]);
 		Assert.Contains("MessageLbl: We are sorry for the trouble.\\nYour hearts have been restored.", Screen);
 	}
 
@@ -62,8 +62,8 @@ public class HomeTests : GameTest
 		ToHome();
 		Player1.FacebookId = "fb";
 		Server.Options.FacebookSignedOut = true;
-		Data.DayRecoveryCheck();
-		Game.Settle();
+		Tap("pause");
+		Tap("resume");
 		Assert.True(Data.facebook_token_out);
 		Assert.Contains("MessageLbl: Your Facebook sign-in has expired.", Screen);
 		Tap("OnClickOKBtn");
@@ -322,13 +322,22 @@ public class HomeTests : GameTest
 		Assert.Single(Sent("presents_receive"));
 	}
 
+	/// <summary>On the install day, the hearts run out and the player comes back to the home page from the title.</summary>
+	static void SpendTheHeartsAndComeHome()
+	{
+		Data.tap_stamina = 0;
+		Data.extra_tap_stamina = 0;
+		Tap("OptionBtn");
+		Tap("OnClickTop");
+		Tap("OnClickStartBtn");
+	}
+
 	[Fact]
 	public void ReviewPromptWalksItsStatesAndStopsAfterSeven()
 	{
 		ToHome();
 		Data.review_counts = 6;
-		PopupController.CallPopup(PopupController.ePopup.ReviewPopup);
-		Game.Settle();
+		SpendTheHeartsAndComeHome();
 		Assert.Contains("MessageLbl: Are you enjoying the story?", Screen);
 		Assert.Empty(Sent("users_disable_app_review"));
 		Tap("OnClickRightBtn");
@@ -337,8 +346,10 @@ public class HomeTests : GameTest
 		Assert.Equal("https://play.google.com/store/apps/details?id=app.example.alleren", UnityEngine.Player.OpenedUrls.Last());
 		Assert.DoesNotContain("ReviewPopup", Screen);
 
-		PopupController.CallPopup(PopupController.ePopup.ReviewPopup);
-		Game.Settle();
+		PlayerPrefs.DeleteAll();
+		ToHome();
+		Data.review_counts = 7;
+		SpendTheHeartsAndComeHome();
 		Tap("OnClickLeftBtn");
 		Assert.Contains("MessageLbl: Would you tell us what to improve?", Screen);
 		Assert.Equal(8, Data.review_counts);

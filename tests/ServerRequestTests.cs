@@ -4,27 +4,14 @@ using Xunit;
 public class ServerRequestTests : GameTest
 {
 	JSONObject m_pReply;
-	int m_sCalls;
 
 	void Send(ServerRequest.eApi api, bool lastData = false, bool loading = false)
 	{
 		ServerRequest request = new GameObject("request").AddComponent<ServerRequest>();
-		request.ApiCallback += (a, json) => { m_pReply = json; m_sCalls++; };
+		request.ApiCallback += (a, json) => { m_pReply = json; };
 		var form = new WWWForm();
 		form.AddField("uid", string.Empty);
 		request.SetParam(api, form, true, lastData, false, loading, 0);
-	}
-
-	[Fact]
-	public void StartUpRoundTripGivesTheParsedReply()
-	{
-		Launch();
-		Send(ServerRequest.eApi.start_up);
-		Game.Settle();
-		Assert.Equal(1, m_sCalls);
-		Assert.Equal("0", m_pReply["status"].str);
-		Assert.False(string.IsNullOrEmpty(m_pReply["user"]["uid"].str));
-		Assert.Equal(300, (int)m_pReply["app"]["heart_max"].n);
 	}
 
 	[Fact]

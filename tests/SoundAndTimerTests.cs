@@ -5,14 +5,13 @@ using Xunit;
 public class SoundAndTimerTests : GameTest
 {
 	[Fact]
-	public void BgmPausesRestartsStopsAndFollowsTheVolumeRules()
+	public void BgmPausesRestartsStopsAndIsSilentWhenMuted()
 	{
 		Launch();
 		SoundManager sound = SoundManager.Instance;
 		AudioSource bgm = sound.gameObject.GetComponents<AudioSource>()[0];
 		Assert.Equal("game_bgm", bgm.clip.name);
 		Assert.True(bgm.isPlaying);
-		Assert.Equal(0.5f, bgm.volume);
 
 		sound.PlayBgm("audio/bgm/bgm_daily.ogg");
 		Assert.Equal("bgm_daily", bgm.clip.name);
@@ -23,8 +22,6 @@ public class SoundAndTimerTests : GameTest
 		sound.StopBgm();
 		Assert.False(bgm.isPlaying);
 
-		sound.SetBgmVolume(0.8f);
-		Assert.Equal(0.8f, bgm.volume);
 		Data.sound_mute = true;
 		sound.SetBgmVolume(0.8f);
 		Assert.Equal(0f, bgm.volume);

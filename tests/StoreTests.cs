@@ -92,8 +92,7 @@ public class StoreTests : GameTest
 		Assert.Equal("Home", UnityEngine.Player.ActiveScene);
 
 		Server.Options.FacebookSignedOut = true;
-		Data.DayRecoveryCheck();
-		Game.Settle();
+		Tap("OnClickStartBtn");
 		Tap("OnClickOKBtn");
 		Tap("OnClickCloseBtn");
 		Assert.Equal("false", Sent("user_update").Last()["disabled_connnect_facebook"]);

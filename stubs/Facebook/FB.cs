@@ -14,10 +14,7 @@ namespace Facebook.Unity
 
 	public delegate void FacebookDelegate<T>(T result);
 
-	public interface ILoginResult
-	{
-		AccessToken AccessToken { get; }
-	}
+	public interface ILoginResult { }
 
 	public class AccessToken
 	{
@@ -36,10 +33,7 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
-		sealed class LoginResult : ILoginResult
-		{
-			public AccessToken AccessToken { get; set; }
-		}
+		sealed class LoginResult : ILoginResult { }
 
 		public static bool IsInitialized { get; private set; }
 
@@ -64,7 +58,7 @@ namespace Facebook.Unity
 				LastRefresh = DateTime.UtcNow,
 				Permissions = new List<string>(permissions),
 			};
-			callback?.Invoke(new LoginResult { AccessToken = AccessToken.CurrentAccessToken });
+			callback?.Invoke(new LoginResult());
 		}
 	}
 }

@@ -89,10 +89,6 @@ public class JSONObject
 
 	public void AddField(string name, int val) { AddField(name, new JSONObject(Type.NUMBER) { n = val }); }
 
-	public void AddField(string name, float val) { AddField(name, new JSONObject(Type.NUMBER) { n = val }); }
-
-	public void AddField(string name, bool val) { AddField(name, new JSONObject(Type.BOOL) { b = val }); }
-
 	static string Escape(string s)
 	{
 		var sb = new StringBuilder();

@@ -140,8 +140,6 @@ public class UIRoot : MonoBehaviour
 
 	public Scaling scalingStyle { get; set; }
 
-	public int manualWidth { get; set; } = 750;
-
 	public int manualHeight { get; set; } = 1334;
 
 	public int minimumHeight { get; set; } = 320;

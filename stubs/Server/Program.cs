@@ -3,7 +3,7 @@
 // Settings (environment variables):
 //   ALLEREN_SERVER_PORT        the port on 127.0.0.1; default 8642 (what the game's URL map points at)
 //   ALLEREN_SERVER_MODE        normal | maintenance | forced_update; default normal
-//   ALLEREN_SERVER_FORCE_HEART 1: timenow tells the game to take the server's heart counts
+//   ALLEREN_SERVER_FORCE_HEART 1: timenow tells the game to take the server's heart counts (heart and extra heart)
 //   ALLEREN_SERVER_FB_SIGNED_OUT 1: timenow reports a linked Facebook account as signed out
 using System;
 using System.Threading;

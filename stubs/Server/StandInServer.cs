@@ -22,9 +22,8 @@ namespace StandIn
 	{
 		/// <summary>"normal", "maintenance" (start_up answers status "99") or "forced_update" (a newer forced version).</summary>
 		public string Mode = "normal";
-		/// <summary>timenow tells the game to take the server's heart counts.</summary>
+		/// <summary>timenow tells the game to take the server's heart counts (heart and extra heart).</summary>
 		public bool ForceHeart;
-		public bool ForceExtraHeart;
 		/// <summary>timenow reports a linked Facebook account as signed out.</summary>
 		public bool FacebookSignedOut;
 	}
@@ -32,9 +31,11 @@ namespace StandIn
 	/// <summary>One player's state, kept in memory.</summary>
 	public sealed class User
 	{
-		public string Id, Uid, LastName, FirstName, FacebookId;
+		public string Id, Uid, FacebookId;
+		/// <summary>The account that this user's Facebook sign-in is linked to.</summary>
+		public string FacebookAccountUid;
 		public int Heart, ExtraHeart;
-		public bool FacebookSignedIn, ReviewDisabled;
+		public bool FacebookSignedIn;
 		public string SelectRouteId = "2";
 		public readonly Dictionary<string, JsonObject> Routes = new Dictionary<string, JsonObject>();
 		public readonly List<string> Albums = new List<string>(), ExtraScenarios = new List<string>();
@@ -210,7 +211,7 @@ namespace StandIn
 						["user"] = new JsonObject
 						{
 							["force_update_heart"] = Options.ForceHeart ? 1 : 0,
-							["force_update_extra_heart"] = Options.ForceExtraHeart ? 1 : 0,
+							["force_update_extra_heart"] = Options.ForceHeart ? 1 : 0,
 							["heart"] = u.Heart,
 							["extra_heart"] = u.ExtraHeart,
 							["fb_linked"] = u.FacebookId != null ? 1 : 0,
@@ -237,8 +238,6 @@ namespace StandIn
 				case "user_update":
 				{
 					User u = FindUser(form);
-					u.LastName = Field(form, "last_name") ?? u.LastName;
-					u.FirstName = Field(form, "first_name") ?? u.FirstName;
 					u.Heart = Int(form, "heart", u.Heart);
 					u.ExtraHeart = Int(form, "ex_heart", u.ExtraHeart);
 					return ok;
@@ -317,7 +316,6 @@ namespace StandIn
 					};
 				}
 				case "users_disable_app_review":
-					FindUser(form).ReviewDisabled = true;
 					return ok;
 				case "users_login_facebook":
 				{
@@ -331,15 +329,14 @@ namespace StandIn
 						linked = u;
 					}
 					linked.FacebookSignedIn = true;
+					u.FacebookAccountUid = linked.Uid;
 					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["uid"] = linked.Uid } };
 				}
 				case "users_merge_account":
 				{
 					// The device takes over the account that its Facebook sign-in is linked to.
 					User u = FindUser(form);
-					string facebook = Requests.LastOrDefault(r => r.Key == "users_login_facebook" && Field(r.Value, "uid") == Field(form, "uid")).Value?["user_id"];
-					User linked = Users.Values.FirstOrDefault(x => x.FacebookId != null && x.FacebookId == facebook) ?? u;
-					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["uid"] = linked.Uid } };
+					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["uid"] = u.FacebookAccountUid ?? u.Uid } };
 				}
 				case "users_extras":
 					return new JsonObject { ["status"] = "0", ["user"] = new JsonObject { ["extra_scenarios"] = Strings(FindUser(form).ExtraScenarios) } };

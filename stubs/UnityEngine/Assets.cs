@@ -1,6 +1,6 @@
 // Stand-in for Unity's assets and the components that play them: Texture/Texture2D (keeps the
 // image bytes and reads the size from the PNG or JPEG header), AudioClip, AudioSource (state
-// only: clip, playing, paused, volume, loop), Font, Material, Animator/Animation (record what was
+// only: clip, playing, paused, volume, loop), Font, Material, Animator/Animation (take what is
 // set; animations end at once), ParticleSystem, Camera and Physics (no hits), BoxCollider and GUI
 // (OnGUI draws nothing; a Button returns true once when the host was told to tap its text).
 using System;
@@ -76,13 +76,11 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, float> m_pFloats = new Dictionary<string, float>();
-
 		public Material(string name) { this.name = name; }
 
 		public Texture mainTexture { get; set; }
 
-		public void SetFloat(string name, float value) { m_pFloats[name] = value; }
+		public void SetFloat(string name, float value) { }
 	}
 
 	public class AudioSource : Behaviour
@@ -124,14 +122,9 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		/// <summary>What the game set, by parameter name: a bool, or "trigger" for triggers.</summary>
-		readonly Dictionary<string, object> m_pParameters = new Dictionary<string, object>();
+		public void SetBool(string name, bool value) { }
 
-		public void SetBool(string name, bool value) { m_pParameters[name] = value; }
-
-		public void SetTrigger(string name) { m_pParameters[name] = "trigger"; }
-
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
+		public void SetTrigger(string name) { }
 	}
 
 	public class Animation : Behaviour

@@ -1,4 +1,4 @@
-// Stand-in for Unity's value types (Vector2/3/4, Quaternion, Color, Rect) and Mathf: the members
+// Stand-in for Unity's value types (Vector2/3/4, Color, Rect) and Mathf: the members
 // the game calls, with Unity's arithmetic.
 using System;
 

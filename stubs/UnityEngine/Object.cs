@@ -17,8 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_pName; } set { m_pName = value; } }
 
-		internal bool IsAlive { get { return !m_bDestroyed; } }
-
 		static bool IsNull(Object o) { return (object)o == null || o.m_bDestroyed; }
 
 		public static bool operator ==(Object a, Object b)
@@ -71,8 +69,6 @@ namespace UnityEngine
 		internal bool m_bKeepOnLoad;
 		readonly Transform m_pTransform;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, false) { }
 
 		internal GameObject(string name, bool asset)
@@ -86,8 +82,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_pTransform; } }
-
-		public GameObject gameObject { get { return this; } }
 
 		public bool activeSelf { get { return m_bActiveSelf; } }
 
@@ -176,8 +170,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}

@@ -13,8 +13,6 @@ namespace UnityEngine.UI
 
 	public class Dropdown : Behaviour
 	{
-		public int value { get; set; }
-
 		public Text captionText { get; set; } = new Text();
 	}
 }

@@ -40,6 +40,7 @@ namespace UnityEngine
 		}
 
 		readonly Task<(byte[] body, string error)> m_pTask;
+		readonly string m_pUrl;
 		byte[] m_pBytes;
 		string m_pError;
 		bool m_bDone;
@@ -48,7 +49,7 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
+			m_pUrl = url;
 			string target = Map(url);
 			if (target == null)
 			{
@@ -121,8 +122,6 @@ namespace UnityEngine
 			m_bDone = true;
 		}
 
-		readonly string url;
-
 		public string error { get { Wait(); return m_pError; } }
 
 		public byte[] bytes { get { Wait(); return m_pBytes; } }
@@ -135,12 +134,12 @@ namespace UnityEngine
 			{
 				var tex = new Texture2D(0, 0);
 				tex.LoadImage(bytes);
-				tex.name = url.Substring(url.LastIndexOf('/') + 1);
+				tex.name = m_pUrl.Substring(m_pUrl.LastIndexOf('/') + 1);
 				return tex;
 			}
 		}
 
-		public AudioClip GetAudioClip() { return new AudioClip(url.Substring(url.LastIndexOf('/') + 1)); }
+		public AudioClip GetAudioClip() { return new AudioClip(m_pUrl.Substring(m_pUrl.LastIndexOf('/') + 1)); }
 
 		public void Dispose() { }
 	}
