@@ -258,8 +258,8 @@ public static class Game
 	/// Calls the method on the topmost active component that has it, as a touch would: a public
 	/// method that is no property accessor (NGUI's buttons call public handlers), or one of NGUI's
 	/// touch notifications. Popups come first (the newest first), then the page, then the rest of
-	/// the scene. The argument is an object path (for a GameObject or component parameter; an
-	/// object that is not shown is refused), a number or a word. Returns what went wrong, or null.
+	/// the scene. The argument is an object path (for a GameObject or component parameter; a
+	/// button that is not shown is refused), a number or a word. Returns what went wrong, or null.
 	/// </summary>
 	public static string Tap(string method, string argument = null)
 	{
@@ -326,7 +326,9 @@ public static class Game
 		if (type == typeof(string)) { return text; }
 		if (type == typeof(bool)) { return bool.Parse(text); }
 		if (type.IsPrimitive) { return Convert.ChangeType(double.Parse(text, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture); }
-		GameObject go = Shown(text, context);
+		// Only the touched button must be shown; an object that a button hands on passes whatever its state.
+		GameObject go = FindObject(text, context);
+		if (go == null || go.GetComponent<UIButton>() != null) { go = Shown(text, context); }
 		if (type == typeof(GameObject)) { return go; }
 		if (type == typeof(Transform)) { return go.transform; }
 		return go.GetComponent(type);

@@ -758,7 +758,7 @@ public class GameDataManager
 			WWWForm pForm = new WWWForm();
 			if (! pGameData.extra_scenario_on ) {
 				pForm.AddField("app_id", GameDatas.app_number);
-				pForm.AddField("route_id", pGameData.route_id);
+				pForm.AddField("route_id", pGameData.route_id == "7" || pGameData.route_id == "8" ? "4" : pGameData.route_id);
 				pForm.AddField("chapter_id", pGameData.chapter_index);
 				pForm.AddField("scenario_id", pGameData.scenario_id);
 				pForm.AddField("line", pGameData.action_index.ToString());
@@ -772,7 +772,7 @@ public class GameDataManager
 				pForm.AddField("version", Application.version);
 			}else{
 				pForm.AddField("app_id", GameDatas.app_number);
-				pForm.AddField("route_id", pGameData.route_id);
+				pForm.AddField("route_id", pGameData.route_id == "7" || pGameData.route_id == "8" ? "4" : pGameData.route_id);
 				pForm.AddField("chapter_id", pGameData.chapter_index);
 				pForm.AddField("scenario_id", pGameData.save_scenario_id);
 				pForm.AddField("line", pGameData.save_action_index.ToString());

@@ -307,7 +307,7 @@ public class MenuContentsCtrl : MonoBehaviour
         if (!m_pGameData.extra_scenario_on)
         {
             data.AddField("app_id", GameDataManager.GameDatas.app_number);
-            data.AddField("route_id", m_pGameData.route_id);
+            data.AddField("route_id", m_pGameData.route_id == "7" || m_pGameData.route_id == "8" ? "4" : m_pGameData.route_id);
             data.AddField("chapter_id", m_pGameData.chapter_index);
             data.AddField("scenario_id", m_pGameData.scenario_id);
             data.AddField("line", m_pGameData.action_index.ToString());
@@ -328,7 +328,7 @@ public class MenuContentsCtrl : MonoBehaviour
         else
         {
             data.AddField("app_id", GameDataManager.GameDatas.app_number);
-            data.AddField("route_id", m_pGameData.route_id);
+            data.AddField("route_id", m_pGameData.route_id == "7" || m_pGameData.route_id == "8" ? "4" : m_pGameData.route_id);
             data.AddField("chapter_id", m_pGameData.chapter_index);
             data.AddField("scenario_id", m_pGameData.save_scenario_id);
             data.AddField("line", m_pGameData.save_action_index.ToString());

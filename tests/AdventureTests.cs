@@ -258,6 +258,15 @@ public class AdventureTests : GameTest
 	}
 
 	[Fact]
+	public void KaisInStoryHomeReportsRouteFour()
+	{
+		EnterRoute("4");
+		Assert.Equal("8", Data.route_id);
+		Tap("OnClickHomeBtn");
+		Assert.Equal("4", Sent("route_update").Single()["route_id"]);
+	}
+
+	[Fact]
 	public void ScenarioEndsLeadToTheNextFileChapterOrHome()
 	{
 		EnterRoute("2");

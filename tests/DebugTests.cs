@@ -13,13 +13,6 @@ public class DebugTests : GameTest
 {
 	static DebugMenuCtr Menu { get { return Game.FindObject("DebugMenu").GetComponent<DebugMenuCtr>(); } }
 
-	/// <summary>A menu button whose handler gets its panel as the button's bound argument: a hidden panel can't be named in a tap.</summary>
-	static void Toggle(Action<GameObject> handler, string panel)
-	{
-		handler(Game.FindObject(panel));
-		Game.Settle();
-	}
-
 	/// <summary>The tools show only on the development server, which these tests select themselves.</summary>
 	public DebugTests()
 	{
@@ -50,11 +43,11 @@ public class DebugTests : GameTest
 		}
 
 		GameObject setting = Game.FindObject("SettingPopup"), slack = Game.FindObject("SlackPopup");
-		Toggle(Menu.OnClickSettingBtn, "SettingPopup");
+		Tap("OnClickSettingBtn SettingPopup");
 		Assert.True(setting.activeSelf);
-		Toggle(Menu.OnClickSlackBtn, "SlackPopup");
+		Tap("OnClickSlackBtn SlackPopup");
 		Assert.True(slack.activeSelf && !setting.activeSelf);
-		Toggle(Menu.OnClickSlackBtn, "SlackPopup");
+		Tap("OnClickSlackBtn SlackPopup");
 		Assert.False(slack.activeSelf);
 
 		Tap("OnClickMainBtn");
@@ -98,7 +91,7 @@ public class DebugTests : GameTest
 	{
 		Launch();
 		Tap("OnClickMainBtn");
-		Toggle(Menu.OnClickSettingBtn, "SettingPopup");
+		Tap("OnClickSettingBtn SettingPopup");
 		Assert.Contains("SettingPopup/Heart_Input_Text: 300", Screen);
 		Tap("type Heart_Input 120");
 		Tap("InputField_Heart");
@@ -112,7 +105,7 @@ public class DebugTests : GameTest
 		Assert.Contains("page: TitlePage(Clone)", Screen);
 
 		Tap("OnClickMainBtn");
-		Toggle(Menu.OnClickSettingBtn, "SettingPopup");
+		Tap("OnClickSettingBtn SettingPopup");
 		Tap("OnClickDeleteBtn");
 		Assert.Equal(string.Empty, PlayerPrefs.GetString(NoahSystemManager.GAME_DATA));
 	}
@@ -122,7 +115,7 @@ public class DebugTests : GameTest
 	{
 		Launch();
 		Tap("OnClickMainBtn");
-		Toggle(Menu.OnClickPurchaseBtn, "PurchasePopup");
+		Tap("OnClickPurchaseBtn PurchasePopup");
 		Assert.Contains("PurchasePopup/SetParentTns/201/Assets/TitleText: A quiet evening", Screen);
 		Assert.Contains("PurchasePopup/SetParentTns/202/Assets/RouteText: Route:2", Screen);
 		Assert.False(Game.FindObject("201").transform.Find("Image").gameObject.activeSelf);
