@@ -326,20 +326,21 @@ public static class Game
 		if (type == typeof(string)) { return text; }
 		if (type == typeof(bool)) { return bool.Parse(text); }
 		if (type.IsPrimitive) { return Convert.ChangeType(double.Parse(text, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture); }
-		// Only the touched button must be shown; an object that a button hands on passes whatever its state.
-		GameObject go = FindObject(text, context);
-		if (go == null || go.GetComponent<UIButton>() != null) { go = Shown(text, context); }
+		GameObject go = Shown(text, context, true);
 		if (type == typeof(GameObject)) { return go; }
 		if (type == typeof(Transform)) { return go.transform; }
 		return go.GetComponent(type);
 	}
 
-	/// <summary>The object that a line names, if it is shown: a hidden one can't be touched.</summary>
-	static GameObject Shown(string path, Component context = null)
+	/// <summary>
+	/// The object that a line names, if it is shown: a hidden one can't be touched. With buttonsOnly,
+	/// only a button must be shown; an object that a button hands to its handler passes whatever its state.
+	/// </summary>
+	static GameObject Shown(string path, Component context = null, bool buttonsOnly = false)
 	{
 		GameObject go = FindObject(path, context);
 		if (go == null) { throw new ArgumentException("no object " + path); }
-		if (!go.activeInHierarchy) { throw new ArgumentException(path + " is not shown"); }
+		if (!go.activeInHierarchy && (!buttonsOnly || go.GetComponent<UIButton>() != null)) { throw new ArgumentException(path + " is not shown"); }
 		return go;
 	}
 

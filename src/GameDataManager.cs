@@ -756,9 +756,11 @@ public class GameDataManager
 			GameObject pObj = new GameObject("user_route_update");
 			ServerRequest pRequest = pObj.AddComponent<ServerRequest>();
 			WWWForm pForm = new WWWForm();
+			// Route "4" is played as "7" or "8"; the server knows it as "4".
+			string route_id = pGameData.route_id == "7" || pGameData.route_id == "8" ? "4" : pGameData.route_id;
 			if (! pGameData.extra_scenario_on ) {
 				pForm.AddField("app_id", GameDatas.app_number);
-				pForm.AddField("route_id", pGameData.route_id == "7" || pGameData.route_id == "8" ? "4" : pGameData.route_id);
+				pForm.AddField("route_id", route_id);
 				pForm.AddField("chapter_id", pGameData.chapter_index);
 				pForm.AddField("scenario_id", pGameData.scenario_id);
 				pForm.AddField("line", pGameData.action_index.ToString());
@@ -772,7 +774,7 @@ public class GameDataManager
 				pForm.AddField("version", Application.version);
 			}else{
 				pForm.AddField("app_id", GameDatas.app_number);
-				pForm.AddField("route_id", pGameData.route_id == "7" || pGameData.route_id == "8" ? "4" : pGameData.route_id);
+				pForm.AddField("route_id", route_id);
 				pForm.AddField("chapter_id", pGameData.chapter_index);
 				pForm.AddField("scenario_id", pGameData.save_scenario_id);
 				pForm.AddField("line", pGameData.save_action_index.ToString());

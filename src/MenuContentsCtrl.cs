@@ -301,13 +301,15 @@ public class MenuContentsCtrl : MonoBehaviour
         var seqInner = seqObj.AddComponent<ServerRequest>();
         seqInner.ApiCallback += CallBack;
         var data = new WWWForm();
+        // Route "4" is played as "7" or "8"; the server knows it as "4".
+        string route_id = m_pGameData.route_id == "7" || m_pGameData.route_id == "8" ? "4" : m_pGameData.route_id;
 
         // In an extra scenario the main story position goes in the saved fields, and the extra
         // scenario position in extra_scenario_id and extra_line.
         if (!m_pGameData.extra_scenario_on)
         {
             data.AddField("app_id", GameDataManager.GameDatas.app_number);
-            data.AddField("route_id", m_pGameData.route_id == "7" || m_pGameData.route_id == "8" ? "4" : m_pGameData.route_id);
+            data.AddField("route_id", route_id);
             data.AddField("chapter_id", m_pGameData.chapter_index);
             data.AddField("scenario_id", m_pGameData.scenario_id);
             data.AddField("line", m_pGameData.action_index.ToString());
@@ -328,7 +330,7 @@ public class MenuContentsCtrl : MonoBehaviour
         else
         {
             data.AddField("app_id", GameDataManager.GameDatas.app_number);
-            data.AddField("route_id", m_pGameData.route_id == "7" || m_pGameData.route_id == "8" ? "4" : m_pGameData.route_id);
+            data.AddField("route_id", route_id);
             data.AddField("chapter_id", m_pGameData.chapter_index);
             data.AddField("scenario_id", m_pGameData.save_scenario_id);
             data.AddField("line", m_pGameData.save_action_index.ToString());
