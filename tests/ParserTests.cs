@@ -57,7 +57,7 @@ public class ParserTests
 	{
 		var steps = Parse("<bgm:audio/bgm/day.ogg><se:audio/se/door.ogg,loop:1,time:3><se_stop><voice_start:audio/voice/v1.ogg>" +
 			"<go_chapter:2,label:jump><go_chapter:3><go_label:x><label:x><bg:room.jpg><bg_black><chara_in:ren.png,anim:pop,pos:left><chara_out>" +
-			"<album:a1><effect:camera_fade><name_edit><ex_flg_on,201><epilogue_branch,202><normal_end><route_end>");
+			"<album:a1><effect:camera_fade><name_edit><ex_flg_on,201><epilogue_branch,202><normal_end><route_end><se_pause:se/door.ogg>");
 		var bgm = (AudioData)steps[0];
 		Assert.Equal(("bgm/day.ogg", AudioData.AudioType.bgm, AudioData.AudioState.play, true), (bgm.file_name, bgm.audio_type, bgm.audio_state, bgm.loop));
 		var se = (AudioData)steps[1];
@@ -80,5 +80,7 @@ public class ParserTests
 		Assert.Equal("202", ((EpilogueScenarioData)steps[16]).EpiName);
 		Assert.IsType<NormalEndData>(steps[17]);
 		Assert.IsType<RouteEndData>(steps[18]);
+		var pause = (AudioData)steps[19];
+		Assert.Equal(("se/door.ogg", AudioData.AudioType.se, AudioData.AudioState.pause), (pause.file_name, pause.audio_type, pause.audio_state));
 	}
 }

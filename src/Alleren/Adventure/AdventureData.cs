@@ -188,9 +188,10 @@ namespace Alleren.Adventure
 														ScriptDatas.Add(new AudioData(string.Empty, AudioData.AudioType.bgm, AudioData.AudioState.stop, false));
 													} else {
 														// Format "se:name[,loop:1][,time:n]"; loop is true
-														// only for "1", and time stays -1 when absent.
+														// only for "1", and time stays -1 when absent. The tag
+														// must start with "se:", as "se_pause:name" holds it too.
 														index = tag_only.IndexOf("se:");
-														if(index != -1) {
+														if(index == 0) {
 															string[] ary = tag_only.Split(',');
 															string title = ary[0].Split(':')[1];
 															bool loop = false;

@@ -71,6 +71,13 @@ namespace Alleren.Adventure
 				if (anim_name.IndexOf (".png") != -1) {
 					names = new string[]{ anim_name };
 				} 
+				// One load a name; OnCharaTexLoadEnd sets the textures when the last one arrives.
+				m_sLoadCnt = (names != null) ? names.Length : 0;
+				for (int i = 0; i < m_sLoadCnt; i++) {
+					ResourceLoader loader = new GameObject ("CharaLoader").AddComponent<ResourceLoader> ();
+					loader.TextureLoadEnd += OnCharaTexLoadEnd;
+					loader.Load (ResourceLoader.eResourceType.texture, names [i]);
+				}
 				GameDataManager.GameDatas.prev_chara_file_names [target] = anim_name;
 			Debug.Log("anim_name : "+ anim_name);
 			Debug.Log("anim_type : " + anim_type);

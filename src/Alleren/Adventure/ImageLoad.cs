@@ -253,6 +253,7 @@ public class ImageLoad : MonoBehaviour
 				param.AddField("uid", GameDataManager.GameDatas.user_id);
 				param.AddField("language", data.select_lang);
 				param.AddField("os", SystemInfo.operatingSystem);
+				param.AddField("version", Application.version);
 
 			}
 

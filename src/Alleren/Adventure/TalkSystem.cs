@@ -328,6 +328,17 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             GameDataManager.ChangeScreenOrientaion -= OnChangeScreenOrientation;
         }
 
+        void OnChangeMode()
+        {
+            m_bIsDebug = NoahSystemManager.GetDebugFlag(NoahSystemManager.FlagType.ADVENTURE);
+        }
+
+        // The settings asset outlives the scene, so its handler is released with the story.
+        void OnDestroy()
+        {
+            NoahSystemManager.Instance.ChangeMode -= OnChangeMode;
+        }
+
         void OnApplicationPause(bool isPause)
         {
             if (isPause)
@@ -437,10 +448,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             // Read once now and again on every mode change, so the overlay follows the current
             // debug state.
             m_bIsDebug = NoahSystemManager.GetDebugFlag(NoahSystemManager.FlagType.ADVENTURE);
-            NoahSystemManager.Instance.ChangeMode += () =>
-            {
-                m_bIsDebug = NoahSystemManager.GetDebugFlag(NoahSystemManager.FlagType.ADVENTURE);
-            };
+            NoahSystemManager.Instance.ChangeMode += OnChangeMode;
 
             if (NoahSystemManager.Instance.TextWindowAnchorFit == true)
             {

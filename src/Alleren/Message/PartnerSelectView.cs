@@ -101,6 +101,7 @@ namespace Alleren.Message
 					Destroy(tra.gameObject);
 				}
 			}
+			m_pContentList.Clear();
 
 			// メッセージ終了
 			MessageContentsCtrlCom.CloseMessageContents();
