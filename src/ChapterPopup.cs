@@ -278,8 +278,10 @@ public class ChapterPopup : LorvitiaBasePopup
             m_pBootPopup.Initialize(BootPopup.GuideType.Download);
             if (checkChapterDownload())
             {
-                // When the chapter check passes, a second handler and load are added; the handler
-                // unsubscribes only once per call.
+                // When the chapter check passes, the handler is subscribed again only after its
+                // first subscription is taken off, and the load of the route already loading is
+                // ignored.
+                AdditionalResourceLoader.Instance.LoadEnd -= OnAdditionalResourceLoadEnd;
                 AdditionalResourceLoader.Instance.LoadEnd += OnAdditionalResourceLoadEnd;
                 AdditionalResourceLoader.Instance.Load(m_GameData.route_id, false);
                 m_pBootPopup.Initialize(BootPopup.GuideType.Download);
@@ -316,8 +318,8 @@ public class ChapterPopup : LorvitiaBasePopup
                     var scenarios = box2["scenarios"];
                     string count = scenarios.str;
                     var start = count.LastIndexOf(',');
-                    // Always 0, so a match happens only when scenario_count is 0.
-                    string now_count = "0";
+                    // The last entry of "scenarios": "[1,2]" gives "2" and "[1]" gives "1".
+                    string now_count = count.Substring(start + 1).Trim('[', ']');
                     Debug.Log("scenariosの数 : " + now_count);
                     if (now_count == scenario_count)
                     {
@@ -325,8 +327,7 @@ public class ChapterPopup : LorvitiaBasePopup
                                           GameDataManager.RouteList[m_GameData.route_id]["script"].str
                                               .Replace(".zip", string.Empty);
                         Debug.Log("HomePage.csの保存先パスかな？\n" + scenarioZipPath);
-                        if (File.Exists(Application.persistentDataPath + "/route/") &&
-                        Directory.Exists(Application.persistentDataPath + "/route/"))
+                        if (Directory.Exists(Application.persistentDataPath + "/character_route/"))
                         {
                             Debug.Log(Application.persistentDataPath + "/routeフォルダ階層を消す");
                             Directory.Delete(Application.persistentDataPath + "/character_route/",true);

@@ -247,9 +247,8 @@ public class CollectionPopup : LorvitiaBasePopup
                 }
             }
         }
-        // With nothing to download, the list is requested at once. Otherwise the two completion
-        // handlers each call StartUpJson when their own counter reaches its target, so the request
-        // can be sent twice.
+        // With nothing to download, the list is requested at once. Otherwise the completion
+        // handler that finds both counters at their targets requests it.
         if (!DL_Flg)
         {
             Debug.Log("追加DLなし");
@@ -261,7 +260,7 @@ public class CollectionPopup : LorvitiaBasePopup
         // This counts completions only; the texture passed in is not used here. The check relies
         // on the target counter DLAlbumCnt being final before any callback fires.
         DLFinAlbumCnt++;
-        if(DLAlbumCnt == DLFinAlbumCnt)
+        if(DLAlbumCnt == DLFinAlbumCnt && DLMozaCnt == DLFinMozaCnt)
         {
             StartUpJson();
         }
@@ -270,7 +269,7 @@ public class CollectionPopup : LorvitiaBasePopup
     void OnMozaImageLoadEnd(int a, Texture2D Tex)
     {
         DLFinMozaCnt++;
-        if (DLMozaCnt == DLFinMozaCnt)
+        if (DLMozaCnt == DLFinMozaCnt && DLAlbumCnt == DLFinAlbumCnt)
         {
             StartUpJson();
         }
@@ -412,14 +411,15 @@ public class CollectionPopup : LorvitiaBasePopup
             return;
         }
 
-        // The LoadEnd handler is subscribed here and again below when the chapter check passes.
-        // OnAdditionalResourceLoadEnd removes only one subscription.
+        // When the chapter check passes, the LoadEnd handler is subscribed again only after this
+        // subscription is taken off, and the load of the route already loading is ignored.
         AdditionalResourceLoader.Instance.LoadEnd += OnAdditionalResourceLoadEnd;
         AdditionalResourceLoader.Instance.Load(m_GameData.route_id, false);
         m_pBootPopup.Initialize(BootPopup.GuideType.Download);
         // チャプター読み込み完了
         if (checkChapterDownload())
         {
+            AdditionalResourceLoader.Instance.LoadEnd -= OnAdditionalResourceLoadEnd;
             AdditionalResourceLoader.Instance.LoadEnd += OnAdditionalResourceLoadEnd;
             AdditionalResourceLoader.Instance.Load(m_GameData.route_id, false);
             m_pBootPopup.Initialize(BootPopup.GuideType.Download);
@@ -453,9 +453,8 @@ public class CollectionPopup : LorvitiaBasePopup
 
 
                     int lastIdx = scenarioStr.LastIndexOf(',');
-                    // chapterCount is always "0", so a match happens only when chapter_index is 0
-                    // and the route is not "1".
-                    string chapterCount = "0";
+                    // The last entry of "scenarios": "[1,2]" gives "2" and "[1]" gives "1".
+                    string chapterCount = scenarioStr.Substring(lastIdx + 1).Trim('[', ']');
 
                     Debug.Log("scenariosの数 : " + chapterCount);
                     if (chapterCount == chapVal)
@@ -477,7 +476,7 @@ public class CollectionPopup : LorvitiaBasePopup
                         // under persistentDataPath.
                         path = Application.persistentDataPath + "/" + GameDataManager.RouteList[m_GameData.route_id]["script"].str.Replace(".zip", string.Empty);
                         Debug.Log("HomePage.csの保存先パスかな？\n" + path);
-                        if (File.Exists(Application.persistentDataPath + "/route/") && Directory.Exists(Application.persistentDataPath + "/route/"))
+                        if (Directory.Exists(Application.persistentDataPath + "/character_route/"))
                         {
                             Debug.Log(Application.persistentDataPath + "/routeフォルダ階層を消す");
                             Directory.Delete(Application.persistentDataPath + "/character_route/", true);

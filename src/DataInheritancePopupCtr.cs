@@ -68,7 +68,7 @@ public class DataInheritancePopupCtr : LorvitiaBasePopup
             // トークン情報を表示: アクセストークン取得
 			Facebook.Unity.AccessToken acToken = Facebook.Unity.AccessToken.CurrentAccessToken;
 			// アクセストーク情報(TOKEN, USER_ID, EXPIRATION_TIME, LAST_REFRESH, PERMISSIONS)
-			FacebookLoginPush(acToken.TokenString,acToken.UserId,acToken.ExpirationTime.ToString(),acToken.LastRefresh.ToString(), acToken.Permissions.ToString());
+			FacebookLoginPush(acToken.TokenString,acToken.UserId,acToken.ExpirationTime.ToString(),acToken.LastRefresh.ToString(), string.Join(",", acToken.Permissions));
 
         }
         else

@@ -125,7 +125,7 @@ public class HomePageCtr : LorvitiaBasePage
         m_sPrevStamina = m_pGameData.tap_stamina;
         m_sPrevExStamina = m_pGameData.extra_tap_stamina;
         Heart.text = m_sPrevStamina.ToString();
-        ExHeart.text = m_sPrevExStamina.ToString();
+        ExHeart.text = "+" + m_sPrevExStamina.ToString();
 
         // Recovery runs after the stamina labels are filled, so a recovered value is shown by
         // Update on the next frame through the changed-value check.
@@ -394,8 +394,6 @@ public class HomePageCtr : LorvitiaBasePage
         if(m_sPrevExStamina != m_pGameData.extra_tap_stamina)
         {
             m_sPrevExStamina = m_pGameData.extra_tap_stamina;
-            // Only the extra stamina gets a "+" prefix here, and only after a change; Start writes
-            // the value without it.
             ExHeart.text = "+" + m_sPrevExStamina.ToString();
         }
     }
@@ -585,8 +583,8 @@ public class HomePageCtr : LorvitiaBasePage
                 return;
             }
 
-            // Subscribing here and again after a true chapter check subscribes the handler twice
-            // and starts Load twice.
+            // A true chapter check takes the subscription off before adding it again, so the
+            // handler runs once; its Load of the route already loading is ignored.
             AdditionalResourceLoader.Instance.LoadEnd += OnAdditionalResourceLoadEnd;
             AdditionalResourceLoader.Instance.Load(m_pGameData.route_id, false);
             m_pBootPopup.Initialize(BootPopup.GuideType.Download);
@@ -594,6 +592,7 @@ public class HomePageCtr : LorvitiaBasePage
             //チャプター確認
             if (checkChapterDownload() == true)
             {
+                AdditionalResourceLoader.Instance.LoadEnd -= OnAdditionalResourceLoadEnd;
                 AdditionalResourceLoader.Instance.LoadEnd += OnAdditionalResourceLoadEnd;
                 AdditionalResourceLoader.Instance.Load(m_pGameData.route_id, false);
 
@@ -618,6 +617,7 @@ public class HomePageCtr : LorvitiaBasePage
             //チャプター確認
             if (checkChapterDownload() == true)
             {
+                AdditionalResourceLoader.Instance.LoadEnd -= OnAdditionalResourceLoadEnd;
                 AdditionalResourceLoader.Instance.LoadEnd += OnAdditionalResourceLoadEnd;
                 AdditionalResourceLoader.Instance.Load(m_pGameData.route_id, false);
                 m_pBootPopup.Initialize(BootPopup.GuideType.Download);
@@ -652,9 +652,9 @@ public class HomePageCtr : LorvitiaBasePage
                     string scenari = scenarios.str;
                     int lastIndex = scenari.LastIndexOf(',');
 
-                    // The chapter name is fixed at "0", so this returns true only when
-                    // chapter_index is 0 and the chapter file is missing.
-                    string chapter_name = "0";
+                    // The chapter name is the last entry of "scenarios": "[1,2]" gives "2" and
+                    // "[1]" gives "1".
+                    string chapter_name = scenari.Substring(lastIndex + 1).Trim('[', ']');
 
                     Debug.Log("scenariosの数 : " + chapter_name);
                     if (chapter_name == check)
@@ -662,9 +662,7 @@ public class HomePageCtr : LorvitiaBasePage
                         path = Application.persistentDataPath + "/" + GameDataManager.RouteList[m_pGameData.route_id]["script"].str.Replace(".zip", string.Empty);
 
                         Debug.Log("HomePage.csの保存先パスかな？\n" + path);
-                        // Deleting character_route requires "/route/" to exist as both a file and
-                        // a folder.
-                        if (System.IO.File.Exists(Application.persistentDataPath + "/route/") && System.IO.Directory.Exists(Application.persistentDataPath + "/route/"))
+                        if (System.IO.Directory.Exists(Application.persistentDataPath + "/character_route/"))
                         {
                             Debug.Log(Application.persistentDataPath + "/routeフォルダ階層を消す");
                             System.IO.Directory.Delete(Application.persistentDataPath + "/character_route/", true);
@@ -767,9 +765,9 @@ public class HomePageCtr : LorvitiaBasePage
         if (FB.IsLoggedIn)
         {
             var token = AccessToken.CurrentAccessToken;
-            // Token expiry and refresh times are sent as local-format strings, and permissions
-            // through ToString on the collection.
-            FacebookLoginPush(token.TokenString, token.UserId, token.ExpirationTime.ToString(), token.LastRefresh.ToString(), AccessToken.CurrentAccessToken.Permissions.ToString());
+            // Token expiry and refresh times are sent as local-format strings, and the granted
+            // permissions as a comma-separated list.
+            FacebookLoginPush(token.TokenString, token.UserId, token.ExpirationTime.ToString(), token.LastRefresh.ToString(), string.Join(",", AccessToken.CurrentAccessToken.Permissions));
         }
         else
         {

@@ -99,23 +99,20 @@ public class LanguagePopupCtr : LorvitiaBasePopup
     /// api結果が帰ってきた時の処理
     void OnCallbackFirstApi(ServerRequest.eApi apiType, JSONObject json)
     {
-        // With a null response the popup stays in loading; the error message appears only if no
-        // start-up data exists yet.
+        // With a null response the error message replaces this popup, loading overlay and all.
         if (json == null)
         {
             //-----------
             //  通信エラー
             //-----------
-            if (GameDataManager.start_up_json == null) {
-                Debug.Log("First Download Failed!!!");
+            Debug.Log("First Download Failed!!!");
 
-                //表示文言取得
-                Hashtable param = new Hashtable();
-                param.Add("message_text", "Network communication error...");
+            //表示文言取得
+            Hashtable param = new Hashtable();
+            param.Add("message_text", "Network communication error...");
 
-                //アップデートポップアップ表示
-                PopupController.CallPopup(PopupController.ePopup.MessagePopup, param);
-            }
+            //アップデートポップアップ表示
+            PopupController.CallPopup(PopupController.ePopup.MessagePopup, param);
             return;
         }else {
             // New start-up data must be stored before the title page opens so its text uses the

@@ -126,11 +126,12 @@ public class TitlePage : LorvitiaBasePage
 				return;
 			}
 
-			// This log call runs the check once more, so its side effects (forcing route "1" and
-			// possibly deleting the character_route folder) happen twice per tap.
-			Debug.Log("チェックチャプターDL : " + checkChapterDownload());
+			// The check forces route "1" and may delete the character_route folder, so it runs
+			// once and the log shows its result.
+			bool download = checkChapterDownload();
+			Debug.Log("チェックチャプターDL : " + download);
 			//チャプター確認
-			if (checkChapterDownload() == true)
+			if (download == true)
 			{
 				// The handler unsubscribes itself on completion, so each tap that starts a
 				// download adds exactly one subscription.
@@ -184,14 +185,14 @@ public class TitlePage : LorvitiaBasePage
 				{
 					JSONObject scenarios = json_chapter["scenarios"];
 					string scenari = scenarios.str;
-					// The chapter name is the last comma-separated entry of "scenarios", e.g.
-					// "[3,4,5]" gives "5]"; a single entry such as "[1]" has its brackets stripped
-					// and becomes "1".
+					// The chapter name is the last comma-separated entry of "scenarios" without
+					// its bracket, e.g. "[3,4,5]" gives "5"; a single entry such as "[1]" has its
+					// brackets stripped and becomes "1".
 					int lastIndex = scenari.LastIndexOf(',');
 					string chapter_name = null;
 					if (lastIndex != -1)
 					{
-						chapter_name = scenari.Substring(lastIndex + 1);
+						chapter_name = scenari.Substring(lastIndex + 1).Replace("]", string.Empty);
 					}
 					else
 					{

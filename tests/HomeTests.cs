@@ -18,7 +18,7 @@ public class HomeTests : GameTest
 		ToHome();
 		string screen = Screen;
 		Assert.Contains("HomePage(Clone)/Heart: 300", screen);
-		Assert.Contains("HomePage(Clone)/ExHeart: 100", screen);
+		Assert.Contains("HomePage(Clone)/ExHeart: +100", screen);
 		Assert.Contains("HomePage(Clone)/MaxHeartLbl: 300", screen);
 		Assert.Contains("HomePage(Clone)/RouteNameLbl: Ren", screen);
 		Assert.Contains("HomePage(Clone)/RouteCharaTex [RouteChara1]", screen);
@@ -76,7 +76,9 @@ public class HomeTests : GameTest
 	{
 		ToHome();
 		Data.action_index = 4;
-		Tap("OnClickStartBtn");
+		Assert.Null(Game.Tap("OnClickStartBtn"));
+		Assert.Single(AdditionalResourceLoader.Instance.LoadEnd.GetInvocationList());
+		Game.Settle();
 		Assert.Equal("Adventure", UnityEngine.Player.ActiveScene);
 		Assert.True(File.Exists(Application.persistentDataPath + "/routes/2/chapters/1/en/scenario_1.txt"));
 		Assert.Equal(5, GameObject.Find("TalkSystem").GetComponent<Alleren.Adventure.TalkSystem>().m_sCurAction);
@@ -199,6 +201,18 @@ public class HomeTests : GameTest
 	}
 
 	[Fact]
+	public void LanguageChoiceWithoutTheServerShowsTheError()
+	{
+		ToHome();
+		Tap("OptionBtn");
+		Tap("OnClickLanguageBtn");
+		Server.Dispose();
+		Tap("OnClickLangBtn LangBtn0");
+		Assert.Contains("popups: MessagePopup(Clone)", Screen);
+		Assert.Contains("MessageLbl: Network communication error...", Screen);
+	}
+
+	[Fact]
 	public void ChapterSelectLocksLaterChaptersAndPlaysTheChosenOne()
 	{
 		ToHome();
@@ -210,7 +224,9 @@ public class HomeTests : GameTest
 		Assert.True(GameObject.Find("Chapter1").GetComponent<UIButton>().isEnabled);
 		Assert.False(GameObject.Find("Chapter2").GetComponent<UIButton>().isEnabled);
 		Tap("OnClickChapterBtn Chapter1");
-		Tap("ClearChapterButton");
+		Assert.Null(Game.Tap("ClearChapterButton"));
+		Assert.Single(AdditionalResourceLoader.Instance.LoadEnd.GetInvocationList());
+		Game.Settle();
 		Assert.Equal("Adventure", UnityEngine.Player.ActiveScene);
 		Assert.Equal(1, Data.chapter_index);
 		Assert.Equal(2, GameObject.Find("TalkSystem").GetComponent<Alleren.Adventure.TalkSystem>().m_sCurAction);
@@ -240,7 +256,9 @@ public class HomeTests : GameTest
 		Assert.True(popup.ExGridTrans.gameObject.activeSelf && !popup.ImgGridTrans.gameObject.activeSelf);
 		Assert.True(popup.ExGridTrans.Find("201/ReadBtn").GetComponent<UIButton>().isEnabled);
 		Assert.False(popup.ExGridTrans.Find("202/ReadBtn").GetComponent<UIButton>().isEnabled);
-		Tap("OnClickReadBtn " + popup.ExGridTrans.Find("201").GetPath());
+		Assert.Null(Game.Tap("OnClickReadBtn", popup.ExGridTrans.Find("201").GetPath()));
+		Assert.Single(AdditionalResourceLoader.Instance.LoadEnd.GetInvocationList());
+		Game.Settle();
 		Assert.Equal("Adventure", UnityEngine.Player.ActiveScene);
 		Assert.True(Data.extra_scenario_on && Data.extra_collection_start);
 		Assert.Contains("A quiet evening, just for us.", Screen);

@@ -87,6 +87,7 @@ public class StoreTests : GameTest
 		Tap("FaceBookBtn");
 		Tap("OnClickYesBtn");
 		Assert.Single(Sent("users_merge_account"));
+		Assert.Equal(Enumerable.Repeat("email,public_profile,user_friends", 3), Sent("users_login_facebook").Select(f => f["permissions"]));
 		Assert.Equal(first.Uid, Data.user_id);
 		Assert.Equal(first.Uid, Sent("start_up").Last()["uid"]);
 		Assert.Equal("Home", UnityEngine.Player.ActiveScene);
