@@ -47,11 +47,10 @@ public class BgAccMvCtrl : MonoBehaviour
 
 			if(isPortrait == false)
 			{
-				// Scales the bounds themselves, not the distance, so in landscape the range is
-				// centred on zero rather than on the start position; e.g. start 50, limit 100
-				// gives -100 to 300.
-				m_fMinX *= LandscapeMvRate;
-				m_fMaxX *= LandscapeMvRate;
+				// Scales the distance, so the range stays centred on the start position; e.g.
+				// start 50, limit 100 and rate 2 give -150 to 250.
+				m_fMinX = m_fCurPos.x - MoveDisLimit * LandscapeMvRate;
+				m_fMaxX = m_fCurPos.x + MoveDisLimit * LandscapeMvRate;
 				m_fCurMoveSpeed *= 0.5f;
 			}
 			m_bPortrait = isPortrait;

@@ -30,9 +30,9 @@ public class CharaImgCtrl : MonoBehaviour
     /// <param name="timeRate"></param>
     public void SetTextures(List<Texture2D> tex_list, float timeRate)
     {
-        // Clears the previous list before replacing it; a caller reusing the same list instance
-        // would have it emptied.
-        if (m_pImgList != null)
+        // Clears the previous list before replacing it, unless the caller hands the same list in
+        // again.
+        if (m_pImgList != null && m_pImgList != tex_list)
         {
             m_pImgList.Clear();
         }

@@ -47,10 +47,9 @@ public class DebugMemoryLog : MonoBehaviour
 
 		Mono.text       = "Mono: " + MonoUsedCnt + "/" + MonoSizeCnt + "KB(" + MonoPercent + "%)";
 		
-		// Both divisions are on long, so the value is already whole MB before Ceil: 2,000,000
-		// bytes gives 1953 KB, which shows as 1 MB.
-		TotalUsedCnt    = Mathf.Ceil(TotalUsed  / 1024 / 1024); 
-		TotalSizeCnt    = Mathf.Ceil(TotalSize  / 1024 / 1024);
+		// Divided as floats, so Ceil rounds up: 2,000,000 bytes shows as 2 MB.
+		TotalUsedCnt    = Mathf.Ceil(TotalUsed  / 1024f / 1024f); 
+		TotalSizeCnt    = Mathf.Ceil(TotalSize  / 1024f / 1024f);
 		// Rounds the percentage up, so 1 of 3 shows as 34%.
 		TotalPercent    = Mathf.Ceil( 100f * TotalUsed / TotalSize );
 		Total.text      = "Total: " + TotalUsedCnt + "/" + TotalSizeCnt + "MB(" + TotalPercent + "%)";

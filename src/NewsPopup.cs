@@ -44,8 +44,8 @@ public class NewsPopup : LorvitiaBasePopup
 
             UILabel TitlwLbl = NewsContainerObj.transform.Find("TItleLbl").GetComponent<UILabel>();
             TitlwLbl.text = newsData["title"].str;
-            // The object name is the title, and OnClickReadMore uses that name as the key into
-            // NewsList.
+            // The object name is the title, which OnClickReadMore shows; the row's news id is the
+            // key into NewsList.
             NewsContainerObj.name = newsData["title"].str;
             // Unread items use the first color and read items the second; opening an item sets the
             // read color.
@@ -59,9 +59,7 @@ public class NewsPopup : LorvitiaBasePopup
 
             string text = newsData["description"].str;
             text = Regex.Unescape(text);
-            // Dictionary.Add throws on a duplicate key, so two news items with the same title stop
-            // building the list.
-            NewsList.Add(newsData["title"].str, text);
+            NewsList.Add(newsData["id"].str, text);
 
         }
 
@@ -74,7 +72,7 @@ public class NewsPopup : LorvitiaBasePopup
     {
         string BtnName = Obj.name.ToString();
         NewsReadMoreTitleLbl.text = BtnName;
-        NewsDiscrilbl.text = NewsList[BtnName];
+        NewsDiscrilbl.text = NewsList[Obj.transform.Find("NewsID").GetComponent<UILabel>().text];
 
         Obj.transform.Find("TItleLbl").GetComponent<UILabel>().text = "[BB65FDFF]" + BtnName;
         // The read state is marked locally at once, and the server is told with no callback.

@@ -66,10 +66,8 @@ public class PresentPopupCtr : LorvitiaBasePopup
 				UsePresentLimit (key ["available_till"].str, thumbnaiObj);
 				thumbnaiObj.transform.Find ("PresentDiscri/DiscriLbl").GetComponent<UILabel> ().text = System.Text.RegularExpressions.Regex.Unescape (key ["description"].str);
 				string type = key ["present_type"].str;
-				// The result of ToUpper is discarded, so the label holds the raw present_type.
-				// Clicks compare that label to "Heart", so the server value must match that
-				// spelling exactly.
-				type.Substring (0, 1).ToUpper ();
+				// The first letter is put in upper case, as clicks compare the label to "Heart".
+				type = type.Substring (0, 1).ToUpper () + type.Substring (1);
 				thumbnaiObj.transform.Find ("ThumTex/PresentTypeTex/Lbl").GetComponent<UILabel> ().text = type;
 
 				m_PresentValue [count] = (int)key ["value"].n;
@@ -233,12 +231,13 @@ public class PresentPopupCtr : LorvitiaBasePopup
 	}
 		
 	/// <summary>
-	/// Claims every row except the ad row. heart and ex_heart are fields that are not reset on the
-	/// success path, so a second All-Get in the same popup adds onto the earlier totals.
+	/// Claims every row except the ad row. heart and ex_heart start again from 0 on each press.
 	/// </summary>
 	public void OnClickAllGetBtn(){
 		if(GridTrans.childCount != 0){
 		string UseIDStr=string.Empty;
+			heart = 0;
+			ex_heart = 0;
 			foreach (Transform child in GridTrans) {
 				if (child.gameObject.name != "AdPlay") {
 					UseIDStr += m_PresentID [int.Parse (child.gameObject.name)] + ",";
@@ -250,9 +249,8 @@ public class PresentPopupCtr : LorvitiaBasePopup
 				}
 			}	
 			int haveHeart = heart + m_pGameDate.tap_stamina;
-			// This uses a strict "<", unlike the single claim's "< MaxHeart+1". A bulk total
-			// exactly equal to MaxHeart takes the overflow path.
-			if (haveHeart < GameDataManager.MaxHeart) {
+			// As for a single claim, a bulk total exactly equal to MaxHeart is claimed in full.
+			if (haveHeart < GameDataManager.MaxHeart+1) {
 				// The ID list keeps a trailing comma, as in "[a,b,]".
 				UsePresent ("[" + UseIDStr + "]");
 				LoadObj.SetActive (true);
@@ -352,7 +350,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 	}
 
 	public void OnClickOkBtn(){
-		// This can request the list twice. Either callback only refreshes the arrays and does not
+		// This can request the list twice. Either callback only keeps the reply and does not
 		// rebuild the rows.
 		ServerPresentCheckAfter ();
 		if (this.GridTrans.childCount == 0) {
@@ -505,8 +503,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 
 	/// <summary>
 	/// Refreshes the data only. The rows, and the indices stored in their names, come from the
-	/// first load and are not rebuilt, so a changed server list can leave row names pointing at the
-	/// wrong slots.
+	/// first load and are not rebuilt, so the arrays those indices point into are kept.
 	/// </summary>
 	private void CallBackCheckPresentAfterApi (ServerRequest.eApi apiType, JSONObject json)
 	{
@@ -519,8 +516,6 @@ public class PresentPopupCtr : LorvitiaBasePopup
 		else
 		{
 			m_PresentJson = json;
-			m_PresentValue = new int[m_PresentJson ["presents"].Count];
-			m_PresentID = new string[m_PresentJson ["presents"].Count];
 		}
 	}
 

@@ -60,6 +60,15 @@ public class StillPopup : LorvitiaBasePopup
 
 	}
 
+	//-------------------------------------------------------
+	// The still made in Initialize is released with the popup.
+	public override void PopupDispose ()
+	{
+		if (m_pStillImg != null) {
+			Destroy (m_pStillImg);
+		}
+	}
+
 	//----------------------------------------
 	public void OnClickCloseBtn ()
 	{

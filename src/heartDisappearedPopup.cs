@@ -12,7 +12,7 @@ public class heartDisappearedPopup : LorvitiaBasePopup
 
 	private bool		m_bIsTimer;
 	private float 		m_fAtTimer;
-	private int 		m_sPrefTime;
+	private int 		m_sPrefTime = -1;
 	private int 		m_sHour;
 	private int 		m_sMinute;
 	private int 		m_sSecond;

@@ -280,6 +280,11 @@ public class HomeTests : GameTest
 		Assert.DoesNotContain("NewsDiscrilbl", Screen);
 		Assert.Contains("GridTrans/Welcome/TItleLbl: [BB65FDFF]Welcome", Screen);
 		Tap("OnClickReadMore " + "Maintenance notice");
+		Assert.Contains("NewsDiscrilbl: The servers are maintained every Tuesday.", Screen);
+		Tap("OnClickReadMoreCloseBtn");
+		var news = GameObject.Find("NewsPopup_Portrait(Clone)").GetComponent<NewsPopup>();
+		news.OnClickReadMore(news.GridTrans.GetChild(2).gameObject);
+		Assert.Contains("NewsDiscrilbl: This Tuesday the servers stay up.", Screen);
 		Tap("OnClickReadMoreCloseBtn");
 		Tap("OnClickCloseBtn");
 		Assert.False(Home.NewsNewMarkObj.activeSelf);
@@ -321,8 +326,26 @@ public class HomeTests : GameTest
 		Assert.Contains("AllGetResultLbl: I recovered 50 special hearts.", Screen);
 		Tap("OnClickOkBtn");
 		Assert.DoesNotContain("AllGetResultLbl", Screen);
+		Tap("OnClickAllGetBtn");
+		Assert.Equal((250, 150), (Data.tap_stamina, Data.extra_tap_stamina));
+		Tap("OnClickOkBtn");
 		Tap("OnClickCloseBtn");
 		Assert.Contains("PresentBtn/Notifier/Label: 1", Screen);
+	}
+
+	[Fact]
+	public void AllGetOverTheMaximumLeavesTheHeartsToClaimLater()
+	{
+		ToHome();
+		Data.tap_stamina = 250;
+		Tap("PresentBoxBtn");
+		Tap("OnClickAllGetBtn");
+		Assert.Equal((250, 150), (Data.tap_stamina, Data.extra_tap_stamina));
+		Tap("OnClickOkBtn");
+		Data.tap_stamina = 100;
+		Tap("OnClickGetBtn 0");
+		Assert.Equal(200, Data.tap_stamina);
+		Assert.Equal("[1]", Sent("presents_receive").Last()["presents"]);
 	}
 
 	[Fact]
