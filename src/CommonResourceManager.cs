@@ -135,6 +135,10 @@ public class CommonResourceManager
 	{
 		m_sTextureLoadNum = 0;
 		m_sAudioLoadNum = 0;
+        // The lookup assumes the boot popup exists at this exact hierarchy path. It comes before the
+        // album loads, whose coroutines call SetProgress on this reference when they finish, at
+        // once when there is nothing to load.
+        BootPopupcom = GameObject.Find("UI Root/PopupBase/BootPopup").GetComponent<BootPopup>();
         // The album load starts here and the extra-album load follows it (or starts here when there
         // are no albums): they share m_sLoadCount, m_sLoadProcessCnt and m_sLoadProcessNum.
         if (GameDataManager.start_up_json["app"]["albums"] != null)
@@ -145,16 +149,12 @@ public class CommonResourceManager
         {
             LoadExScenarioAlbum();
         } 
-		// The loader object only hosts resource_load, which does no downloads and never destroys
-		// this object.
+		// The loader object only hosts resource_load, which does no downloads and destroys it at
+		// its end.
 		GameObject pLoadObj = new GameObject("LoadObj");
 
 		MonoBehaviour pLoadCom = pLoadObj.AddComponent<ResourceLoader>();
 		pLoadCom.StartCoroutine(resource_load(pLoadObj));
-
-        // The lookup assumes the boot popup exists at this exact hierarchy path. The album
-        // coroutines call SetProgress on this reference when they finish.
-        BootPopupcom = GameObject.Find("UI Root/PopupBase/BootPopup").GetComponent<BootPopup>();
 	}
 
 	/// <summary>
@@ -165,21 +165,17 @@ public class CommonResourceManager
 		// Waits one frame before doing any work.
 		yield return null;	// 読み込み途中に存在するemptyオブジェクトをDestroyすると時間を取られるためここ
 
+		// The shared load counters are left alone: the album load that Load started owns them.
 		m_pLoadFileNameList.Clear();
 		int sTargetIndex = -1;
-		m_sLoadCount = 0;
-		m_sLoadProcessCnt = 0;
-		m_sLoadProcessNum = 0;
 
 		List<string> pTexList = new List<string>();
 		string pPath = string.Empty;
 
 		int sStartIndex = ResourceLoader.SequenceIndex;
 
-		m_sLoadCount = 0;
-		m_sLoadProcessNum = 0;
-
 		Debug.Log("common resource load end...\ntexture = " + m_sTextureLoadNum + "\naudio = " + m_sAudioLoadNum);
+		Object.Destroy(parent);
 	}
 
 	/// <summary>
@@ -480,26 +476,28 @@ public class CommonResourceManager
 		Debug.Log("album resource load end...\nmosaic = " + m_sAlbumMosaicLoadNum);
         BootPopupcom.SetProgress(1);
 
-        // Subscribers are optional, but LoadEnd is called without a null check and throws if no
-        // subscriber is attached.
+        // Subscribers are optional. NewsLoadEnd and LoadEnd are raised here only when no extra
+        // albums follow; otherwise the end of the extra albums raises them.
         if (AlbumLoadEnd != null)
         {
             AlbumLoadEnd();
         }
-        if (NewsLoadEnd != null)
+        if (NewsLoadEnd != null && GameDataManager.start_up_json["app"]["extra_albums"] == null)
         {
             NewsLoadEnd();
         }
 
-        // Unlike the Ex path, s_bLoadEnd is not set here, so IsLoading stays true after this path
-        // finishes. The extra albums load next, and their end raises LoadEnd.
         if (GameDataManager.start_up_json["app"]["extra_albums"] != null)
         {
             LoadExScenarioAlbum();
         }
         else
         {
-            LoadEnd();
+            s_bLoadEnd = true;
+            if (LoadEnd != null)
+            {
+                LoadEnd();
+            }
         }
 		Object.Destroy(parent);
 	}
@@ -658,8 +656,10 @@ public class CommonResourceManager
             NewsLoadEnd();
         }
 
-        // Called without a null check, so LoadEnd must have a subscriber before this point.
-        LoadEnd();
+        if (LoadEnd != null)
+        {
+            LoadEnd();
+        }
 		Object.Destroy(parent);
 	}
 

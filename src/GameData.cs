@@ -601,8 +601,10 @@ public class GameData
                 energyChargedOwabiBool = true;
 
                 //どっちかの回復もしくは両方の回復の処理
+                // The report carries the main heart count before and after; an extra-heart refill
+                // alone leaves it as it was.
                 int before_heart_num = this.tap_stamina;
-                int after_heart_num = 0;
+                int after_heart_num = this.tap_stamina;
                 if (force_update_heart == 1)
                 {
                     this.lead_present_flg = false;
@@ -617,8 +619,7 @@ public class GameData
                 }
                 if (force_update_extra_heart == 1)
                 {
-                    after_heart_num = (int)GameDataManager.time_now_json["user"]["extra_heart"].n;
-                    this.extra_tap_stamina = after_heart_num;
+                    this.extra_tap_stamina = (int)GameDataManager.time_now_json["user"]["extra_heart"].n;
 
                     Debug.Log("ボーナスハート強制回復");
                     GameDataManager.SaveData();

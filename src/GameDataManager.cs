@@ -148,6 +148,8 @@ public class GameDataManager
         }
         JSONObject app = json["app"];
         JSONObject route = json["route"];
+		// The start-up data held until now is the old side of the route version checks below.
+		JSONObject pOldJson = (start_up_json != null) ? start_up_json : json;
 		start_up_json = json;
 
 		if(app["heart_max"] != null) {
@@ -184,7 +186,8 @@ public class GameDataManager
 				if(app["forced_update_bundle_version_android"] != null) {
 					ForcedUpdateBundleVersion = app ["forced_update_bundle_version_android"].str;
 				} else {
-					ForcedUpdateBundleVersion = app ["forced_update_bundle_version_android"].str;
+					// Without the key no update is forced.
+					ForcedUpdateBundleVersion = "0.0.0";
 				}
 				
 
@@ -199,7 +202,8 @@ public class GameDataManager
 			Debug.Log("初回起動時のハート付与 : " + Defaultheart);
 			s_bCheckVersion = true;
 			s_sVersionCheckNum = 0;
-        }else{
+        }else if (!firstLoad) {
+			// The cached start-up data of an app load holds old counts; the saved ones stay.
 			pGameData.tap_stamina = (int)json["user"]["heart"].n;
 			pGameData.extra_tap_stamina = (int)json["user"]["extra_heart"].n;
 		}
@@ -234,11 +238,10 @@ public class GameDataManager
 				s_sVersionCheckNum++;
 				GameObject pObj = new GameObject("VersionCheck_route");
 				MonoBehaviour pCheckCom = pObj.AddComponent<ResourceLoader>();
-				// Both arguments come from the same startup JSON here, because start_up_json was
-				// set to json earlier in this method. Each coroutine raises s_sVersionCheckNum by
-				// one before it starts and lowers it by one when done, so FinichVersionCheck stays
-				// false until every check has finished.
-				pCheckCom.StartCoroutine(route_version_check_and_delete_dir(start_up_json["route"]["routes"], json["route"]["routes"], pObj));
+				// The old lists come from the start-up data held before this call. Each coroutine
+				// raises s_sVersionCheckNum by one before it starts and lowers it by one when done,
+				// so FinichVersionCheck stays false until every check has finished.
+				pCheckCom.StartCoroutine(route_version_check_and_delete_dir(pOldJson["route"]["routes"], json["route"]["routes"], pObj));
                 
                 if (start_up_json["route"]["additional_resources"]["routes"] != null)
                 {
@@ -249,7 +252,9 @@ public class GameDataManager
                         s_sVersionCheckNum++;
                         pObj = new GameObject("VersionCheck_additional_" + Key);
                         pCheckCom = pObj.AddComponent<ResourceLoader>();
-                        pCheckCom.StartCoroutine(resource_version_check_and_delete_file(start_up_json["route"]["additional_resources"]["routes"][Key], json["route"]["additional_resources"]["routes"][Key], string.Empty, pObj, Key));
+                        // A route new to this data is checked against itself.
+                        JSONObject pOldList = pOldJson["route"]["additional_resources"]["routes"][Key] ?? json["route"]["additional_resources"]["routes"][Key];
+                        pCheckCom.StartCoroutine(resource_version_check_and_delete_file(pOldList, json["route"]["additional_resources"]["routes"][Key], string.Empty, pObj, Key));
                     }
                 }
             }
@@ -270,12 +275,12 @@ public class GameDataManager
 				}
 
 				{
-					// The app version is read as exactly three numeric parts, such as "2.4.9"
-					// giving {2,4,9}.
+					// The app version is read like the bundle version: "2.4.9" gives {2,4,9}, and
+					// "2.4" leaves the patch part 0.
 					string[] appVerStr = Application.version.Split ('.');
 					int[] appVer = new int[3];
 
-					for (int i = 0; i < appVer.Length; i++) {
+					for (int i = 0; i < appVerStr.Length; i++) {
 						appVer [i] = Int32.Parse (appVerStr [i]);
 					}
 
@@ -405,7 +410,10 @@ public class GameDataManager
                     Debug.Log("更新により該当フォルダを削除致しました。\n" + path + "\n" + dpath);
 
                     Directory.Delete(path, true);
-                    Directory.Delete(dpath, true);
+                    if (Directory.Exists(dpath))
+                    {
+                        Directory.Delete(dpath, true);
+                    }
 
                     if (!GameDatas.route_version_up_list.Contains(pRouteId))
                     {
@@ -499,9 +507,10 @@ public class GameDataManager
                         Debug.Log("version up !!! delete file = " + pTmpDatas[0]);
                     }
                     string pFilePath = pLocalRoot + "/" + pTmpDatas[0];
-                    // Deletes only paths that resolve inside persistentDataPath, so a key
-                    // containing ".." cannot reach files outside it.
-                    if (IsInsideFolder(pLocalRoot, pFilePath))
+                    // Deletes only files that exist at paths inside persistentDataPath, so a key
+                    // containing ".." cannot reach files outside it and a file never stored there
+                    // does not stop the check.
+                    if (IsInsideFolder(pLocalRoot, pFilePath) && File.Exists(pFilePath))
                     {
                         File.Delete(pFilePath);
                     }
@@ -572,22 +581,25 @@ public class GameDataManager
     {
         GameData pGameData = s_pInstance.m_pGameData;
 
+        // Choosing the route already in play keeps its progress and only takes its route data.
         if (pGameData.route_id == route_id)
         {
+            s_pSelectRouteData = s_pRouteList[route_id];
             return;
         }
 
-        // Before switching, the current route's chapter and branch are written back into the
-        // startup JSON so they are kept for the next switch.
+        // Before switching, the current route's chapter, line and branch are written back into the
+        // startup JSON, under the keys read below, so they are kept for the next switch.
         if (start_up_json["user"])
         {
-            if (start_up_json["user"]["route"]["chapter"])
+            if (start_up_json["user"]["route"])
             {
-                foreach (JSONObject route in start_up_json["user"]["route"]["routes"]["chapter"].list)
+                foreach (JSONObject route in start_up_json["user"]["route"].list)
                 {
-                    if (route["user"]["select_route_id"].str == pGameData.route_id)
+                    if (route["route_id"].str == pGameData.route_id)
                     {
-                        route["select_chapter_id"].str = pGameData.chapter_index.ToString();
+                        route["chapter_id"].str = pGameData.chapter_index.ToString();
+                        route["line"].str = pGameData.action_index.ToString();
                         route["special_branch"].str = pGameData.special_branch.ToString();
                         break;
                     }
@@ -673,8 +685,9 @@ public class GameDataManager
         //多言語未実装
         s_pFont = GetFont(localeText);
 
-        // An unsupported locale falls back to the server's available_languages value.
-        if (start_up_json["app"]["lang"][localeText] == null)
+        // An unsupported locale falls back to the server's available_languages value; without
+        // start-up data the locale is taken as it is.
+        if (start_up_json != null && start_up_json["app"]["lang"][localeText] == null)
         {
             string strLang = start_up_json["app"]["available_languages"].str;
             strLang = System.Text.RegularExpressions.Regex.Unescape(strLang);

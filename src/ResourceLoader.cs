@@ -66,7 +66,7 @@ public class ResourceLoader : MonoBehaviour
 		for ( int sIndex = 0; sIndex < sCnt; sIndex ++ )
 		{
 			Debug.Log( "process = " + sIndex + " path = " + filePathList[ sIndex ] );
-			StartCoroutine( load( filePathList[ sIndex ], sIndex, returnData ) );
+			StartCoroutine( load( filePathList[ sIndex ], sIndex, returnData, delay ) );
 			yield return null;
 		}
 	}
@@ -146,7 +146,14 @@ public class ResourceLoader : MonoBehaviour
 			switch ( m_eResourceType )
 			{
 				case eResourceType.texture:
-						TextureLoadEnd( seqIndex, null );
+						// The copy already on the device is read.
+						Texture2D pLocalTex = null;
+						if ( returnData )
+						{
+							pLocalTex = new Texture2D( 0, 0 );
+							pLocalTex.LoadImage( File.ReadAllBytes( CheckPath ) );
+						}
+						if ( TextureLoadEnd != null ) { TextureLoadEnd( seqIndex, pLocalTex ); }
 						break;
 
 				case eResourceType.audio:

@@ -40,6 +40,37 @@ public class BootTests : GameTest
 		Launch();
 		Assert.Contains("page: TutorialPage(Clone)", Screen);
 		Assert.Contains("DownText: Welcome to the academy.", Screen);
+
+		Data.tap_stamina = 50;
+		GameDataManager.SaveData();
+		Server.Dispose();
+		Launch();
+		Assert.Equal(50, Data.tap_stamina);
+	}
+
+	[Fact]
+	public void StartUpDataWithoutTheForcedVersionForcesNoUpdate()
+	{
+		Launch();
+		GameDataManager.SetStartUpJson(new JSONObject(GameDataManager.start_up_json.ToString().Replace("forced_update_bundle_version_android", "unknown")));
+		Assert.False(GameDataManager.ForcedUpdate);
+	}
+
+	[Fact]
+	public void RaisedRouteBuildVersionMarksTheRoutesWhoseFilesChanged()
+	{
+		Launch();
+		string raised = GameDataManager.start_up_json.ToString().Replace("\"route_build_version\":1", "\"route_build_version\":2");
+		GameDataManager.SetStartUpJson(new JSONObject(raised.Replace("bg_street.jpg?ver=1", "bg_street.jpg?ver=2")));
+		Until(() => GameDataManager.FinichVersionCheck);
+		Assert.Equal(new[] { "2", "3", "4" }, Data.route_version_up_list.OrderBy(r => r));
+
+		// A folder of the old layout without the current one beside it is removed.
+		Assert.False(Directory.Exists(Application.persistentDataPath + "/routes/"));
+		Directory.CreateDirectory(Application.persistentDataPath + "/route/");
+		GameDataManager.SetStartUpJson(new JSONObject(raised.Replace("\"route_build_version\":2", "\"route_build_version\":3")));
+		Until(() => GameDataManager.FinichVersionCheck);
+		Assert.False(Directory.Exists(Application.persistentDataPath + "/route/"));
 	}
 
 	[Fact]

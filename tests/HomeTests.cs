@@ -52,7 +52,7 @@ public class HomeTests : GameTest
 		Tap("pause");
 		Tap("resume");
 		Assert.Equal((280, 80), (Data.tap_stamina, Data.extra_tap_stamina));
-		Assert.Equal("300", Sent("users_report_recover_heart").Single()["heart_before"]);
+		Assert.Equal(("300", "280"), (Sent("users_report_recover_heart").Single()["heart_before"], Sent("users_report_recover_heart").Single()["heart_after"]));
 		Assert.Contains("MessageLbl: We are sorry for the trouble.\\nYour hearts have been restored.", Screen);
 	}
 
@@ -448,6 +448,7 @@ public class HomeTests : GameTest
 
 		Game.Run(86400f);
 		Tap("ShowMessageContents");
+		Assert.Contains("ScrollViewCom/1/Thumb [", Screen);
 		Tap("OnClickContent ScrollViewCom/0");
 		Assert.Contains("partner_reply/Message: Great, see you at the gate.", Screen);
 		Tap("OnClickReplyBtn");
