@@ -482,10 +482,6 @@ public class CommonResourceManager
         {
             AlbumLoadEnd();
         }
-        if (NewsLoadEnd != null && GameDataManager.start_up_json["app"]["extra_albums"] == null)
-        {
-            NewsLoadEnd();
-        }
 
         if (GameDataManager.start_up_json["app"]["extra_albums"] != null)
         {
@@ -493,6 +489,10 @@ public class CommonResourceManager
         }
         else
         {
+            if (NewsLoadEnd != null)
+            {
+                NewsLoadEnd();
+            }
             s_bLoadEnd = true;
             if (LoadEnd != null)
             {
