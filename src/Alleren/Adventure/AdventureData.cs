@@ -441,11 +441,11 @@ namespace Alleren.Adventure
 
 			// Logs every parsed step once, through each step's ToString, as a check of the whole
 			// script.
-			string nums = string.Empty;
+			string steps = string.Empty;
 			foreach (ScriptData s in ScriptDatas) {
-				nums += s.ToString () + "\n";
+				steps += s.ToString () + "\n";
 			}
-			Debug.Log (ScriptDatas.Count + "個のタグ認識一覧\n" + nums);
+			Debug.Log (ScriptDatas.Count + "個のタグ認識一覧\n" + steps);
 
 		}
 	}

@@ -87,7 +87,7 @@ namespace Alleren.Adventure
 					for (int i = 0; i < chara_img_ctrls.Length; i++) {
 						// Values 1 to 18 are real animations fired by name; none and MAX fall back
 						// to "hide".
-						if (anim > 0 && anim < 19) {
+						if (anim > 0 && anim < (int)AnimType.MAX) {
 							animators [i].SetTrigger (anim_type.ToString ());
 						} else {
 							animators [i].SetTrigger ("hide");
@@ -99,7 +99,7 @@ namespace Alleren.Adventure
 				} else {
 					m_pCharaImgCtrl = chara_img_ctrls [target];
 					m_pCharaAnimator = animators [target];
-					if (anim > 0 && anim < 19) {
+					if (anim > 0 && anim < (int)AnimType.MAX) {
 						m_pCharaAnimator.SetTrigger (anim_type.ToString ());
 					} else {
 						m_pCharaAnimator.SetTrigger ("hide");
@@ -119,7 +119,7 @@ namespace Alleren.Adventure
 			m_sLoadCnt--;
 			if(m_sLoadCnt <= 0) {
 				int anim = (int)anim_type;
-				if (anim > 0 && anim < 19) {
+				if (anim > 0 && anim < (int)AnimType.MAX) {
 					m_pCharaAnimator.SetTrigger (anim_type.ToString ());
 				} else {
 					m_pCharaAnimator.SetTrigger ("show");
@@ -136,7 +136,7 @@ namespace Alleren.Adventure
 				m_sLoadCnt--;
 				if(m_sLoadCnt <= 0) {
 					int anim = (int)anim_type;
-					if (anim > 0 && anim < 19) {
+					if (anim > 0 && anim < (int)AnimType.MAX) {
 						m_pCharaAnimator.SetTrigger (anim_type.ToString ());
 					} else {
 						m_pCharaAnimator.SetTrigger ("show");

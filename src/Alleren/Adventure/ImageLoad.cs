@@ -86,12 +86,12 @@ public class ImageLoad : MonoBehaviour
 	}
 	
 	//背景差分を読み込むメソッド
-	public void BgTexLoad(string m_BgFilePath,UITexture BackgourndTex,Texture BlackGroundTex){
+	public void BgTexLoad(string m_BgFilePath,UITexture BackgroundTex,Texture BlackGroundTex){
 		
 		// The UITexture's name serves as the record of the file on screen, so asking for the same
 		// file again does nothing. The failure branches set the name to "Black", so a later
 		// request for the same file tries again.
-		if (BackgourndTex.name != m_BgFilePath)
+		if (BackgroundTex.name != m_BgFilePath)
 		{
 			var bgTex = new Texture2D (0, 0);
 //通常の処理
@@ -108,16 +108,16 @@ public class ImageLoad : MonoBehaviour
 					                                 m_BgFilePath));
 					bgTex.name = m_BgFilePath;
 				
-					BackgourndTex.mainTexture = bgTex;
-					BackgourndTex.name = m_BgFilePath;
+					BackgroundTex.mainTexture = bgTex;
+					BackgroundTex.name = m_BgFilePath;
 					// ReLoadImage reads this value to restore the background when the scene
 					// resumes.
 					GameDataManager.GameDatas.prev_bg_file_name = m_BgFilePath;
 				}
 //ファイルが見つからなければ、エラー用の真っ黒画像を表示
 				else{
-					BackgourndTex.mainTexture = BlackGroundTex;
-					BackgourndTex.name = "Black";
+					BackgroundTex.mainTexture = BlackGroundTex;
+					BackgroundTex.name = "Black";
 					NotImageErrorPush(m_BgFilePath);
 					m_BgFilePath = "";
 					// Clearing this keeps ReLoadImage from trying to load a missing file on
@@ -126,8 +126,8 @@ public class ImageLoad : MonoBehaviour
 				}
 			}
 			else{
-				BackgourndTex.mainTexture = BlackGroundTex;
-				BackgourndTex.name = "Black";
+				BackgroundTex.mainTexture = BlackGroundTex;
+				BackgroundTex.name = "Black";
 				m_BgFilePath = "";
 				GameDataManager.GameDatas.prev_bg_file_name = "";
 			}
@@ -136,11 +136,11 @@ public class ImageLoad : MonoBehaviour
 	}
 
 	//立ち絵画像を読み込むメソッド
-	public void CharaTexLoad(string m_CharaFilePath,UITexture CharacterImag){
+	public void CharaTexLoad(string m_CharaFilePath,UITexture CharacterImage){
 
 		// The name check is the same as for backgrounds. The failure names "NoneFile" and "None"
 		// never equal a requested file, so a retry always reloads.
-		if (CharacterImag.name != m_CharaFilePath)
+		if (CharacterImage.name != m_CharaFilePath)
 		{
 			var charaTex = new Texture2D (0, 0);
 
@@ -162,23 +162,23 @@ public class ImageLoad : MonoBehaviour
 
 			
 					charaTex.name = m_CharaFilePath;
-					CharacterImag.mainTexture = charaTex;
-					CharacterImag.name = m_CharaFilePath;
+					CharacterImage.mainTexture = charaTex;
+					CharacterImage.name = m_CharaFilePath;
 					GameDataManager.GameDatas.prev_chara_file_name = m_CharaFilePath;
 				}
 				else{
 					// Characters get no placeholder; the slot is simply emptied. "NoneFile" marks
 					// a missing file that was reported, and "None" marks the unreported case.
-					CharacterImag.mainTexture = null;
-					CharacterImag.name = "NoneFile";
+					CharacterImage.mainTexture = null;
+					CharacterImage.name = "NoneFile";
 					NotImageErrorPush(m_CharaFilePath);
 					m_CharaFilePath = "";
 					GameDataManager.GameDatas.prev_chara_file_name = "";
 				}
 			} 
 			else {
-				CharacterImag.mainTexture = null;
-				CharacterImag.name = "None";
+				CharacterImage.mainTexture = null;
+				CharacterImage.name = "None";
 				m_CharaFilePath = "";
 				GameDataManager.GameDatas.prev_chara_file_name = "";
 			}
@@ -193,8 +193,8 @@ public class ImageLoad : MonoBehaviour
 			var param = new WWWForm();
 			GameData data = GameDataManager.GameDatas;
 			
-			var tapp = new GameObject ("user_route_update");
-			var apit = tapp.AddComponent <ServerRequest>();
+			var obj = new GameObject ("user_route_update");
+			var handle = obj.AddComponent <ServerRequest>();
 			
 			// In an extra scenario, the main story position comes from the save_ fields. The extra
 			// scenario's own position goes in the extra_ fields.
@@ -258,7 +258,7 @@ public class ImageLoad : MonoBehaviour
 			}
 
 			
-			apit.SetParam 
+			handle.SetParam 
 				(ServerRequest.eApi.route_update, param, true, true, false, false, 0);
 		}
 	}

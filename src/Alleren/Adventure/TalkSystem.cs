@@ -20,7 +20,7 @@ namespace Alleren.Adventure
         /// Update advances with m_eSeq++, so the order of these members is the order of the phases;
         /// OnTransEffectCenter steps past EXIT to a value that no case handles.
         /// </summary>
-        public enum Squence
+        public enum Sequence
         {
             INIT,
             DO,
@@ -113,7 +113,7 @@ namespace Alleren.Adventure
         /// </summary>
         public bool DEBUG_SKIP;
 
-        Squence m_eSeq;
+        Sequence m_eSeq;
 
         public string AdventureDataFileName = "story";
 
@@ -185,7 +185,7 @@ namespace Alleren.Adventure
 
         bool m_bSKip;
 
-        bool m_bBgChangeReverce;
+        bool m_bBgChangeReverse;
 
         /// <summary>
         /// スキップすると飛ばす時間（秒）
@@ -426,10 +426,10 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             // ポップアップ
             PopupControllerCom.Initialize(null);
 
-            m_eSeq = Squence.INIT;
+            m_eSeq = Sequence.INIT;
             TextControllerCom.Initialize(this);
             // Lets auto mode restart its delay every time a line finishes typing.
-            TextControllerCom.TextActionFnish += OnFinishTextAction;
+            TextControllerCom.TextActionFinish += OnFinishTextAction;
 
             ArrowMarkObj.SetActive(false);
             AutoMarkObj.SetActive(false);
@@ -467,18 +467,18 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             // Scans start-up JSON for the current route and keeps the id of its last chapter
             // (is_last == 1); a later match overwrites an earlier one.
             JSONObject route_list = GameDataManager.start_up_json["route"]["routes"];
-            foreach (JSONObject m in route_list.list)
+            foreach (JSONObject route in route_list.list)
             {
 
                 // route_id must parse as an integer, or Int32.Parse throws.
-                if ((int)(m["id"].n) == Int32.Parse(GameDataManager.GameDatas.route_id))
+                if ((int)(route["id"].n) == Int32.Parse(GameDataManager.GameDatas.route_id))
                 {
-                    foreach (JSONObject y in m["chapter"].list)
+                    foreach (JSONObject chapter in route["chapter"].list)
                     {
 
-                        if ((int)(y["is_last"].n) == 1)
+                        if ((int)(chapter["is_last"].n) == 1)
                         {
-                            m_FinalChapter = (int)(y["id"].n);
+                            m_FinalChapter = (int)(chapter["id"].n);
                         }
                     }
                 }
@@ -622,7 +622,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             switch (m_eSeq)
             {
                 // 初期化
-                case Squence.INIT:
+                case Sequence.INIT:
                     {
                         if (m_bInit == false)
                         {
@@ -697,14 +697,14 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                                 // and line breaks are removed. Each chunk then looks like
                                 // "<text:...>" and can be compared to the tag built below.
                                 // Example: "a\n<text:Hi" + ">" gives "a<text:Hi>".
-                                string[] n = t_scenarioText.Split('>');
-                                foreach (string a in n)
+                                string[] chunks = t_scenarioText.Split('>');
+                                foreach (string chunk in chunks)
                                 {
-                                    string i = a.Insert(a.Length, ">");
-                                    i = i.Replace("\n", string.Empty);
-                                    if (i.IndexOf("<text:") != -1)
+                                    string tag = chunk.Insert(chunk.Length, ">");
+                                    tag = tag.Replace("\n", string.Empty);
+                                    if (tag.IndexOf("<text:") != -1)
                                     {
-                                        TextTag.Add(i);
+                                        TextTag.Add(tag);
                                         GameDataManager.GameDatas.now_scenario_text_tag_cnt++;
                                     }
                                 }
@@ -813,7 +813,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                     break;
 
                 // 対話
-                case Squence.DO:
+                case Sequence.DO:
                     {
                         // Play goes on only while either kind of heart is above zero; otherwise a
                         // tap opens the shop popup.
@@ -948,7 +948,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                     break;
 
                 // 終了
-                case Squence.EXIT:
+                case Sequence.EXIT:
                     {
                         // Setting IsTouch to true here keeps the tap pending for whatever runs
                         // after the scene change.
@@ -976,8 +976,8 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
         {
             if (FadeTexChange == false)
             {
-                TweenAlpha q = FadeTweenObj.GetComponent<TweenAlpha>();
-                q.Play(false);
+                TweenAlpha tween = FadeTweenObj.GetComponent<TweenAlpha>();
+                tween.Play(false);
                 TouchScreenCtrlCom.IsTouch = true;
                 FadeTexChange = true;
             }
@@ -1373,7 +1373,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                             // INIT reloads from the saved chapter and action_index on the next
                             // frame.
                             m_sCurAction = 0;
-                            m_eSeq = Squence.INIT;
+                            m_eSeq = Sequence.INIT;
                             m_bInit = false;
                         }
                     }
@@ -1479,7 +1479,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
         {
             m_bBgChange = true;
             m_bBgLoadEnd = false;
-            m_bBgChangeReverce = false;
+            m_bBgChangeReverse = false;
 
             if (pingpong == true)
             {
@@ -1492,13 +1492,13 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
             if (fileName == string.Empty)
             {
-                OnLoadEndBackgournd(0, null); return;
+                OnLoadEndBackground(0, null); return;
             }
 
             // Each load makes its own loader object.
             GameObject obj = new GameObject("bg loader");
             ResourceLoader loader = obj.AddComponent<ResourceLoader>();
-            loader.TextureLoadEnd += OnLoadEndBackgournd;
+            loader.TextureLoadEnd += OnLoadEndBackground;
             loader.Load(ResourceLoader.eResourceType.texture, fileName);
         }
 
@@ -1517,7 +1517,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             TouchScreenCtrlCom.IsTouch = true;
         }
 
-        void OnLoadEndBackgournd(int seqId, Texture2D tex)
+        void OnLoadEndBackground(int seqId, Texture2D tex)
         {
             m_bBgLoadEnd = true;
         }
@@ -1535,7 +1535,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
         /// </summary>
         void OnTransEffectCenter()
         {
-            if (m_eSeq == Squence.EXIT)
+            if (m_eSeq == Sequence.EXIT)
             {
                 m_eSeq++;
                 // Collection extras go back Home. In-story extras return to the saved action_index
@@ -1563,7 +1563,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                         m_sCurAction = m_pGameData.action_index;
                         // playTalk takes the main story's saved images again.
                         One = false;
-                        m_eSeq = Squence.INIT;
+                        m_eSeq = Sequence.INIT;
                         m_bInit = false;
                     }
                 }
@@ -1603,7 +1603,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                         m_sCurAction = 0;
                         m_pGameData.action_index = 0;
                         GameDataManager.SaveData();
-                        m_eSeq = Squence.INIT;
+                        m_eSeq = Sequence.INIT;
                         m_bInit = false;
                     }
                     else
@@ -1634,7 +1634,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                             CharacterImag_C.mainTexture = null;
                             BackgourndTex.mainTexture = BackGroundTex;
 
-                            string n;
+                            string message;
                             if (m_pGameData.route_id == "1") //プロローグ終了時
                             {
                                 m_pGameData.chapter_index = 1;
@@ -1661,10 +1661,10 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                                 m_pGameData.next_chapter_flg = true;
 
 
-                                n = GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_nextchapter_descri"].str;
-                                n = Regex.Unescape(n);
+                                message = GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_nextchapter_descri"].str;
+                                message = Regex.Unescape(message);
                                 Hashtable param = new Hashtable();
-                                param.Add("message_text", n);
+                                param.Add("message_text", message);
                                 PopupController.CallPopup(PopupController.ePopup.MessagePopup, param, null);
                             }
 
@@ -1692,7 +1692,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
                             GameDataManager.SaveData();
                             UserRouteUpdate("Next Scenario Start");
                             m_sCurAction = 0;
-                            m_eSeq = Squence.INIT;
+                            m_eSeq = Sequence.INIT;
                             m_bInit = false;
                         }
                     }
@@ -1702,7 +1702,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
 
         void OnTransEffectEnd()
         {
-            if (m_eSeq == Squence.INIT)
+            if (m_eSeq == Sequence.INIT)
             {
                 m_eSeq++;
 
@@ -1784,7 +1784,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             JSONObject chapter_list = GameDataManager.start_up_json["route"]["routes"];
 
             GameObject t_requestObj = new GameObject("UserSelectRequest");
-            ServerRequest UseRoot = t_requestObj.AddComponent<ServerRequest>();
+            ServerRequest request = t_requestObj.AddComponent<ServerRequest>();
             WWWForm t_data = new WWWForm();
             t_data.AddField("choice_id", choiceId);
             t_data.AddField("choice_answer_id", t_sNum);
@@ -1801,7 +1801,7 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
             t_data.AddField("os", SystemInfo.operatingSystem);
             t_data.AddField("app_id", GameDataManager.GameDatas.app_number);
 
-            UseRoot.SetParam(ServerRequest.eApi.chapter_select, t_data, true, true, false, false, 0);
+            request.SetParam(ServerRequest.eApi.chapter_select, t_data, true, true, false, false, 0);
 
             // Affection is added after the choice request is built, so the server gets the value
             // from before the choice.

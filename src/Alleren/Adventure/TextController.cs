@@ -15,7 +15,7 @@ namespace Alleren.Adventure
 		/// <summary>
 		/// テキスト表示終了時に行いたい処理
 		/// </summary>
-		public Action TextActionFnish;
+		public Action TextActionFinish;
 
 		/// <summary>
 		/// 名前表示用
@@ -201,8 +201,7 @@ namespace Alleren.Adventure
 			{
 				//表示する文字列の取得
 
-                string m_changedCharacter = m_pCurText.Substring(0, textIndex);
-				int m_cahngeCharcterLength = m_changedCharacter.Length;
+                string changedCharacter = m_pCurText.Substring(0, textIndex);
 
 				string CharacterString = string.Empty;
 				string escapeString = string.Empty;
@@ -210,27 +209,27 @@ namespace Alleren.Adventure
 
 				// Characters inside [ ] are held back and written out whole once the closing
 				// bracket arrives, so a partly revealed tag never reaches the label.
-				for(int i = 0; i < m_cahngeCharcterLength; i++)
+				for(int i = 0; i < changedCharacter.Length; i++)
 				{
 					//タグが始まっていたら無視するフラグをTrue
-					if(m_changedCharacter[i] == '[' || m_changedCharacter[i] == '<')
+					if(changedCharacter[i] == '[' || changedCharacter[i] == '<')
 					{ 
 						isTagEscape = true;
 					}
 
 					if(isTagEscape == false)
 					{
-						CharacterString += m_changedCharacter[i];
+						CharacterString += changedCharacter[i];
 					}
 					else
 					{
-						if(m_changedCharacter[i] == ']')
+						if(changedCharacter[i] == ']')
 						{
 							isTagEscape = false;
 							CharacterString = CharacterString + escapeString + "]";
 							escapeString = string.Empty;
 						}
-						else if(m_changedCharacter[i] == '>')
+						else if(changedCharacter[i] == '>')
 						{
 							isTagEscape = false;
 
@@ -253,7 +252,7 @@ namespace Alleren.Adventure
 						}
 						else
 						{
-							escapeString += m_changedCharacter[i];
+							escapeString += changedCharacter[i];
 						}
 					}
 				}
@@ -278,9 +277,9 @@ namespace Alleren.Adventure
 			//文を表示し終わったら再生フラグをfalseにする
 			if(IsCompleteDisplayText)
 			{
-				if(TextActionFnish != null)
+				if(TextActionFinish != null)
 				{
-					TextActionFnish();
+					TextActionFinish();
 				}
 				m_bIsPlay = false;
 				// Expects a TalkSystem component on the same GameObject.
