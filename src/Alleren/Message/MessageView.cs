@@ -20,9 +20,9 @@ namespace Alleren.Message
 		{
 			INIT,
 			LOG_LOAD,
-			PERTNER_SAY,
+			PARTNER_SAY,
 			USER_SAY,
-			PERTNER_REPLY,
+			PARTNER_REPLY,
 			GET_BONUS,
 			SAVE_LOG,
 			END,
@@ -52,7 +52,7 @@ namespace Alleren.Message
 		SoundManager 								m_pSoundMng				= null;
 
 		Sequence									m_eSeq					= Sequence.INIT;
-		int											m_sPertnerId;
+		int											m_sPartnerId;
 		/// <summary>
 		/// -1 means no reply has been picked yet; USER_SAY waits until OnClickReply sets it.
 		/// </summary>
@@ -108,7 +108,7 @@ namespace Alleren.Message
 
 		public void Initialize(int partnerId, JSONObject messageData)
 		{
-			m_sPertnerId	= partnerId;
+			m_sPartnerId	= partnerId;
 			m_pMessageData	= messageData;
 			// Resetting to INIT rebuilds the message table on the next Update.
 			m_eSeq			= Sequence.INIT;
@@ -157,7 +157,7 @@ namespace Alleren.Message
 					// With no saved log the first message is id 1; otherwise it is the id after
 					// the last logged one, e.g. a log ending at 4 gives 5.
 					int nextId = 1;
-					string pIdStr = m_sPertnerId.ToString();
+					string pIdStr = m_sPartnerId.ToString();
 					if(m_pMessageLogList != null && !m_pMessageLogList.IsNull && m_pMessageLogList.keys.Contains(pIdStr))
 					{
 						var logData	= m_pMessageLogList[pIdStr];
@@ -242,7 +242,7 @@ namespace Alleren.Message
 
 
 				// パートナーの文章
-				case Sequence.PERTNER_SAY:
+				case Sequence.PARTNER_SAY:
 				{
 					// 取得したメッセージの生成
 					m_pMessageTimeStr = m_pTimeMng.GetRecoveryTimeStr();
@@ -269,7 +269,7 @@ namespace Alleren.Message
 				break;
 
 				// パートナーの返信
-				case Sequence.PERTNER_REPLY:
+				case Sequence.PARTNER_REPLY:
 				{
 					// 開封時間の取得
 					m_fTimer += Time.deltaTime;
@@ -356,7 +356,7 @@ namespace Alleren.Message
 					data.AddField("reply_time"	, m_pReplyTimeStr);
 					saveObj.Add(data);
 
-					string pIdStr = m_sPertnerId.ToString();
+					string pIdStr = m_sPartnerId.ToString();
 					if(m_pMessageLogList == null || m_pMessageLogList.IsNull)
 					{
 						m_pMessageLogList	= JSONObject.Create(JSONObject.Type.OBJECT);
@@ -446,7 +446,7 @@ namespace Alleren.Message
 									Texture2D noReadImg = null,
 									bool isRead = false)
 		{
-			GameObject content							= GameObject.Instantiate(template) as GameObject;
+			GameObject content							= GameObject.Instantiate(template);
 			content.transform.parent					= ScrollViewCom.transform;
 			content.transform.localScale				= Vector2.one;
 			content.transform.localPosition				= new Vector2(0f, m_fCurBalloonPosY);
@@ -540,7 +540,7 @@ namespace Alleren.Message
 		#region "初期処理"
 		public GameObject		Content;
 		public UITexture		BgTex;
-		public UILabel			MessateLbl;
+		public UILabel			MessageLbl;
 		public UILabel			TimeLbl;
 		public UITexture		ReadTex;
 
@@ -561,7 +561,7 @@ namespace Alleren.Message
 			Content			= content;
 			var tra			= content.transform;
 			BgTex			= tra.Find("Bg"			).GetComponent<UITexture>();
-			MessateLbl		= tra.Find("Message"	).GetComponent<UILabel>();
+			MessageLbl		= tra.Find("Message"	).GetComponent<UILabel>();
 			TimeLbl			= tra.Find("Time"		).GetComponent<UILabel>();
 			Transform tempTra = tra.Find("Read");
 			if(tempTra != null)
@@ -586,18 +586,18 @@ namespace Alleren.Message
 		{
 			// 区切りの変換
 			var tempMessage = message.Replace("<br>", "\n");
-			MessateLbl.text = tempMessage;
+			MessageLbl.text = tempMessage;
 
 			// 背景の大きさ合わせ
 			if(m_pReadImg == null)
 			{
-				BgTex.width		= (int)MessateLbl.printedSize.x + PARTNER_WIDTH_MARGIN;
-				BgTex.height	= (int)MessateLbl.printedSize.y + PARTNER_HEIGHT_MARGIN;
+				BgTex.width		= (int)MessageLbl.printedSize.x + PARTNER_WIDTH_MARGIN;
+				BgTex.height	= (int)MessageLbl.printedSize.y + PARTNER_HEIGHT_MARGIN;
 			}
 			else
 			{
-				BgTex.width		= (int)MessateLbl.printedSize.x + USER_WIDTH_MARGIN;
-				BgTex.height	= (int)MessateLbl.printedSize.y + USER_HEIGHT_MARGIN;
+				BgTex.width		= (int)MessageLbl.printedSize.x + USER_WIDTH_MARGIN;
+				BgTex.height	= (int)MessageLbl.printedSize.y + USER_HEIGHT_MARGIN;
 			}
 
 			// Minimum width 300, e.g. text 200 wide plus margin 55 gives 255, raised to 300.

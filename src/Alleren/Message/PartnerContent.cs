@@ -39,10 +39,10 @@ namespace Alleren.Message
 
 			// サムネのリソースロード
 			// ※「?」が入ったままロードできないらしいので切る！
-			int urlSpritPos = imgUrl.IndexOf("?");
-			if(urlSpritPos != -1)
+			int urlSplitPos = imgUrl.IndexOf("?");
+			if(urlSplitPos != -1)
 			{
-				imgUrl = imgUrl.Substring(0, urlSpritPos);
+				imgUrl = imgUrl.Substring(0, urlSplitPos);
 			}
 			// Each row creates its own loader GameObject.
 			var loaderObj = new GameObject("ThumbLoader");

@@ -37,7 +37,7 @@ namespace Alleren.Message
 			for(int i = 0; i < listCnt; i++)
 			{
 				partnerData					= messageData.list[i];
-				contents					= GameObject.Instantiate(TemplateContents) as GameObject;
+				contents					= GameObject.Instantiate(TemplateContents);
 				contents.transform.parent	= ScrollViewCom.transform;
 				contents.transform.localScale			= Vector2.one;
 				// Rows are 175 units apart going down from y 450.
