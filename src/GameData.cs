@@ -323,7 +323,7 @@ public class GameData
         route_id = "1"; // 依存ID
         action_index = 0;
         chapter_index = 1;
-        scenario_id = 1.ToString();
+        scenario_id = "1";
         prev_bg_file_name = prev_bgm_file_name;
         prev_chara_file_name = prev_chara_file_name;
         prev_chara_file_names = new string[3];
@@ -693,8 +693,8 @@ public class GameData
     /// <summary>
     /// 強制回復年ワ用に、後求めたハート数をサーバーに送信
     /// </summary>
-    /// <param name="hell_after">Hell after.</param>
-    private void RecoveryServerPush(int heart_before, int hell_after)
+    /// <param name="heart_after">Heart after.</param>
+    private void RecoveryServerPush(int heart_before, int heart_after)
     {
         GameData gd = GameDataManager.GameDatas;
         GameObject nt = new GameObject("recovery_finish");
@@ -706,7 +706,7 @@ public class GameData
         input_data_time.AddField("os", SystemInfo.operatingSystem);
 
         input_data_time.AddField("heart_before", heart_before);
-        input_data_time.AddField("heart_after", hell_after);
+        input_data_time.AddField("heart_after", heart_after);
         // APPのバージョンをサーバーに伝える
         input_data_time.AddField("version", Application.version);
         // Sent on a separate GameObject named "recovery_finish"; no callback is registered, so the

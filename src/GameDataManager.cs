@@ -13,7 +13,7 @@ public class GameDataManager
 	// 開発用
 	public bool IS_DEBUG = false;
 
-    public static float LanscapeRate = 1.78f;
+    public static float LandscapeRate = 1.78f;
     public static float PortraitScreenWidth = 750f;
     public static float LandscapeScreenWidth = 1334f;
 
@@ -36,15 +36,15 @@ public class GameDataManager
 		ar,
     }
 
-	public static int ShareRecoveryheart = 10;
-    public static int InviteRecoveryheart = 10;
+	public static int ShareRecoveryHeart = 10;
+    public static int InviteRecoveryHeart = 10;
 	public static int ShareAgainEffectiveTime = 10;
 	public static int MaxHeart;
 	public static int DefaultBonusHeart;
-	public static int Defaultheart;
-	public static int TapConsumeheart;
+	public static int DefaultHeart;
+	public static int TapConsumeHeart;
     public static int TapMaxNum = 3;
-    public static int Getheart = 1;
+    public static int GetHeart = 1;
     public static int heartMax = 3;
     private static int ExScenarioLife = 20;
 
@@ -109,7 +109,7 @@ public class GameDataManager
         return (Locale)Enum.Parse(typeof(Locale), localeText);
     }
 
-    public static bool FinichVersionCheck
+    public static bool FinishVersionCheck
     {
         get { return s_bCheckVersion && s_sVersionCheckNum == 0; }
     }
@@ -155,25 +155,25 @@ public class GameDataManager
 		if(app["heart_max"] != null) {
 			MaxHeart = (int)app ["heart_max"].n;
 		} else {
-			MaxHeart = (int)300;
+			MaxHeart = 300;
 		}
 
 		if(app["extra_heart_default"] != null) {
 			DefaultBonusHeart = (int)app ["extra_heart_default"].n;
 		} else {
-			DefaultBonusHeart = (int)6000;
+			DefaultBonusHeart = 6000;
 		}
 
 		if(app["heart_default"] != null) {
-			Defaultheart = (int)app ["heart_default"].n;
+			DefaultHeart = (int)app ["heart_default"].n;
 		} else {
-			Defaultheart = (int)300;
+			DefaultHeart = 300;
 		}
 
 		if(app["heart_consume_per_tap"] != null) {
-			TapConsumeheart = (int)app ["heart_consume_per_tap"].n;
+			TapConsumeHeart = (int)app ["heart_consume_per_tap"].n;
 		} else {
-			TapConsumeheart = (int)10;
+			TapConsumeHeart = 10;
 		}
 
 		IOSFlag = false;
@@ -197,9 +197,9 @@ public class GameDataManager
 		// granted once. Otherwise the server's user heart counts replace the local ones.
 		if ( pGameData.tap_stamina == -1)
         {
-			pGameData.tap_stamina = Defaultheart;
+			pGameData.tap_stamina = DefaultHeart;
 			pGameData.extra_tap_stamina = DefaultBonusHeart;
-			Debug.Log("初回起動時のハート付与 : " + Defaultheart);
+			Debug.Log("初回起動時のハート付与 : " + DefaultHeart);
 			s_bCheckVersion = true;
 			s_sVersionCheckNum = 0;
         }else if (!firstLoad) {
@@ -240,7 +240,7 @@ public class GameDataManager
 				MonoBehaviour pCheckCom = pObj.AddComponent<ResourceLoader>();
 				// The old lists come from the start-up data held before this call. Each coroutine
 				// raises s_sVersionCheckNum by one before it starts and lowers it by one when done,
-				// so FinichVersionCheck stays false until every check has finished.
+				// so FinishVersionCheck stays false until every check has finished.
 				pCheckCom.StartCoroutine(route_version_check_and_delete_dir(pOldJson["route"]["routes"], json["route"]["routes"], pObj));
                 
                 if (start_up_json["route"]["additional_resources"]["routes"] != null)
@@ -614,11 +614,11 @@ public class GameDataManager
 		if (start_up_json["user"] && (bool)start_up_json["user"]["route"]) {
 			foreach(JSONObject route in start_up_json["user"]["route"].list){
 				if(route["route_id"].str == route_id){
-					string pCaptpterId = route["chapter_id"].str;
+					string pChapterId = route["chapter_id"].str;
 					// A missing chapter or chapter "0" is treated as chapter 1, and the JSON is
 					// corrected to match.
-					if( (pCaptpterId != null) && (pCaptpterId != "0")) {
-						pGameData.chapter_index = Int32.Parse(pCaptpterId);
+					if( (pChapterId != null) && (pChapterId != "0")) {
+						pGameData.chapter_index = Int32.Parse(pChapterId);
 					} else {
 						route["chapter_id"].str = "1";
 						pGameData.chapter_index = 1;
@@ -741,19 +741,19 @@ public class GameDataManager
 			}
 		}
 
-		// Route "1" never uses regular hearts. On other routes each tap takes TapConsumeheart. For
+		// Route "1" never uses regular hearts. On other routes each tap takes TapConsumeHeart. For
 		// example, 300 hearts at 10 per tap lasts 30 taps.
 		if (pGameData.route_id != "1" && pGameData.tap_stamina > 0){
-			pGameData.tap_stamina += -TapConsumeheart;
-			pGameData.consumption_heart += TapConsumeheart;
+			pGameData.tap_stamina += -TapConsumeHeart;
+			pGameData.consumption_heart += TapConsumeHeart;
 			SaveData ();
 		}
 		// Once regular hearts are gone, each tap takes from the bonus hearts instead, and neither
 		// count goes below 0.
 		else if (pGameData.tap_stamina <= 0) {
 			pGameData.tap_stamina = 0;
-			pGameData.extra_tap_stamina += -TapConsumeheart;
-			pGameData.consumption_heart += TapConsumeheart;
+			pGameData.extra_tap_stamina += -TapConsumeHeart;
+			pGameData.consumption_heart += TapConsumeHeart;
 			SaveData ();
 		}
 
@@ -873,8 +873,8 @@ public class GameDataManager
 			break;
 		} 	// switch
 		SaveData();
-		if(ChangeScreenOrientaion != null) {
-			ChangeScreenOrientaion();
+		if(ChangeScreenOrientation != null) {
+			ChangeScreenOrientation();
 		}
 	} 	// SetScreenOrientation
 
@@ -889,5 +889,5 @@ public class GameDataManager
 
     private static GameDataManager s_pInstance = new GameDataManager();
 
-	public static System.Action ChangeScreenOrientaion;
+	public static System.Action ChangeScreenOrientation;
 }

@@ -65,7 +65,7 @@ public class GameManager : MonoBehaviour
     /// This is set only by the start-up API callback. FIRST_API_DO waits on both it and the version
     /// check, so the start-up JSON is in place before resources load.
     /// </summary>
-    private bool API_Chaeck;
+    private bool API_Check;
     private static bool s_bInitialize;
     private bool m_Onec;
     private bool m_Once;
@@ -252,7 +252,7 @@ public class GameManager : MonoBehaviour
                             //ローカルデータを削除
                             PlayerPrefs.DeleteAll();
                             Debug.Log ("初回起動");
-                            PlayerPrefs.SetString ("game_data", string.Empty);
+                            PlayerPrefs.SetString (NoahSystemManager.GAME_DATA, string.Empty);
                             PlayerPrefs.SetString ("user_id", string.Empty);
                             pForm.AddField ("uid", string.Empty);
                             pForm.AddField ("language", GameDataManager.GameDatas.select_lang);
@@ -294,7 +294,7 @@ public class GameManager : MonoBehaviour
                         // Both flags must be true. The version check can finish before the API
                         // callback has stored start_up_json, which LOAD_COMMON_RESOURCE reads
                         // right away.
-                        if (GameDataManager.FinichVersionCheck && API_Chaeck)
+                        if (GameDataManager.FinishVersionCheck && API_Check)
                         {
                             m_eCurSeq = eSequence.LOAD_COMMON_RESOURCE;
                         }
@@ -419,8 +419,8 @@ public class GameManager : MonoBehaviour
                                     break;
 
                                 default:
-                                    string defa = "The game data is damaged.\nI am very sorry, please contact us once for recovery,\n please uninstall and reinstall.";
-                                    args.Add ("message_text", defa);
+                                    string english = "The game data is damaged.\nI am very sorry, please contact us once for recovery,\n please uninstall and reinstall.";
+                                    args.Add ("message_text", english);
                                     PopupController.CallPopup (PopupController.ePopup.GameDataClashPopup, args);
                                     break;
                             }
@@ -504,7 +504,7 @@ public class GameManager : MonoBehaviour
     void OnCallbackFirstApi(ServerRequest.eApi apiType, JSONObject json)
     {
         // A null reply means communication failed. The message is localized by device language
-        // because no server text exists yet. API_Chaeck is never set, so FIRST_API_DO stays
+        // because no server text exists yet. API_Check is never set, so FIRST_API_DO stays
         // waiting.
         if (json == null)
         {
@@ -562,21 +562,21 @@ public class GameManager : MonoBehaviour
         ResourceLoader.SetResourcePath(Application.persistentDataPath, http);
         
         //ローカル保存フォルダの作成
-        string ResouceOblective = Application.persistentDataPath;
+        string pLocalRoot = Application.persistentDataPath;
         // Only the texture root is checked. CreateDirectory also creates missing parents, so these
         // three calls build the whole tree under persistentDataPath.
-        if (!System.IO.Directory.Exists(ResouceOblective + "/resource/texture"))
+        if (!System.IO.Directory.Exists(pLocalRoot + "/resource/texture"))
         {
             Debug.Log("テクスチャ格納フォルダ無いから作るよ");
-            System.IO.Directory.CreateDirectory(ResouceOblective + "/resource/texture/adventure/background");
-            System.IO.Directory.CreateDirectory(ResouceOblective + "/resource/texture/adventure/character");
-            System.IO.Directory.CreateDirectory(ResouceOblective + "/resource/texture/album");
+            System.IO.Directory.CreateDirectory(pLocalRoot + "/resource/texture/adventure/background");
+            System.IO.Directory.CreateDirectory(pLocalRoot + "/resource/texture/adventure/character");
+            System.IO.Directory.CreateDirectory(pLocalRoot + "/resource/texture/album");
         }
         
         Debug.Log("FIRST_API_CALLBACK");
         // This is set last, so FIRST_API_DO moves on only after the resource path and folders
         // exist.
-        API_Chaeck = true;
+        API_Check = true;
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ public class RotateBgScaler : MonoBehaviour
 				// 現在のスケールを保存
 				m_vCurScale = transform.localScale;
 				// 横向き用スケール初期化
-				m_vLandscapeScale = m_vCurScale * GameDataManager.LanscapeRate;
+				m_vLandscapeScale = m_vCurScale * GameDataManager.LandscapeRate;
 				// Type.Tiled制御のために必要
 				if ( UITextureTypeUpdate ) { m_pTex = GetComponent< UITexture >(); }
 		}
@@ -27,12 +27,12 @@ public class RotateBgScaler : MonoBehaviour
 
 		void OnEnable()
 		{
-				GameDataManager.ChangeScreenOrientaion += OnChangeScreenOrientation;
+				GameDataManager.ChangeScreenOrientation += OnChangeScreenOrientation;
 		}
 
 		void OnDisable()
 		{
-				GameDataManager.ChangeScreenOrientaion -= OnChangeScreenOrientation;
+				GameDataManager.ChangeScreenOrientation -= OnChangeScreenOrientation;
 		}
 
 		public void SetLandscapeScale( float scaleRate )

@@ -62,14 +62,14 @@ public class BootTests : GameTest
 		Launch();
 		string raised = GameDataManager.start_up_json.ToString().Replace("\"route_build_version\":1", "\"route_build_version\":2");
 		GameDataManager.SetStartUpJson(new JSONObject(raised.Replace("bg_street.jpg?ver=1", "bg_street.jpg?ver=2")));
-		Until(() => GameDataManager.FinichVersionCheck);
+		Until(() => GameDataManager.FinishVersionCheck);
 		Assert.Equal(new[] { "2", "3", "4" }, Data.route_version_up_list.OrderBy(r => r));
 
 		// A folder of the old layout without the current one beside it is removed.
 		Assert.False(Directory.Exists(Application.persistentDataPath + "/routes/"));
 		Directory.CreateDirectory(Application.persistentDataPath + "/route/");
 		GameDataManager.SetStartUpJson(new JSONObject(raised.Replace("\"route_build_version\":2", "\"route_build_version\":3")));
-		Until(() => GameDataManager.FinichVersionCheck);
+		Until(() => GameDataManager.FinishVersionCheck);
 		Assert.False(Directory.Exists(Application.persistentDataPath + "/route/"));
 	}
 

@@ -319,13 +319,13 @@ tap cnt : {7}", m_pGameData.route_id, m_pGameData.chapter_index, m_sCurAction, m
         void OnEnable()
         {
             CommonResourceManager.Instance.ChangeLanguage += OnChangeLanguage;
-            GameDataManager.ChangeScreenOrientaion += OnChangeScreenOrientation;
+            GameDataManager.ChangeScreenOrientation += OnChangeScreenOrientation;
         }
 
         void OnDisable()
         {
             CommonResourceManager.Instance.ChangeLanguage -= OnChangeLanguage;
-            GameDataManager.ChangeScreenOrientaion -= OnChangeScreenOrientation;
+            GameDataManager.ChangeScreenOrientation -= OnChangeScreenOrientation;
         }
 
         void OnChangeMode()
