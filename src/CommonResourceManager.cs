@@ -75,7 +75,7 @@ public class CommonResourceManager
 	private JSONObject m_pAudioJsonDatas;		// 音源jsonデータ
 	private JSONObject m_pNewsJsonDatas;		// ニュースjsonデータ
 
-	private BootPopup BootPopupcom;				// 起動ポップアップ
+	private BootPopup BootPopupCom;				// 起動ポップアップ
 
 	private string[] AlbumPath;					// アルバム画像パス
 	private string[] AlbumMozaPath;				// アルバムモザイクパス
@@ -138,7 +138,7 @@ public class CommonResourceManager
         // The lookup assumes the boot popup exists at this exact hierarchy path. It comes before the
         // album loads, whose coroutines call SetProgress on this reference when they finish, at
         // once when there is nothing to load.
-        BootPopupcom = GameObject.Find("UI Root/PopupBase/BootPopup").GetComponent<BootPopup>();
+        BootPopupCom = GameObject.Find("UI Root/PopupBase/BootPopup").GetComponent<BootPopup>();
         // The album load starts here and the extra-album load follows it (or starts here when there
         // are no albums): they share m_sLoadCount, m_sLoadProcessCnt and m_sLoadProcessNum.
         if (GameDataManager.start_up_json["app"]["albums"] != null)
@@ -228,28 +228,28 @@ public class CommonResourceManager
 
         // Sums the entry counts of every character group so the path arrays can be sized before
         // filling. For example, groups of 3 and 2 give 5 slots.
-        int MojiretsuLength = 0;
-        foreach (JSONObject pChangeCharacter in m_pAlbumJsonDatas.list)
+        int albumCount = 0;
+        foreach (JSONObject pCharacter in m_pAlbumJsonDatas.list)
         {
-            MojiretsuLength += pChangeCharacter.Count;
+            albumCount += pCharacter.Count;
         }
 
-        AlbumPath = new string[MojiretsuLength];
-        AlbumMozaPath = new string[MojiretsuLength];
+        AlbumPath = new string[albumCount];
+        AlbumMozaPath = new string[albumCount];
         int i = 0;
-        foreach (JSONObject pChangeCharacter in m_pAlbumJsonDatas.list)
+        foreach (JSONObject pCharacter in m_pAlbumJsonDatas.list)
         {
-            foreach (JSONObject pChange in pChangeCharacter.list)
+            foreach (JSONObject pAlbum in pCharacter.list)
             {
                 // Each entry must have "mosaic" and "resource" strings. Index i is shared, so
                 // AlbumPath[i] and AlbumMozaPath[i] belong to the same entry.
-                AlbumMozaPath[i] = pChange["mosaic"].str;
-                AlbumPath[i] = pChange["resource"].str;
+                AlbumMozaPath[i] = pAlbum["mosaic"].str;
+                AlbumPath[i] = pAlbum["resource"].str;
                 i++;
             }
         }
 
-        m_sAlbumLoadNum = MojiretsuLength;
+        m_sAlbumLoadNum = albumCount;
         // Totals regular and extra counts. If the extra load runs later, it recomputes this value
         // and resets m_fLoadNum.
         m_fAllResNum = m_sAlbumLoadNum + m_sExAlbumLoadNum;
@@ -257,8 +257,8 @@ public class CommonResourceManager
 
 		// Images and mosaics are loaded in two phases of equal length. Each phase reuses the same
 		// counters.
-		m_sAlbumImageLoadNum	= MojiretsuLength; // アルバム画像数
-		m_sAlbumMosaicLoadNum	= MojiretsuLength; // モザイク画像数
+		m_sAlbumImageLoadNum	= albumCount; // アルバム画像数
+		m_sAlbumMosaicLoadNum	= albumCount; // モザイク画像数
 
 		GameObject pLoadObj = new GameObject("AlbumResourceLoadObj");
 
@@ -277,31 +277,31 @@ public class CommonResourceManager
 
 		m_pExAlbumJsonDatas = GameDataManager.start_up_json["app"]["extra_albums"];
 
-        int MojiretsuLength = 0;
-        foreach (JSONObject pChangeCharacter in m_pExAlbumJsonDatas.list)
+        int albumCount = 0;
+        foreach (JSONObject pCharacter in m_pExAlbumJsonDatas.list)
         {
-            MojiretsuLength += pChangeCharacter.Count;
+            albumCount += pCharacter.Count;
         }
 
-        ExAlbumPath = new string[MojiretsuLength];
-        ExAlbumMozaPath = new string[MojiretsuLength];
+        ExAlbumPath = new string[albumCount];
+        ExAlbumMozaPath = new string[albumCount];
         int i = 0;
-        foreach (JSONObject pChangeCharacter in m_pExAlbumJsonDatas.list)
+        foreach (JSONObject pCharacter in m_pExAlbumJsonDatas.list)
         {
-            foreach (JSONObject pChange in pChangeCharacter.list)
+            foreach (JSONObject pAlbum in pCharacter.list)
             {
-                ExAlbumMozaPath[i] = pChange["mosaic"].str;
-                ExAlbumPath[i] = pChange["resource"].str;
+                ExAlbumMozaPath[i] = pAlbum["mosaic"].str;
+                ExAlbumPath[i] = pAlbum["resource"].str;
                 i++;
             }
         }
 
-        m_sExAlbumLoadNum = MojiretsuLength;
+        m_sExAlbumLoadNum = albumCount;
         m_fAllResNum = m_sAlbumLoadNum + m_sExAlbumLoadNum;
         m_fLoadNum = 0f;
 
-		m_sExAlbumImageLoadNum  = MojiretsuLength; // アルバム画像数
-		m_sExAlbumMosaicLoadNum = MojiretsuLength; // モザイク画像数
+		m_sExAlbumImageLoadNum  = albumCount; // アルバム画像数
+		m_sExAlbumMosaicLoadNum = albumCount; // モザイク画像数
 
 		GameObject pLoadObj = new GameObject("ExAlbumResourceLoadObj");
 
@@ -347,8 +347,8 @@ public class CommonResourceManager
 					++m_sLoadProcessCnt;
 					GameObject pObj = new GameObject("AlbumImageLoader");
 					pObj.transform.SetParent(parent.transform);
-					ResourceLoader pCom = pObj.AddComponent(typeof(ResourceLoader)) as ResourceLoader;
-					pCom.TextureLoadEnd += new System.Action<int, Texture2D>(OnAlbumImageLoadEnd);
+					ResourceLoader pCom = pObj.AddComponent<ResourceLoader>();
+					pCom.TextureLoadEnd += OnAlbumImageLoadEnd;
 
                     pPath = AlbumPath[m_sLoadProcessNum];
 					// パス加工
@@ -388,7 +388,7 @@ public class CommonResourceManager
 
 		Debug.Log("album resource load end...\nresource = " + m_sAlbumImageLoadNum);
         // Resets the popup bar before the mosaic phase starts.
-        BootPopupcom.SetProgress(0);
+        BootPopupCom.SetProgress(0);
         GameObject pLoadObj2 = new GameObject("AlbumMosaicLoadObj");
 
         MonoBehaviour pLoadCom2 = pLoadObj2.AddComponent<ResourceLoader>();
@@ -434,10 +434,10 @@ public class CommonResourceManager
 					++m_sLoadProcessCnt;
 					GameObject pObj = new GameObject("AlbumMosaicLoader");
 					pObj.transform.SetParent(parent.transform);
-					ResourceLoader pCom = pObj.AddComponent(typeof(ResourceLoader)) as ResourceLoader;
+					ResourceLoader pCom = pObj.AddComponent<ResourceLoader>();
 					// This subscribes the Ex callback. It updates the same shared counters as an
 					// album callback would.
-					pCom.TextureLoadEnd += new System.Action<int, Texture2D>(OnExAlbumMosaicLoadEnd);
+					pCom.TextureLoadEnd += OnExAlbumMosaicLoadEnd;
 
                     pPath = AlbumMozaPath[m_sLoadProcessNum];
 					// パス加工
@@ -474,7 +474,7 @@ public class CommonResourceManager
 		}
 
 		Debug.Log("album resource load end...\nmosaic = " + m_sAlbumMosaicLoadNum);
-        BootPopupcom.SetProgress(1);
+        BootPopupCom.SetProgress(1);
 
         // Subscribers are optional. NewsLoadEnd and LoadEnd are raised here only when no extra
         // albums follow; otherwise the end of the extra albums raises them.
@@ -525,8 +525,8 @@ public class CommonResourceManager
 					++m_sLoadProcessCnt;
 					GameObject pObj = new GameObject("ExAlbumImageLoader");
 					pObj.transform.SetParent(parent.transform);
-					ResourceLoader pCom = pObj.AddComponent(typeof(ResourceLoader)) as ResourceLoader;
-					pCom.TextureLoadEnd += new System.Action<int, Texture2D>(OnExAlbumImageLoadEnd);
+					ResourceLoader pCom = pObj.AddComponent<ResourceLoader>();
+					pCom.TextureLoadEnd += OnExAlbumImageLoadEnd;
 
                     pPath = ExAlbumPath[m_sLoadProcessNum];
 					// パス加工
@@ -563,7 +563,7 @@ public class CommonResourceManager
 		}
 
 		Debug.Log("Exalbum resource load end...\nresource = " + m_sExAlbumImageLoadNum);
-        BootPopupcom.SetProgress(0);
+        BootPopupCom.SetProgress(0);
         GameObject pExLoadObj2 = new GameObject("ExAlbumMosaicLoadObj");
 
         MonoBehaviour pExLoadCom2 = pExLoadObj2.AddComponent<ResourceLoader>();
@@ -605,8 +605,8 @@ public class CommonResourceManager
 					++m_sLoadProcessCnt;
 					GameObject pObj = new GameObject("ExAlbumMosaicLoader");
 					pObj.transform.SetParent(parent.transform);
-					ResourceLoader pCom = pObj.AddComponent(typeof(ResourceLoader)) as ResourceLoader;
-					pCom.TextureLoadEnd += new System.Action<int, Texture2D>(OnExAlbumMosaicLoadEnd);
+					ResourceLoader pCom = pObj.AddComponent<ResourceLoader>();
+					pCom.TextureLoadEnd += OnExAlbumMosaicLoadEnd;
 
                     pPath = ExAlbumMozaPath[m_sLoadProcessNum];
 					// パス加工
@@ -643,7 +643,7 @@ public class CommonResourceManager
 		}
 
 		Debug.Log("album resource load end...\nExmosaic = " + m_sExAlbumMosaicLoadNum);
-        BootPopupcom.SetProgress(1);
+        BootPopupCom.SetProgress(1);
 
         // This must be set before the callbacks so that handlers see IsLoading as false.
         s_bLoadEnd = true;
