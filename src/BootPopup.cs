@@ -29,8 +29,8 @@ public class BootPopup : MonoBehaviour
     
 
 	UIWidget m_pWidget;									//自身のウィジェット
-    float NowParcent;                                   //現在の読み込み割合
-    int NowParcentInt;                                 //現在の割合(int型)
+    float NowPercent;                                   //現在の読み込み割合
+    int NowPercentInt;                                 //現在の割合(int型)
 	GuideType m_eGuideType;								//現在のステップ
 
 	public float FadeoutRate = 1f;						//フェードアウトレート
@@ -126,8 +126,8 @@ public class BootPopup : MonoBehaviour
 		}
 
         //ボーダーライン超えた場合データを100表示に
-        NowParcent = ProgressBarTex.fillAmount * 100;
-	    NowParcentInt = (int)NowParcent;
+        NowPercent = ProgressBarTex.fillAmount * 100;
+	    NowPercentInt = (int)NowPercent;
         // Guards against a non-number label by showing 100 instead.
         if (ProgressParLbl.text == "NaN")
         {
@@ -135,7 +135,7 @@ public class BootPopup : MonoBehaviour
         }
         else
         {
-            ProgressParLbl.text = NowParcentInt.ToString();
+            ProgressParLbl.text = NowPercentInt.ToString();
         }
         
     }

@@ -19,7 +19,7 @@ public class ResourceLoader : MonoBehaviour
 
 	private static string s_pLocalRootPath = string.Empty;
 	private static string s_pServerRootPath = string.Empty;
-	private static string s_pSercerPath = string.Empty;
+	private static string s_pServerPath = string.Empty;
 	private bool m_bGroupDownload;
 	private bool m_bIsLoad;
 
@@ -100,13 +100,13 @@ public class ResourceLoader : MonoBehaviour
 		// サーバー設定
 		if( NoahSystemManager.CurrentServer == NoahSystemManager.eServer.DEV_SERVER )
 		{
-			s_pSercerPath = "http://test-cdn.app.example/"; //検証サーバーurl
-			Debug.Log( "server url = " + s_pSercerPath );
+			s_pServerPath = "http://test-cdn.app.example/"; //検証サーバーurl
+			Debug.Log( "server url = " + s_pServerPath );
 		}
 		else if( NoahSystemManager.CurrentServer == NoahSystemManager.eServer.RELEASE_SERVER )
 		{
-			s_pSercerPath = "http://cdn.app.example/"; //リリースサーバーurl
-			Debug.Log( "server url = " + s_pSercerPath );
+			s_pServerPath = "http://cdn.app.example/"; //リリースサーバーurl
+			Debug.Log( "server url = " + s_pServerPath );
 		}
 
 		filePath = filePath.Replace("\\", string.Empty);
@@ -117,10 +117,9 @@ public class ResourceLoader : MonoBehaviour
 		int LastInd = filePath.LastIndexOf('/');
 		string filePathName = filePath.Substring(LastInd); 			
 
-		string filePathRe = filePath.Remove(0, 0); 			//パスを変更する
-		int ind = filePathRe.IndexOf('/');							//操作中のパス単語を探索
+		int ind = filePath.IndexOf('/');							//操作中のパス単語を探索
 
-		string DLcontent = filePathRe.Substring(0, ind);  //パスの探索結果を繋げる　例、protrait
+		string DLcontent = filePath.Substring(0, ind);  //パスの探索結果を繋げる　例、protrait
 
 		string CheckPath=null;
 		switch (DLcontent )
@@ -140,7 +139,7 @@ public class ResourceLoader : MonoBehaviour
 		
 		if (System.IO.File.Exists( CheckPath ))
 		{
-			s_pSercerPath += filePath;
+			s_pServerPath += filePath;
 			m_pBootPopup.Initialize( BootPopup.GuideType.Loading );
 			m_pBootPopup.SetProgress( AdditionalResourceLoader.Instance.Progress );
 			switch ( m_eResourceType )
@@ -157,7 +156,7 @@ public class ResourceLoader : MonoBehaviour
 						break;
 
 				case eResourceType.audio:
-						using ( WWW www = new WWW ( s_pSercerPath ) )
+						using ( WWW www = new WWW ( s_pServerPath ) )
 						{
 								yield return www;
 								AudioClip pClip = null;
@@ -170,7 +169,7 @@ public class ResourceLoader : MonoBehaviour
 						}
 						break;
 				case eResourceType.bytes:
-						byte[] pByteData = File.ReadAllBytes( s_pSercerPath );
+						byte[] pByteData = File.ReadAllBytes( s_pServerPath );
 						if ( BytesLoadEnd != null ) { BytesLoadEnd( seqIndex, pByteData ); }
 						break;
 			}
@@ -196,9 +195,9 @@ public class ResourceLoader : MonoBehaviour
 								
 								// ダウンロードしたら保存する
 								byte[] pBin = null;
-								int num = pPath.LastIndexOf ("/");
-								int leng = pPath.Length - num;
-								string newPathEnd=pPath.Substring(num, leng);
+								int slashIndex = pPath.LastIndexOf ("/");
+								int leng = pPath.Length - slashIndex;
+								string newPathEnd=pPath.Substring(slashIndex, leng);
 								if( pPath.IndexOf(".jpg") != -1 )
 								{
 									pBin = www.texture.EncodeToJPG();
