@@ -60,53 +60,53 @@ public class ChapterPopup : LorvitiaBasePopup
             m_GameData = GameDataManager.GameDatas;
             m_Count = 1;
 
-            JSONObject Route = ChapterJson["route"]["routes"];
+            JSONObject Routes = ChapterJson["route"]["routes"];
 
-            foreach (JSONObject Box in Route.list)
+            foreach (JSONObject route in Routes.list)
             {
-                JSONObject Box2 = Box["chapter"];
+                JSONObject chapters = route["chapter"];
 
                 // Only the route whose position equals route_id fills the chapter names; if none
                 // matches, count stays zero and no buttons are made.
                 if (m_GameData.route_id == m_Count.ToString())
                 {
-                    m_ChapterCount = Box2.Count;
-                    int C = 0;
+                    m_ChapterCount = chapters.Count;
+                    int index = 0;
                     m_ChapterName = new string[m_ChapterCount];
 
-                    foreach (JSONObject Box3 in Box2.list)
+                    foreach (JSONObject chapter in chapters.list)
                     {
-                        m_ChapterName[C] = Box3["name"].str;
-                        C++;
+                        m_ChapterName[index] = chapter["name"].str;
+                        index++;
                     }
                 }
                 m_Count++;
             }
 
             {
-                JSONObject User = ChapterJson["user"]["route"];
-                foreach (JSONObject Box in User.list)
+                JSONObject UserRoutes = ChapterJson["user"]["route"];
+                foreach (JSONObject route in UserRoutes.list)
                 {
-                    if (Box["id"].n.ToString() == m_GameData.route_id)
+                    if (route["id"].n.ToString() == m_GameData.route_id)
                     {
-                        if (Box["chapters"] != null)
+                        if (route["chapters"] != null)
                         {
-                            JSONObject Box2 = Box["chapters"];
+                            JSONObject chapters = route["chapters"];
 
-                            foreach (JSONObject Box3 in Box2.list)
+                            foreach (JSONObject chapter in chapters.list)
                             {
                                 // A chapter counts as open when its line is not 1 or it is
                                 // finished; e.g. three entries with line 1 and only the first
                                 // finished give one open chapter.
-                                if ((int)Box3["line"].n != 1 || (int)Box3["is_finished"].n == 1)
+                                if ((int)chapter["line"].n != 1 || (int)chapter["is_finished"].n == 1)
                                 {
                                     m_OpenChapter++;
                                 }
-                                if ((int)Box3["is_finished"].n == 1)
+                                if ((int)chapter["is_finished"].n == 1)
                                 {
                                     // The last finished chapter in list order wins, so the one
                                     // after it is unlocked below.
-                                    m_NextChapter = (int)Box3["id"].n;
+                                    m_NextChapter = (int)chapter["id"].n;
                                 }
                             }
                         }
@@ -306,16 +306,16 @@ public class ChapterPopup : LorvitiaBasePopup
         }
         if (!File.Exists(scenarioZipPath))
         {
-            var route = GameDataManager.start_up_json["route"]["routes"];
+            var routes = GameDataManager.start_up_json["route"]["routes"];
 
-            foreach (JSONObject box in route.list)
+            foreach (JSONObject route in routes.list)
             {
 
-                var chapter = box["chapter"];
+                var chapters = route["chapter"];
 
-                foreach (JSONObject box2 in chapter.list)
+                foreach (JSONObject chapter in chapters.list)
                 {
-                    var scenarios = box2["scenarios"];
+                    var scenarios = chapter["scenarios"];
                     string count = scenarios.str;
                     var start = count.LastIndexOf(',');
                     // The last entry of "scenarios": "[1,2]" gives "2" and "[1]" gives "1".

@@ -197,18 +197,18 @@ public class CollectionPopup : LorvitiaBasePopup
                     // counters record how many completions to wait for.
                     DLAlbumCnt++;
                     GameObject obj = new GameObject("AlbumImageLoader");
-                    ResourceLoader DLtex = obj.AddComponent<ResourceLoader>();
-                    DLtex.TextureLoadEnd += OnAlbumImageLoadEnd;
-                    DLtex.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["resource"].str);
+                    ResourceLoader loader = obj.AddComponent<ResourceLoader>();
+                    loader.TextureLoadEnd += OnAlbumImageLoadEnd;
+                    loader.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["resource"].str);
                 }
                 if (!File.Exists(FilePath + mozaPath))
                 {
                     DL_Flg = true;
                     DLMozaCnt++;
                     GameObject obj = new GameObject("AlbumImageLoader");
-                    ResourceLoader DLtex = obj.AddComponent<ResourceLoader>();
-                    DLtex.TextureLoadEnd += OnMozaImageLoadEnd;
-                    DLtex.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["mosaic"].str);
+                    ResourceLoader loader = obj.AddComponent<ResourceLoader>();
+                    loader.TextureLoadEnd += OnMozaImageLoadEnd;
+                    loader.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["mosaic"].str);
 
                 }
             }
@@ -231,18 +231,18 @@ public class CollectionPopup : LorvitiaBasePopup
                     DL_Flg = true;
                     DLAlbumCnt++;
                     GameObject obj = new GameObject("AlbumImageLoader");
-                    ResourceLoader DLtex = obj.AddComponent<ResourceLoader>();
-                    DLtex.TextureLoadEnd += OnAlbumImageLoadEnd;
-                    DLtex.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["resource"].str);
+                    ResourceLoader loader = obj.AddComponent<ResourceLoader>();
+                    loader.TextureLoadEnd += OnAlbumImageLoadEnd;
+                    loader.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["resource"].str);
                 }
                 if (!File.Exists(FilePath + mozaPath))
                 {
                     DL_Flg = true;
                     DLMozaCnt++;
                     GameObject obj = new GameObject("AlbumImageLoader");
-                    ResourceLoader DLtex = obj.AddComponent<ResourceLoader>();
-                    DLtex.TextureLoadEnd += OnMozaImageLoadEnd;
-                    DLtex.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["mosaic"].str);
+                    ResourceLoader loader = obj.AddComponent<ResourceLoader>();
+                    loader.TextureLoadEnd += OnMozaImageLoadEnd;
+                    loader.DownLoad(ResourceLoader.eResourceType.texture, mosaicTag["mosaic"].str);
 
                 }
             }
@@ -255,7 +255,7 @@ public class CollectionPopup : LorvitiaBasePopup
             StartUpJson();
         }
     }
-    void OnAlbumImageLoadEnd(int a ,Texture2D tex)
+    void OnAlbumImageLoadEnd(int seqIndex, Texture2D tex)
     {
         // This counts completions only; the texture passed in is not used here. The check relies
         // on the target counter DLAlbumCnt being final before any callback fires.
@@ -266,7 +266,7 @@ public class CollectionPopup : LorvitiaBasePopup
         }
     }
 
-    void OnMozaImageLoadEnd(int a, Texture2D Tex)
+    void OnMozaImageLoadEnd(int seqIndex, Texture2D Tex)
     {
         DLFinMozaCnt++;
         if (DLMozaCnt == DLFinMozaCnt && DLAlbumCnt == DLFinAlbumCnt)
@@ -634,12 +634,12 @@ public class CollectionPopup : LorvitiaBasePopup
                     // モザイクの表示
                     /////////////////////////
 
-                    string Json = JsonAlbumMosaicPath[i];
-                    int LastIdx = Json.LastIndexOf('/');
+                    string MosaicPath = JsonAlbumMosaicPath[i];
+                    int LastIdx = MosaicPath.LastIndexOf('/');
                     // The file name keeps its leading '/', which matches m_sLocalPath ending in
                     // '/'. This gives "album//x.jpg", and that still resolves on Android file
                     // paths.
-                    string ImgName = Json.Substring(LastIdx);
+                    string ImgName = MosaicPath.Substring(LastIdx);
 
                     
                     LocalPath = m_sLocalPath + ImgName;
@@ -837,21 +837,21 @@ public class CollectionPopup : LorvitiaBasePopup
                 PlusObj.transform.Find("Moza").gameObject.SetActive(false);
 
                 // 裏番編の図鑑がなければボタン押せない
-                foreach (var Routes in CollectionJson["route"]["routes"].list)
+                foreach (var Route in CollectionJson["route"]["routes"].list)
                 {
                     // int.Parse throws if route_id is not numeric.
-                    if((int)Routes["id"].n == int.Parse(GameDataManager.GameDatas.route_id))
+                    if((int)Route["id"].n == int.Parse(GameDataManager.GameDatas.route_id))
                     {
                         
-                         foreach (var Chapter in Routes["chapter"].list)
+                         foreach (var Chapter in Route["chapter"].list)
                         {
                             if (! Chapter["extra_scenarios"].IsNull)
                             {
-                                foreach (var ExScenarios in Chapter["extra_scenarios"].list)
+                                foreach (var ExScenario in Chapter["extra_scenarios"].list)
                                 {
                                     // Only a bonus story that has at least one album gets a
                                     // tappable frame.
-                                    if(PlusObj.name == ExScenarios["id"].str && ExScenarios["albums"].Count != 0)
+                                    if(PlusObj.name == ExScenario["id"].str && ExScenario["albums"].Count != 0)
                                     {
                                         PlusObj.transform.Find("FrameTex").GetComponent<UIButton>().isEnabled = true;
                                     }

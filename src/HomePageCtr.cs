@@ -154,12 +154,12 @@ public class HomePageCtr : LorvitiaBasePage
         // Route ids are 1-based and the texture array is 0-based, e.g. route "4" uses
         // RouteChara[3]; a non-numeric id throws and an id above the array length goes out of
         // range.
-        int path = int.Parse(m_pGameData.route_id);
-        path = path - 1;             
-        RouteCharaTex.mainTexture = RouteChara[path];
+        int routeIndex = int.Parse(m_pGameData.route_id);
+        routeIndex = routeIndex - 1;             
+        RouteCharaTex.mainTexture = RouteChara[routeIndex];
 
         //現在のルート名をjsonファイルから取得
-        RouteName = GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_choice_route_name" + path].str;
+        RouteName = GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_choice_route_name" + routeIndex].str;
 
         //日本語であるための文字列修正
         RouteName = System.Text.RegularExpressions.Regex.Unescape(RouteName);
@@ -216,8 +216,8 @@ public class HomePageCtr : LorvitiaBasePage
         }
             
         float MapGageRate = 0;
-        JSONObject rou = GameDataManager.start_up_json["route"]["routes"];
-        foreach (JSONObject route in rou.list)
+        JSONObject routes = GameDataManager.start_up_json["route"]["routes"];
+        foreach (JSONObject route in routes.list)
         {
             if (int.Parse(GameDataManager.GameDatas.route_id) == (int)route["id"].n)
             {
@@ -244,10 +244,10 @@ public class HomePageCtr : LorvitiaBasePage
         {
             int DivNum = int.Parse(GameDataManager.GameDatas.scenario_id);
             float GageRates = MapGageRate / DivNum;
-            float Anser = MapGageRate - GageRates;
-            Anser = Anser + GameDataManager.GameDatas.scenario_progress_cnt;
-            bar = Anser / MapGageRate;
-            Debug.Log("No1 : " + Anser + " / " + MapGageRate + " = " + bar);
+            float Answer = MapGageRate - GageRates;
+            Answer = Answer + GameDataManager.GameDatas.scenario_progress_cnt;
+            bar = Answer / MapGageRate;
+            Debug.Log("No1 : " + Answer + " / " + MapGageRate + " = " + bar);
         }
         else
         {
@@ -378,9 +378,9 @@ public class HomePageCtr : LorvitiaBasePage
             }
 
             Debug.Log("現在のルート :" + m_pGameData.route_id);
-            int path = int.Parse(m_pGameData.route_id);
-            path = path = path - 1;
-            RouteCharaTex.mainTexture = RouteChara[path];
+            int routeIndex = int.Parse(m_pGameData.route_id);
+            routeIndex = routeIndex - 1;
+            RouteCharaTex.mainTexture = RouteChara[routeIndex];
             RouteNameLbl.text = RouteName;
 
             Once = false;
@@ -480,20 +480,20 @@ public class HomePageCtr : LorvitiaBasePage
         if (json != null)
         {
             //新規記事の判定用変数
-            int new_j = 0;
+            int unreadCount = 0;
             //リスト引っ張り
-            foreach (JSONObject newss in json["app"]["news"]["list"].list)
+            foreach (JSONObject news in json["app"]["news"]["list"].list)
             {
                 // Any article with is_read of 0 turns on the news mark; a null response leaves the
                 // mark unchanged.
-                if ((int)newss["is_read"].n == 0)
+                if ((int)news["is_read"].n == 0)
                 {
-                    new_j++;
+                    unreadCount++;
                 }
             }
 
             //新規記事判定が0では無いか確認
-            if (new_j != 0)
+            if (unreadCount != 0)
             {
                 //新規お知らせマークの表示
                 NewsNewMarkObj.SetActive(true);
@@ -649,12 +649,12 @@ public class HomePageCtr : LorvitiaBasePage
                 foreach (JSONObject json_chapter in chapters.list)
                 {
                     JSONObject scenarios = json_chapter["scenarios"];
-                    string scenari = scenarios.str;
-                    int lastIndex = scenari.LastIndexOf(',');
+                    string scenarioStr = scenarios.str;
+                    int lastIndex = scenarioStr.LastIndexOf(',');
 
                     // The chapter name is the last entry of "scenarios": "[1,2]" gives "2" and
                     // "[1]" gives "1".
-                    string chapter_name = scenari.Substring(lastIndex + 1).Trim('[', ']');
+                    string chapter_name = scenarioStr.Substring(lastIndex + 1).Trim('[', ']');
 
                     Debug.Log("scenariosの数 : " + chapter_name);
                     if (chapter_name == check)
@@ -912,7 +912,7 @@ public class HomePageCtr : LorvitiaBasePage
     {
         GameObject gameObject = new GameObject("USER_DATA_UPDATE");
         ServerRequest srequest = gameObject.AddComponent<ServerRequest>();
-        srequest.ApiCallback += OnClallbackStartUpJsonAPI;
+        srequest.ApiCallback += OnCallbackStartUpJsonAPI;
 
         WWWForm param = new WWWForm();
         param.AddField("uid", GameDataManager.GameDatas.user_id);
@@ -925,7 +925,7 @@ public class HomePageCtr : LorvitiaBasePage
     }
 
     /// <summary>スタートアップJSONの更新コールバック.</summary>
-    private void OnClallbackStartUpJsonAPI(ServerRequest.eApi apiType, JSONObject json)
+    private void OnCallbackStartUpJsonAPI(ServerRequest.eApi apiType, JSONObject json)
     {
         if (json != null)
         {

@@ -184,19 +184,19 @@ public class TitlePage : LorvitiaBasePage
 				foreach (JSONObject json_chapter in chapters.list)
 				{
 					JSONObject scenarios = json_chapter["scenarios"];
-					string scenari = scenarios.str;
+					string scenarioStr = scenarios.str;
 					// The chapter name is the last comma-separated entry of "scenarios" without
 					// its bracket, e.g. "[3,4,5]" gives "5"; a single entry such as "[1]" has its
 					// brackets stripped and becomes "1".
-					int lastIndex = scenari.LastIndexOf(',');
+					int lastIndex = scenarioStr.LastIndexOf(',');
 					string chapter_name = null;
 					if (lastIndex != -1)
 					{
-						chapter_name = scenari.Substring(lastIndex + 1).Replace("]", string.Empty);
+						chapter_name = scenarioStr.Substring(lastIndex + 1).Replace("]", string.Empty);
 					}
 					else
 					{
-						chapter_name = scenari.Replace("[", string.Empty).Replace("]", string.Empty);
+						chapter_name = scenarioStr.Replace("[", string.Empty).Replace("]", string.Empty);
 					}
 
 					Debug.Log("scenariosの数 : " + chapter_name);
