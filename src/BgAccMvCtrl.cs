@@ -7,7 +7,7 @@ public class BgAccMvCtrl : MonoBehaviour
 
 	Vector2 m_vPortraitDefPos;
 	Vector2 m_vLandscapeDefPos;
-	Vector2 m_fCurPos;
+	Vector2 m_vCurPos;
 
 	public float LandscapeMvRate = 2.0f;
 
@@ -24,7 +24,7 @@ public class BgAccMvCtrl : MonoBehaviour
 
 	void Awake()
 	{
-		m_vPortraitDefPos = m_vLandscapeDefPos = m_fCurPos = transform.localPosition;
+		m_vPortraitDefPos = m_vLandscapeDefPos = m_vCurPos = transform.localPosition;
 		m_fCurMoveSpeed = MoveSpeed;
 	}
 
@@ -40,17 +40,17 @@ public class BgAccMvCtrl : MonoBehaviour
 		{
 			// Runs only on an orientation change or the first frame, resetting to that
 			// orientation's starting position.
-			transform.localPosition = m_fCurPos = isPortrait ? m_vPortraitDefPos : m_vLandscapeDefPos ;
-			m_fMinX = m_fCurPos.x - MoveDisLimit;
-			m_fMaxX = m_fCurPos.x + MoveDisLimit;
+			transform.localPosition = m_vCurPos = isPortrait ? m_vPortraitDefPos : m_vLandscapeDefPos ;
+			m_fMinX = m_vCurPos.x - MoveDisLimit;
+			m_fMaxX = m_vCurPos.x + MoveDisLimit;
 			m_fCurMoveSpeed = MoveSpeed;
 
 			if(isPortrait == false)
 			{
 				// Scales the distance, so the range stays centred on the start position; e.g.
 				// start 50, limit 100 and rate 2 give -150 to 250.
-				m_fMinX = m_fCurPos.x - MoveDisLimit * LandscapeMvRate;
-				m_fMaxX = m_fCurPos.x + MoveDisLimit * LandscapeMvRate;
+				m_fMinX = m_vCurPos.x - MoveDisLimit * LandscapeMvRate;
+				m_fMaxX = m_vCurPos.x + MoveDisLimit * LandscapeMvRate;
 				m_fCurMoveSpeed *= 0.5f;
 			}
 			m_bPortrait = isPortrait;
@@ -77,6 +77,6 @@ public class BgAccMvCtrl : MonoBehaviour
 		}
 
 		// Eases toward whichever bound matches the tilt direction; Lerp's factor is clamped at 1.
-		transform.localPosition = Vector2.Lerp(transform.localPosition, new Vector2(x > 0 ? m_fMaxX : m_fMinX, m_fCurPos.y), m_fCurMoveSpeed*Time.deltaTime);
+		transform.localPosition = Vector2.Lerp(transform.localPosition, new Vector2(x > 0 ? m_fMaxX : m_fMinX, m_vCurPos.y), m_fCurMoveSpeed*Time.deltaTime);
 	}
 }

@@ -26,9 +26,7 @@ public class GameDataClashPopupCtr : LorvitiaBasePopup
 
         MessageLbl.text = m_pMessageText;
 
-        SystemLanguage sl = Application.systemLanguage;
-        string Language = sl.ToString();
-        switch (Language)
+        switch (Application.systemLanguage.ToString())
         {
             case "Japanese":
                 QuitBtnLbl.text = "終了する";

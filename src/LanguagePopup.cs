@@ -18,15 +18,15 @@ public class LanguagePopup : LorvitiaBasePopup
     {
         base.Start();
 
-        BtnContents cnConts = null;
+        BtnContents btnContents = null;
         string numStr = string.Empty;
 
-        JSONObject annList = GameDataManager.start_up_json["app"]["lang"];
+        JSONObject langList = GameDataManager.start_up_json["app"]["lang"];
 
         // Button i is named "LangBtn"+i, so OnClickLangBtn can turn the name back into index i of
-        // annList.keys.
-        for (int ii = 0; ii < annList.list.Count; ++ii) {
-            GameObject objLangBtn = Instantiate(LangBtnTemplateObj) as GameObject;
+        // langList.keys.
+        for (int ii = 0; ii < langList.list.Count; ++ii) {
+            GameObject objLangBtn = Instantiate(LangBtnTemplateObj);
             if (objLangBtn == null) {
                 continue;
             }
@@ -40,8 +40,8 @@ public class LanguagePopup : LorvitiaBasePopup
             // -150.
             objLangBtn.transform.localPosition = new Vector2(0, 150 - (ii * 150));
 
-            cnConts = new BtnContents(objLangBtn, annList.keys[ii]);
-            cnConts.DragScrollView.scrollView = ScrollViewCom;
+            btnContents = new BtnContents(objLangBtn, langList.keys[ii]);
+            btnContents.DragScrollView.scrollView = ScrollViewCom;
         }
 
         // The template is only a prefab source and must not stay in the scroll view as an extra

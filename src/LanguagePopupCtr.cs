@@ -30,7 +30,7 @@ public class LanguagePopupCtr : LorvitiaBasePopup
 
         p_LanguageData = GameDataManager.start_up_json["app"]["available_languages"];
         for(int i=0; i<p_LanguageData.list.Count; i++){
-            Btn = Instantiate(BtnTempleObj) as GameObject;
+            Btn = Instantiate(BtnTempleObj);
             if(Btn == null){ continue; }
             // ゲームオブジェクト作成
             Btn.transform.Find("Label").GetComponent<UILabel> ().text = p_LanguageData[i].str;
@@ -66,8 +66,8 @@ public class LanguagePopupCtr : LorvitiaBasePopup
         }
         //-----[処理]-----------------
         // ボタン名から言語のキーを取得
-        string key = comName.Remove(0, 7);
-        string locale = p_LanguageData.keys[int.Parse(key)];
+        string btnNum = comName.Remove(0, 7);
+        string locale = p_LanguageData.keys[int.Parse(btnNum)];
 
         string str = Application.persistentDataPath + "/routes/" + m_GameData.route_id + "/chapters/" + m_GameData.chapter_index + "/" + locale + "/";
 

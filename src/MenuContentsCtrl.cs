@@ -297,9 +297,9 @@ public class MenuContentsCtrl : MonoBehaviour
     /// </summary>
     void RouteUpdate()
     {
-        var seqObj = new GameObject("user_route_update");
-        var seqInner = seqObj.AddComponent<ServerRequest>();
-        seqInner.ApiCallback += CallBack;
+        var requestObj = new GameObject("user_route_update");
+        var request = requestObj.AddComponent<ServerRequest>();
+        request.ApiCallback += CallBack;
         var data = new WWWForm();
         // Route "4" is played as "7" or "8"; the server knows it as "4".
         string route_id = m_pGameData.route_id == "7" || m_pGameData.route_id == "8" ? "4" : m_pGameData.route_id;
@@ -349,7 +349,7 @@ public class MenuContentsCtrl : MonoBehaviour
             data.AddField("os", SystemInfo.operatingSystem);
         }
 
-        seqInner.SetParam(ServerRequest.eApi.route_update, data);
+        request.SetParam(ServerRequest.eApi.route_update, data);
     }
 
 
@@ -381,7 +381,7 @@ public class MenuContentsCtrl : MonoBehaviour
                 // player is not blocked.
                 GameDataManager.SaveData();
                 m_pGameData.home_page_flg = true;
-                UnityEngine.SceneManagement.SceneManager.LoadScene((string)"Home");
+                UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
             }
             
         }
@@ -396,7 +396,7 @@ public class MenuContentsCtrl : MonoBehaviour
             // Local save happens before the scene load so the Home scene reads the current data.
             GameDataManager.SaveData();
             m_pGameData.home_page_flg = true;
-            UnityEngine.SceneManagement.SceneManager.LoadScene((string)"Home");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Home");
         }
     }
     #endregion

@@ -60,14 +60,14 @@ public class NextStoryEffectCtrl : MonoBehaviour
         
         for (int i = 0; i < charaFileNames.Length; i++)
         {
-            var _obj = new GameObject("CharaTexLoader");
-            var _inner = _obj.AddComponent<ResourceLoader>();
-            _inner.TextureLoadEnd += OnCharaTexLoadEnd;
+            var loaderObj = new GameObject("CharaTexLoader");
+            var loader = loaderObj.AddComponent<ResourceLoader>();
+            loader.TextureLoadEnd += OnCharaTexLoadEnd;
             tmpFilePath = charaFileNames[i];
             // The loader expects paths without the "texture/" prefix. Example: "texture/chara/a"
             // becomes "chara/a".
             tmpFilePath = tmpFilePath.Replace("texture/", string.Empty);
-            _inner.Load(ResourceLoader.eResourceType.texture, tmpFilePath);
+            loader.Load(ResourceLoader.eResourceType.texture, tmpFilePath);
         }
 
         // texts must hold at least three entries or this throws.

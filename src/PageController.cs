@@ -80,7 +80,7 @@ public class PageController : MonoBehaviour
 		}
 
 		//Page instance.
-		GameObject pageObj = Instantiate(pageRes) as GameObject;
+		GameObject pageObj = Instantiate(pageRes);
 		// The new page is parented and placed before the old one is destroyed, so there is no
 		// frame without a page.
 		pageObj.transform.parent       = s_pInstance.m_pPageParent;
@@ -88,14 +88,14 @@ public class PageController : MonoBehaviour
 		pageObj.transform.localScale   = pageRes.transform.localScale;
 
 		//本来欲しかったスクリプトをコンポーネントとして取得
-		LorvitiaBasePage kpage = pageObj.GetComponent<LorvitiaBasePage>();
-		if(kpage != null)
+		LorvitiaBasePage basePage = pageObj.GetComponent<LorvitiaBasePage>();
+		if(basePage != null)
 		{
 			//Initialization.
-			kpage.SetParentScript(s_pInstance);
+			basePage.SetParentScript(s_pInstance);
 			// A prefab without an LorvitiaBasePage is still instantiated, but the current page
 			// becomes null and the next call will not dispose of it.
-			kpage.Initialize(args);
+			basePage.Initialize(args);
 		}
 
 		//The previous page Delete.
@@ -107,9 +107,9 @@ public class PageController : MonoBehaviour
 		}
 
 		//Make a current page.
-		s_pInstance.m_pCurPage = kpage;
+		s_pInstance.m_pCurPage = basePage;
 
-		return kpage;
+		return basePage;
 	}
 
 	//現在の表示ページ.

@@ -14,7 +14,7 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 	public UILabel DiscriWindowLbl;
 	public Texture[] RouteThum;
 
-	GameData p_GameDataManager;
+	GameData m_pGameData;
 
 	int[] m_RoutePosition;
 	public int m_RouteID;
@@ -30,8 +30,8 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 	{
 		base.Awake ();
 
-		p_GameDataManager = GameDataManager.GameDatas;
-		m_RouteID = int.Parse (p_GameDataManager.route_id);
+		m_pGameData = GameDataManager.GameDatas;
+		m_RouteID = int.Parse (m_pGameData.route_id);
 		m_LocalRouteID = m_RouteID;
 		m_MaxRouteNo = 4;
 	}
@@ -43,7 +43,7 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 		Debug.Log ("ルート選択画面表示");
 
 		for (int i = 0; i < m_MaxRouteNo; i++) {
-			GameObject RouteImg = (GameObject)Instantiate (RouteImgTemplete);
+			GameObject RouteImg = Instantiate (RouteImgTemplete);
 			RouteImg.transform.SetParent (CharacterGirdObj.transform, false);
 			RouteImg.name = "Route" + i;
 			RouteImg.GetComponent<UITexture> ().mainTexture = RouteThum [i];
@@ -63,13 +63,10 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 			OnCompleteHandler ();
 		}
 
-		if (!p_GameDataManager.read_tutorial) {
-			GameObject ttp_ob = new GameObject ("tutorial_tracking_post");
-			ServerRequest ttp_r = ttp_ob.AddComponent<ServerRequest> ();
+		if (!m_pGameData.read_tutorial) {
+			GameObject trackingObj = new GameObject ("tutorial_tracking_post");
+			ServerRequest trackingRequest = trackingObj.AddComponent<ServerRequest> ();
 
-			bool ok = true;
-			bool async = true;
-			bool get = false;
 			WWWForm param = new WWWForm ();
 			param.AddField ("tracking_id", "7");
 			param.AddField ("app_id", GameDataManager.GameDatas.app_number);
@@ -77,7 +74,7 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 			param.AddField ("language", GameDataManager.GameDatas.select_lang);
 			param.AddField ("os", SystemInfo.operatingSystem);
 			param.AddField ("version", Application.version);
-			ttp_r.SetParam (ServerRequest.eApi.tutorial_traking, param, ok, async, false, get, 0);
+			trackingRequest.SetParam (ServerRequest.eApi.tutorial_traking, param, true, true, false, false, 0);
 		}
 	}
 
@@ -92,9 +89,9 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 		Descri = Regex.Unescape (Descri);
 		DiscriWindowLbl.text = Descri;
 
-		string Sel = GameDataManager.start_up_json ["app"] ["lang"] [GameDataManager.GameDatas.select_lang] ["label_choice_route_line" + RouteID].str;
-		Sel = Regex.Unescape (Sel);
-		SelifLbl.text = Sel;
+		string Line = GameDataManager.start_up_json ["app"] ["lang"] [GameDataManager.GameDatas.select_lang] ["label_choice_route_line" + RouteID].str;
+		Line = Regex.Unescape (Line);
+		SelifLbl.text = Line;
 	}
 
 	public void OnCLickLeftArrowBtn ()
@@ -128,7 +125,7 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 
 	public void OnClickOkBtn ()
 	{
-		bool sameRoute = p_GameDataManager.route_id == m_LocalRouteID.ToString ();
+		bool sameRoute = m_pGameData.route_id == m_LocalRouteID.ToString ();
 		if (NoahSystemManager.CurrentServer == NoahSystemManager.eServer.DEV_SERVER) {
 			if (m_LocalRouteID == 4) {
 				m_LocalRouteID = 7;
@@ -141,22 +138,22 @@ public class RouteChoicePopupCtr : LorvitiaBasePopup
 			}
 		}
 		if (sameRoute) {
-			p_GameDataManager.route_id = m_LocalRouteID.ToString ();
+			m_pGameData.route_id = m_LocalRouteID.ToString ();
 		} else {
-			p_GameDataManager.action_index = 0;
-			p_GameDataManager.special_branch = 0;
-			p_GameDataManager.chapter_index = 1;
-			p_GameDataManager.scenario_id = "1";
-			p_GameDataManager.prev_bg_file_name = string.Empty;
-			p_GameDataManager.prev_chara_file_name = string.Empty;
-			p_GameDataManager.route_id = m_LocalRouteID.ToString ();
-			p_GameDataManager.extra_scenario_go = false;
+			m_pGameData.action_index = 0;
+			m_pGameData.special_branch = 0;
+			m_pGameData.chapter_index = 1;
+			m_pGameData.scenario_id = "1";
+			m_pGameData.prev_bg_file_name = string.Empty;
+			m_pGameData.prev_chara_file_name = string.Empty;
+			m_pGameData.route_id = m_LocalRouteID.ToString ();
+			m_pGameData.extra_scenario_go = false;
 
 		}
 		GameDataManager.SaveData ();
-		GameObject m_Home = GameObject.Find ("HomePage(Clone)");
-		m_Home.GetComponent<HomePageCtr> ().RouteName = RouteNameLbl.text;
-		m_Home.GetComponent<HomePageCtr> ().Once = true;
+		GameObject home = GameObject.Find ("HomePage(Clone)");
+		home.GetComponent<HomePageCtr> ().RouteName = RouteNameLbl.text;
+		home.GetComponent<HomePageCtr> ().Once = true;
 		Close ();
 	}
 

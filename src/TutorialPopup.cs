@@ -29,7 +29,7 @@ public class TutorialPopup : LorvitiaBasePopup{
 	public string[] Text;
 
 	private int m_TutorialStep;
-	private GameData m_GameDataManager;
+	private GameData m_pGameData;
 	private int m_MaxTutorialStep;
 
 	protected override void Awake(){
@@ -40,7 +40,7 @@ public class TutorialPopup : LorvitiaBasePopup{
 
 		m_TutorialStep = 0;
 
-		m_GameDataManager = GameDataManager.GameDatas;
+		m_pGameData = GameDataManager.GameDatas;
 	}
 
 	protected override void Start(){
@@ -48,7 +48,7 @@ public class TutorialPopup : LorvitiaBasePopup{
 
 		// The tutorial text is one string per language, keyed by app number, with steps separated
 		// by '|'; escapes are undone before splitting so they render as real characters.
-		JSONObject json = GameDataManager.start_up_json ["app"] ["lang"] [m_GameDataManager.select_lang];
+		JSONObject json = GameDataManager.start_up_json ["app"] ["lang"] [m_pGameData.select_lang];
 		string text = json [GameDataManager.GameDatas.app_number + "-tutorial"].str;
 		text = System.Text.RegularExpressions.Regex.Unescape (text);
 		Text = text.Split ('|');
@@ -60,7 +60,7 @@ public class TutorialPopup : LorvitiaBasePopup{
 
 		// Each language has its own first background: index 2 for "ja", 1 for "fr", and 0 for
 		// every other language, so MainBgTex needs at least three entries.
-		switch (m_GameDataManager.select_lang) {
+		switch (m_pGameData.select_lang) {
 		case "ja":
 			BgTex.mainTexture = MainBgTex [2];
 			break;
@@ -94,7 +94,7 @@ public class TutorialPopup : LorvitiaBasePopup{
 			
 			// The read flag is saved before the page changes so the tutorial is not shown again on
 			// the next launch.
-			m_GameDataManager.read_tutorial = true;
+			m_pGameData.read_tutorial = true;
 			GameDataManager.SaveData();
 
 			// The route choice popup is called after the home page so it opens on top of it.
@@ -105,11 +105,11 @@ public class TutorialPopup : LorvitiaBasePopup{
 		}
 	}
 
-	private void Traking(){
+	private void Tracking(){
 		// The request runs on its own new GameObject, so it is independent of this popup being
 		// closed.
-		GameObject tkg = new GameObject ("tutorial_tracking_post");
-		ServerRequest sr = tkg.AddComponent<ServerRequest>();
+		GameObject trackingObj = new GameObject ("tutorial_tracking_post");
+		ServerRequest sr = trackingObj.AddComponent<ServerRequest>();
 
 		WWWForm wwwForm = new WWWForm ();
 		wwwForm.AddField ("tracking_id", m_TutorialStep);
