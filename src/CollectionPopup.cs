@@ -837,21 +837,21 @@ public class CollectionPopup : LorvitiaBasePopup
                 PlusObj.transform.Find("Moza").gameObject.SetActive(false);
 
                 // 裏番編の図鑑がなければボタン押せない
-                foreach (var Route in CollectionJson["route"]["routes"].list)
+                foreach (var Routes in CollectionJson["route"]["routes"].list)
                 {
                     // int.Parse throws if route_id is not numeric.
-                    if((int)Route["id"].n == int.Parse(GameDataManager.GameDatas.route_id))
+                    if((int)Routes["id"].n == int.Parse(GameDataManager.GameDatas.route_id))
                     {
                         
-                         foreach (var Chapter in Route["chapter"].list)
+                         foreach (var Chapter in Routes["chapter"].list)
                         {
                             if (! Chapter["extra_scenarios"].IsNull)
                             {
-                                foreach (var ExScenario in Chapter["extra_scenarios"].list)
+                                foreach (var ExScenarios in Chapter["extra_scenarios"].list)
                                 {
                                     // Only a bonus story that has at least one album gets a
                                     // tappable frame.
-                                    if(PlusObj.name == ExScenario["id"].str && ExScenario["albums"].Count != 0)
+                                    if(PlusObj.name == ExScenarios["id"].str && ExScenarios["albums"].Count != 0)
                                     {
                                         PlusObj.transform.Find("FrameTex").GetComponent<UIButton>().isEnabled = true;
                                     }
