@@ -23,7 +23,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 	public UILabel AdDiscriLbl;
 
 	private JSONObject m_PresentJson;
-	private GameData m_pGameDate;
+	private GameData m_pGameData;
 
 	private int[] m_PresentValue;
 	private string[] m_PresentID;
@@ -37,7 +37,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 	protected override void Start()
 	{
 		base.Start();
-		m_pGameDate = GameDataManager.GameDatas;
+		m_pGameData = GameDataManager.GameDatas;
 
 		heart = 0;
 		ex_heart = 0;
@@ -55,23 +55,23 @@ public class PresentPopupCtr : LorvitiaBasePopup
 		int count = 0;
 		// Reads m_PresentJson[0], while the arrays are sized from the "presents" count. Video-ad
 		// entries are skipped and take no index, so count can end below the array length.
-		foreach(JSONObject key in m_PresentJson [0].list) {
-			if (key ["present_type"].str != "video_ads") {
-				GameObject thumbnaiObj = UnityEngine.Object.Instantiate (this.PresentTempleObj);
-				thumbnaiObj.transform.SetParent (this.GridTrans, false);
+		foreach(JSONObject present in m_PresentJson [0].list) {
+			if (present ["present_type"].str != "video_ads") {
+				GameObject thumbnailObj = UnityEngine.Object.Instantiate (this.PresentTempleObj);
+				thumbnailObj.transform.SetParent (this.GridTrans, false);
 				// The row name is the array index. OnClickGetBtn and OnClickAllGetBtn parse it
 				// back with int.Parse, so renaming rows breaks both.
-				thumbnaiObj.name = count.ToString ();
-				thumbnaiObj.transform.Find ("PresentTitle/TitleLbl").GetComponent<UILabel> ().text = key ["name"].str + " +" + key ["value"].n;
-				UsePresentLimit (key ["available_till"].str, thumbnaiObj);
-				thumbnaiObj.transform.Find ("PresentDiscri/DiscriLbl").GetComponent<UILabel> ().text = System.Text.RegularExpressions.Regex.Unescape (key ["description"].str);
-				string type = key ["present_type"].str;
+				thumbnailObj.name = count.ToString ();
+				thumbnailObj.transform.Find ("PresentTitle/TitleLbl").GetComponent<UILabel> ().text = present ["name"].str + " +" + present ["value"].n;
+				UsePresentLimit (present ["available_till"].str, thumbnailObj);
+				thumbnailObj.transform.Find ("PresentDiscri/DiscriLbl").GetComponent<UILabel> ().text = System.Text.RegularExpressions.Regex.Unescape (present ["description"].str);
+				string type = present ["present_type"].str;
 				// The first letter is put in upper case, as clicks compare the label to "Heart".
 				type = type.Substring (0, 1).ToUpper () + type.Substring (1);
-				thumbnaiObj.transform.Find ("ThumTex/PresentTypeTex/Lbl").GetComponent<UILabel> ().text = type;
+				thumbnailObj.transform.Find ("ThumTex/PresentTypeTex/Lbl").GetComponent<UILabel> ().text = type;
 
-				m_PresentValue [count] = (int)key ["value"].n;
-				m_PresentID [count] = key ["id"].str;
+				m_PresentValue [count] = (int)present ["value"].n;
+				m_PresentID [count] = present ["id"].str;
 				count++;
 			}
 		}
@@ -90,7 +90,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 	/// </summary>
 	private void UsePresentLimit(string TimeStamp,GameObject Obj)
 	{
-		string ExpiredTex = GameDataManager.start_up_json["app"]["lang"][m_pGameDate.select_lang]["label_present_period"].str;
+		string ExpiredTex = GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_present_period"].str;
 		// int.Parse fails on values past 2147483647, even though the target is a long.
 		long unixTimeStampPresent=int.Parse(TimeStamp);//UnixTime
 		System.DateTime expiredDay = TimeUtil.GetDateTime(unixTimeStampPresent);//変換後取得する時間
@@ -106,15 +106,15 @@ public class PresentPopupCtr : LorvitiaBasePopup
 				if (presentPeriod.Minutes == 0 || presentPeriod.Minutes < 0) {
 					Object.Destroy (Obj);
 				} else {
-					string Minute= GameDataManager.start_up_json["app"]["lang"][m_pGameDate.select_lang]["label_present_minute"].str;
+					string Minute= GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_present_minute"].str;
 					Obj.transform.Find ("UseDay/Expiredlbl").GetComponent<UILabel> ().text = ExpiredTex + " " + presentPeriod.Minutes + Minute;	
 				}
 			} else {
-				string Hour = GameDataManager.start_up_json["app"]["lang"][m_pGameDate.select_lang]["label_present_hour"].str;
+				string Hour = GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_present_hour"].str;
 				Obj.transform.Find ("UseDay/Expiredlbl").GetComponent<UILabel> ().text = ExpiredTex + " " + presentPeriod.Hours + Hour;
 			}
 		} else {
-			string day = GameDataManager.start_up_json["app"]["lang"][m_pGameDate.select_lang]["label_present_days"].str;
+			string day = GameDataManager.start_up_json["app"]["lang"][m_pGameData.select_lang]["label_present_days"].str;
 			Obj.transform.Find ("UseDay/Expiredlbl").GetComponent<UILabel> ().text = ExpiredTex + " " + presentPeriod.Days+ day;
 		}
 	}
@@ -150,7 +150,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 
 	private void PresentGet(bool do_heart,int recovery,GameObject PresentObj){
 		if (do_heart) {
-			switch (m_pGameDate.select_lang) {
+			switch (m_pGameData.select_lang) {
 			case "ja":
 				GetResultLbl.text = "ハートを" +recovery+ "回復しました。";
 				break;
@@ -161,12 +161,12 @@ public class PresentPopupCtr : LorvitiaBasePopup
 				GetResultLbl.text = "Heart recovered " + recovery;
 				break;
 			}
-			int haveHeart= m_pGameDate.tap_stamina + recovery;
+			int haveHeart= m_pGameData.tap_stamina + recovery;
 			// A single heart gift is applied fully only if the total stays at or below MaxHeart.
 			// For example, with MaxHeart 5, stamina 3 and a gift of 2, the total is 5, which is
 			// accepted.
 			if (haveHeart < GameDataManager.MaxHeart+1) {
-				m_pGameDate.tap_stamina+=recovery;
+				m_pGameData.tap_stamina+=recovery;
 				GameDataManager.SaveData ();
 				UsePresent (m_PresentId);
 				PresentObj.transform.parent = null;
@@ -181,20 +181,20 @@ public class PresentPopupCtr : LorvitiaBasePopup
 				// When the gift would overflow, the player is offered a capped claim only while
 				// stamina is below MaxHeart-1. Otherwise a toast says the gift is unavailable and
 				// nothing is claimed.
-				if (m_pGameDate.tap_stamina < GameDataManager.MaxHeart-1) {
+				if (m_pGameData.tap_stamina < GameDataManager.MaxHeart-1) {
 					m_PresentObj = PresentObj;
 					GridTrans.gameObject.SetActive (false);
 					OverRecoveryObj.SetActive (true);
 				} else {
-					string Toast_textColorTemplate = GameDataManager.start_up_json["app"]["lang"] [GameDataManager.GameDatas.select_lang]["label_present_unavailable"].str;
-					Toast_textColorTemplate=System.Text.RegularExpressions.Regex.Unescape(Toast_textColorTemplate);
+					string message = GameDataManager.start_up_json["app"]["lang"] [GameDataManager.GameDatas.select_lang]["label_present_unavailable"].str;
+					message=System.Text.RegularExpressions.Regex.Unescape(message);
 					Hashtable ht = new Hashtable();
-					ht.Add("message_text", Toast_textColorTemplate);
+					ht.Add("message_text", message);
 					PopupController.CallPopup(PopupController.ePopup.MessagePopup, ht, null);
 				}
 			}
 		} else {
-			switch (m_pGameDate.select_lang) {
+			switch (m_pGameData.select_lang) {
 			case "ja":
 				GetResultLbl.text = "ボーナスハートを" +recovery+ "回復しました。";
 				break;
@@ -209,7 +209,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 			// LoadObj stays visible until the callback arrives.
 			UsePresent (m_PresentId);
 			LoadObj.SetActive (true);
-			m_pGameDate.extra_tap_stamina +=recovery;
+			m_pGameData.extra_tap_stamina +=recovery;
 			GameDataManager.SaveData ();
 			PresentObj.transform.parent = null;
 			Object.DestroyObject (PresentObj);
@@ -248,7 +248,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 					}
 				}
 			}	
-			int haveHeart = heart + m_pGameDate.tap_stamina;
+			int haveHeart = heart + m_pGameData.tap_stamina;
 			// As for a single claim, a bulk total exactly equal to MaxHeart is claimed in full.
 			if (haveHeart < GameDataManager.MaxHeart+1) {
 				// The ID list keeps a trailing comma, as in "[a,b,]".
@@ -294,7 +294,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 	/// Caps the shown heart count at MaxHeart, then adds it to stamina, capped at MaxHeart. Bonus
 	/// hearts are added without a cap, and the result is saved.
 	/// </summary>
-	private void AllGetResultText(int recovery_heart,int recovery_ex_hert){
+	private void AllGetResultText(int recovery_heart,int recovery_ex_heart){
 		if (GameDataManager.MaxHeart < recovery_heart) {
 			recovery_heart = GameDataManager.MaxHeart;
 		}
@@ -303,49 +303,49 @@ public class PresentPopupCtr : LorvitiaBasePopup
 		} else {
 			OverRecoveryLbl.SetActive (false);
 		}
-		switch (m_pGameDate.select_lang) {
+		switch (m_pGameData.select_lang) {
 		case "ja":
 			if (recovery_heart != 0) {
-				if (recovery_ex_hert != 0) {
-					AllGetResultLbl.text = "ハートを" + recovery_heart + "回復ました。\n\n" + "ボーナスハートを" + recovery_ex_hert + "回復しました";
+				if (recovery_ex_heart != 0) {
+					AllGetResultLbl.text = "ハートを" + recovery_heart + "回復ました。\n\n" + "ボーナスハートを" + recovery_ex_heart + "回復しました";
 				} else {
 					AllGetResultLbl.text = "ハートを" + recovery_heart + "回復ました";
 				}
 			} else {
-				AllGetResultLbl.text = "ボーナスハートを" + recovery_ex_hert + "回復しました";
+				AllGetResultLbl.text = "ボーナスハートを" + recovery_ex_heart + "回復しました";
 			}
 			break;
 		case "fr":
 			if (recovery_heart != 0) {
-				if (recovery_ex_hert != 0) {
-					AllGetResultLbl.text = "Le coeur a récupéré " + recovery_heart + "\n\nJ'ai récupéré "+recovery_ex_hert+" coeurs spéciaux.";
+				if (recovery_ex_heart != 0) {
+					AllGetResultLbl.text = "Le coeur a récupéré " + recovery_heart + "\n\nJ'ai récupéré "+recovery_ex_heart+" coeurs spéciaux.";
 				} else {
 					AllGetResultLbl.text = "Le coeur a récupéré " + recovery_heart ;
 				}
 			} else {
-				AllGetResultLbl.text = "J'ai récupéré " + recovery_ex_hert+" coeurs spéciaux." ;
+				AllGetResultLbl.text = "J'ai récupéré " + recovery_ex_heart+" coeurs spéciaux." ;
 			}
 			break;
 		default:
 			if (recovery_heart != 0) {
-				if (recovery_ex_hert != 0) {
-					AllGetResultLbl.text = "Heart recovered " + recovery_heart + "\n\nI recovered "+recovery_ex_hert+" special hearts.";
+				if (recovery_ex_heart != 0) {
+					AllGetResultLbl.text = "Heart recovered " + recovery_heart + "\n\nI recovered "+recovery_ex_heart+" special hearts.";
 				} else {
 					AllGetResultLbl.text = "Heart recovered " + recovery_heart ;
 				}
 			} else {
-				AllGetResultLbl.text = "I recovered " + recovery_ex_hert + " special hearts.";
+				AllGetResultLbl.text = "I recovered " + recovery_ex_heart + " special hearts.";
 			}
 			break;
 		}
 
-		int haveHeart = recovery_heart + m_pGameDate.tap_stamina;
+		int haveHeart = recovery_heart + m_pGameData.tap_stamina;
 		if (GameDataManager.MaxHeart < haveHeart) {
-			m_pGameDate.tap_stamina = GameDataManager.MaxHeart;
+			m_pGameData.tap_stamina = GameDataManager.MaxHeart;
 		} else {
-			m_pGameDate.tap_stamina += recovery_heart;
+			m_pGameData.tap_stamina += recovery_heart;
 		}
-		m_pGameDate.extra_tap_stamina += recovery_ex_hert;
+		m_pGameData.extra_tap_stamina += recovery_ex_heart;
 		GameDataManager.SaveData ();
 	}
 
@@ -372,7 +372,7 @@ public class PresentPopupCtr : LorvitiaBasePopup
 	public void OnClickOverRecoveryOkBtn(){
 		UsePresent (m_PresentId);
 		LoadObj.SetActive (true);
-		m_pGameDate.tap_stamina =GameDataManager.MaxHeart;
+		m_pGameData.tap_stamina =GameDataManager.MaxHeart;
 		GameDataManager.SaveData ();
 		m_PresentObj.transform.parent = null;
 		Object.DestroyObject (m_PresentObj);
@@ -461,12 +461,12 @@ public class PresentPopupCtr : LorvitiaBasePopup
 			GridTrans.gameObject.GetComponent<UIGrid>().Reposition();
 			AdPlayObj.SetActive (false);
 
-			foreach(JSONObject key in json["presents"].list) {
-				if (key ["present_type"].str == "video_ads") {
-					AdTitleLbl.text = key ["name"].str;
-					AdDiscriLbl.text = System.Text.RegularExpressions.Regex.Unescape (key ["description"].str);
-					if (key ["networks"].Count != 0) {
-						GameDataManager.GameDatas.video_ad_count = key ["networks"].Count;
+			foreach(JSONObject present in json["presents"].list) {
+				if (present ["present_type"].str == "video_ads") {
+					AdTitleLbl.text = present ["name"].str;
+					AdDiscriLbl.text = System.Text.RegularExpressions.Regex.Unescape (present ["description"].str);
+					if (present ["networks"].Count != 0) {
+						GameDataManager.GameDatas.video_ad_count = present ["networks"].Count;
 						GameDataManager.SaveData ();
 						AdPlayObj.transform.SetParent (GridTrans);
 						GridTrans.gameObject.GetComponent<UIGrid>().Reposition();
