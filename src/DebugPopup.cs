@@ -51,14 +51,14 @@ public class DebugPopup : LorvitiaBasePopup
     {
         m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
 
-        setheart(0);
+        setHeart(0);
     }
 
     public void OnClickAddheartBtn()
     {
         m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
 
-        setheart(300);
+        setHeart(300);
     }
 
     public void OnClickZeroGoodFeelingBtn()
@@ -79,7 +79,7 @@ public class DebugPopup : LorvitiaBasePopup
         GoodFeelingLbl.text = string.Format("good feeling : {0}", m_pGameData.special_branch);
     }
 
-    private void setheart(int heart)
+    private void setHeart(int heart)
     {
         if (heart == 0)
         {
@@ -113,7 +113,7 @@ public class DebugPopup : LorvitiaBasePopup
     public void OnClickDeleteUserData()
     {
         m_pSoundMng.PlaySe(SoundManager.eSe.Decide);
-        PlayerPrefs.SetString("game_data", string.Empty);
+        PlayerPrefs.SetString(NoahSystemManager.GAME_DATA, string.Empty);
         Application.Quit();
     }
 

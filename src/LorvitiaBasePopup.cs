@@ -68,7 +68,7 @@ public class LorvitiaBasePopup : MonoBehaviour
                 // In landscape the close button's x is scaled from a portrait x of 370 by the
                 // width ratio. For example, landscape 1280 and portrait 720 give about 657.8,
                 // while y stays at 660. Portrait keeps the prefab position.
-                m_pCloseBtnTra.localPosition = new Vector2((GameDataManager.LandscapeScreenWidth * 370f /GameDataManager.PortraitScreenWidth), (float)660);
+                m_pCloseBtnTra.localPosition = new Vector2((GameDataManager.LandscapeScreenWidth * 370f /GameDataManager.PortraitScreenWidth), 660f);
             }
         }
     }

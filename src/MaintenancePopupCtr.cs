@@ -10,7 +10,7 @@ public class MaintenancePopupCtr : LorvitiaBasePopup {
     public UILabel TimeViewLbl;
     public UILabel BtnLbl;
 
-    private JSONObject MantenanceJson;
+    private JSONObject MaintenanceJson;
 
     //Iosのみ
     private string url = "http://elsatec.jp/otome/sweetromance/index.html";
@@ -19,10 +19,10 @@ public class MaintenancePopupCtr : LorvitiaBasePopup {
     {
         base.Start();
         // Logged before it is assigned, so this always prints the field's unset value.
-        Debug.Log(MantenanceJson);
+        Debug.Log(MaintenanceJson);
         if (GameDataManager.MaintenanceInfo != null)
         {
-            MantenanceJson = GameDataManager.MaintenanceInfo;
+            MaintenanceJson = GameDataManager.MaintenanceInfo;
         }
         else
         {

@@ -36,23 +36,23 @@ public class NewsPopup : LorvitiaBasePopup
     {
         foreach(JSONObject newsData in NewsListJson["app"]["news"]["list"].list)
         {
-            GameObject NewsContainerObj = Instantiate(NewsContainerTemplateObj) as GameObject;
+            GameObject NewsContainerObj = Instantiate(NewsContainerTemplateObj);
             NewsContainerObj.transform.SetParent(GridTrans,false);
             // The grid is repositioned after each item is added, so rows stay laid out while the
             // loop runs.
             GridTrans.gameObject.GetComponent<UIGrid>().Reposition();
 
-            UILabel TitlwLbl = NewsContainerObj.transform.Find("TItleLbl").GetComponent<UILabel>();
-            TitlwLbl.text = newsData["title"].str;
+            UILabel TitleLbl = NewsContainerObj.transform.Find("TItleLbl").GetComponent<UILabel>();
+            TitleLbl.text = newsData["title"].str;
             // The object name is the title, which OnClickReadMore shows; the row's news id is the
             // key into NewsList.
             NewsContainerObj.name = newsData["title"].str;
             // Unread items use the first color and read items the second; opening an item sets the
             // read color.
             if(newsData["is_read"].n == 0){
-                TitlwLbl.text = "[F54DA4FF]" + newsData["title"].str;
+                TitleLbl.text = "[F54DA4FF]" + newsData["title"].str;
             }else{
-                TitlwLbl.text = "[BB65FDFF]" + newsData["title"].str;
+                TitleLbl.text = "[BB65FDFF]" + newsData["title"].str;
             }
 
             NewsContainerObj.transform.Find("NewsID").GetComponent<UILabel>().text = newsData["id"].str;
@@ -70,7 +70,7 @@ public class NewsPopup : LorvitiaBasePopup
 
     public void OnClickReadMore(GameObject Obj)
     {
-        string BtnName = Obj.name.ToString();
+        string BtnName = Obj.name;
         NewsReadMoreTitleLbl.text = BtnName;
         NewsDiscrilbl.text = NewsList[Obj.transform.Find("NewsID").GetComponent<UILabel>().text];
 

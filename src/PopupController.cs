@@ -74,7 +74,7 @@ public class PopupController : MonoBehaviour
 	 */
 	private Transform	 m_pPopupParent;			// ポップアップオブジェクトの親
 	private LorvitiaBasePopup	 m_pCurPopup;			// 現在設定されているポップアップ
-	private LorvitiaBasePopup	 m_pConnectintPopup;	// 現在設定されている通信中ポップアップ
+	private LorvitiaBasePopup	 m_pConnectingPopup;	// 現在設定されている通信中ポップアップ
 	
 	/**
 	 * Constants
@@ -199,13 +199,13 @@ public class PopupController : MonoBehaviour
 			popupScript.Initialize( args );
 		}
 		
-		if ( s_pInstance.m_pConnectintPopup != null )
+		if ( s_pInstance.m_pConnectingPopup != null )
 		{
-			s_pInstance.m_pConnectintPopup.PopupDispose();
-			Destroy( s_pInstance.m_pConnectintPopup.gameObject );
+			s_pInstance.m_pConnectingPopup.PopupDispose();
+			Destroy( s_pInstance.m_pConnectingPopup.gameObject );
 		}
 		
-		s_pInstance.m_pConnectintPopup = popupScript;
+		s_pInstance.m_pConnectingPopup = popupScript;
 		
 		return popupScript;
 	}
@@ -217,10 +217,10 @@ public class PopupController : MonoBehaviour
 			return;
 		}
 		
-		if ( s_pInstance.m_pConnectintPopup != null )
+		if ( s_pInstance.m_pConnectingPopup != null )
 		{
-			s_pInstance.m_pConnectintPopup.Close();
-			s_pInstance.m_pConnectintPopup = null;
+			s_pInstance.m_pConnectingPopup.Close();
+			s_pInstance.m_pConnectingPopup = null;
 		}
 	}
 }

@@ -26,17 +26,17 @@ public class StillPopup : LorvitiaBasePopup
 	{
 		FilePath = Application.persistentDataPath + "/" + args ["still_image"].ToString () + ".jpg";
 		Debug.Log (FilePath);
-		Texture2D m_Tex = new Texture2D (0, 0);
+		Texture2D tex = new Texture2D (0, 0);
 		if (File.Exists (FilePath)) {
 
 			Debug.Log ("アルバムあり");
-			m_Tex.LoadImage (LoadBytes (FilePath));
+			tex.LoadImage (LoadBytes (FilePath));
 		}else{
 
 			Debug.Log ("アルバムなし");
-			m_Tex = null;
+			tex = null;
 		}
-		m_pStillImg = m_Tex;
+		m_pStillImg = tex;
 	}
 
 	//-------------------------------------------------------

@@ -44,11 +44,11 @@ public class SupportPopup : LorvitiaBasePopup
 		StartUpJson ();
 	}
 
-	private void CreateSupprot ()
+	private void CreateSupport ()
 	{
 		JSONObject temp = SupportJson ["app"] ["support"];
 		foreach (JSONObject support_item in temp.list) {
-			GameObject Support_Container = (GameObject)Instantiate (SupportContainerTemplateObj);
+			GameObject Support_Container = Instantiate (SupportContainerTemplateObj);
 			Support_Container.transform.SetParent (GridTrans, false);
 			GridTrans.gameObject.GetComponent<UIGrid> ().Reposition ();
 			string Title = Regex.Unescape (support_item ["title"].str);
@@ -92,8 +92,7 @@ public class SupportPopup : LorvitiaBasePopup
 	//メールアプリ起動
 	public void OnClickContactBtn ()
 	{
-		string m_Lang = m_pGameData.select_lang;
-		switch (m_Lang) {
+		switch (m_pGameData.select_lang) {
 		case "ja":
 			Mail_Address = "support_ja@mail.example";
 			Inquiry = "お問い合わせ";
@@ -115,19 +114,19 @@ public class SupportPopup : LorvitiaBasePopup
 
 	
 		Body += "DeviceLanguage : " + Application.systemLanguage.ToString () + "\n";
-		string m_Subject;
+		string subject;
 		if (0 <= Body.IndexOf ("Android")) {
-			m_Subject = "【" + AppTitle + "-and】" + Inquiry + "<" + m_pGameData.user_id + ">";
+			subject = "【" + AppTitle + "-and】" + Inquiry + "<" + m_pGameData.user_id + ">";
 		} else if (0 <= Body.IndexOf ("iPhone")) {
-			m_Subject = "【" + AppTitle + "-iOS】" + Inquiry + "<" + m_pGameData.user_id + ">";
+			subject = "【" + AppTitle + "-iOS】" + Inquiry + "<" + m_pGameData.user_id + ">";
 		} else if (0 <= Body.IndexOf ("Amazon")) {
-			m_Subject = "【" + AppTitle + "-ama】" + Inquiry + "<" + m_pGameData.user_id + ">";
+			subject = "【" + AppTitle + "-ama】" + Inquiry + "<" + m_pGameData.user_id + ">";
 		} else {
-			m_Subject = "【" + AppTitle + "-???】" + Inquiry + "<" + m_pGameData.user_id + ">";
+			subject = "【" + AppTitle + "-???】" + Inquiry + "<" + m_pGameData.user_id + ">";
 		}
 		Body = Uri.EscapeDataString (Body);
-		m_Subject = Uri.EscapeDataString (m_Subject);
-		Application.OpenURL ("mailto:" + Mail_Address + "?subject=" + m_Subject + "&body=" + Body);
+		subject = Uri.EscapeDataString (subject);
+		Application.OpenURL ("mailto:" + Mail_Address + "?subject=" + subject + "&body=" + Body);
 	}
 	//------------------------------------------------------------
 	//Json初回取得時に利用される
@@ -138,16 +137,13 @@ public class SupportPopup : LorvitiaBasePopup
 		ServerRequest server = obj.AddComponent<ServerRequest> ();
 		server.ApiCallback += OnCallbackApiChange;
 
-		bool ok = true;
-		bool async = true;
-		bool get = false;
 		WWWForm param = new WWWForm ();
 		param.AddField ("uid", GameDataManager.GameDatas.user_id);
 		param.AddField ("language", GameDataManager.GameDatas.select_lang);
 		param.AddField ("os", SystemInfo.operatingSystem);
 		param.AddField ("app_id", GameDataManager.GameDatas.app_number);
 		param.AddField("version", Application.version);
-		server.SetParam (ServerRequest.eApi.supports_list, param, ok, async, false, get, 0);
+		server.SetParam (ServerRequest.eApi.supports_list, param, true, true, false, false, 0);
 	}
 	private void OnCallbackApiChange (ServerRequest.eApi apiType, JSONObject json)
 	{
@@ -158,7 +154,7 @@ public class SupportPopup : LorvitiaBasePopup
 			PopupController.CallPopup (PopupController.ePopup.MessagePopup, hash);
 		} else {
 			SupportJson = json;
-			CreateSupprot ();
+			CreateSupport ();
 
 		}
 

@@ -12,7 +12,7 @@ public class heartDisappearedPopup : LorvitiaBasePopup
 
 	private bool		m_bIsTimer;
 	private float 		m_fAtTimer;
-	private int 		m_sPrefTime = -1;
+	private int 		m_sPrevTime = -1;
 	private int 		m_sHour;
 	private int 		m_sMinute;
 	private int 		m_sSecond;
@@ -62,9 +62,9 @@ public class heartDisappearedPopup : LorvitiaBasePopup
 
 			// The label is rebuilt only when the whole second changes; 3725 seconds gives
 			// 01:02:05.
-			if(time != m_sPrefTime)
+			if(time != m_sPrevTime)
 			{
-				m_sPrefTime = time;
+				m_sPrevTime = time;
 				m_sHour = time / 3600;
 				time %= 3600;
 
